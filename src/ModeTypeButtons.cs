@@ -1,0 +1,7 @@
+/// <summary>
+/// Selectable-background button carrying a tone mode value.
+/// </summary>
+public class ModeTypeButtons : SelectableBgButton<TonePModel.Mode>
+{
+	
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Concrete item type for preset metadata lists.
+/// </summary>
+public class PresetListItem:CadenceListItem<EnsemblePresetMetaData>
+{
+	
+}

@@ -1,0 +1,7 @@
+using SharpUnit;
+/// <summary>
+/// Placeholder fixture with no tests yet.
+/// </summary>
+public class TestLevelManager : TestCase
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class VisualizerParticle : MonoBehaviour
+{
+		void Awake()
+		{
+		}
+}
