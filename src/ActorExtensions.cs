@@ -1,8 +1,5 @@
 using MonsterLove.Data;
 using MonsterLove.StateMachine;
-using MonsterLoveClient.Actors;
-using MonsterLoveClient.Data;
-using MonsterLoveClient.Pooling;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Threading;
-using Buffers.Ringbuffers;
 
 /// <summary>
 /// Moves events whose tick has come due from the sorted list into the lock-free buffer read by the

@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.Threading;
 using UnityEngine;
-using Buffers.Ringbuffers;
 
 /// <summary>
 /// Draws event-system health on screen and holds a stress test for the realtime bridge.

@@ -70,7 +70,8 @@ public class AudioManager : MonoBehaviour {
 		OptionSelected=90,
 
 		OverworldCompleted=94,
-		OverworldAvail=95,
+		OverworldAvailable=95,
+		OverworldAvailableFirst=99,
 		OverworldSpecial=96,
 		OverworldSpecialTrigger=97,
 		OverworldSpecialDenied=98,

@@ -1,9 +1,7 @@
 using System;
 using Unity.Behavior;
 using UnityEngine;
-using UnityEngine.Scripting;
 using Unity.Properties;
-using Unity.Behavior.GraphFramework;
 using Action = Unity.Behavior.Action;
 
 #region Event Channel

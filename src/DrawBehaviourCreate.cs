@@ -152,11 +152,10 @@ internal class DrawBehaviourCreate : IDrawBehaviour
                 case DrawResult.NewActorAndEdge:
                     Kind kind = resultData.actorKind; 
                     // The line mode decides the created kind: Instant gives a tile relay, Forward
-                    // or Nil a node relay, other modes keep the chosen kind.
+                    // a node relay, other modes keep the chosen kind.
                     if (resultData.drawModeEdgeType == Edge.Types.Instant)
                         kind = Tile.Types.Relay;
-                    else if (resultData.drawModeEdgeType == Edge.Types.Forward ||
-                             resultData.drawModeEdgeType == Edge.Types.Nil)
+                    else if (resultData.drawModeEdgeType == Edge.Types.Forward)
                         kind = Node.Types.Relay;
 
                     manager.PreviewItem(kind, resultData.position);

@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using UnityEngine;
-using TaldaTor.services.puzzle;
 
 /// <summary>
 /// Older drag tool: a rubber-band line while dragging, one link or new node when the drag ends,

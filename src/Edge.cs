@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Mirafen.Util;
 using MonsterLove.Data;
 using UnityEngine;
 using UnityEngine.Events;
 using System;
-using NaughtyAttributes;
 using Debug = UnityEngine.Debug;
 
 public class Edge : IEdgeGraphicProvider

@@ -1,6 +1,5 @@
 using Cadence;
 using UnityEngine;
-using UnityEngine.Profiling;
 
 public struct CmdAddEdge : ICommand
 {

@@ -426,7 +426,7 @@ public class EnsembleManager : MonoBehaviour, ISerializable
         return promise;
     }
 
-    public EnsembleInstrument BindTrackToInstrument(Track track, ModuleTypes instrumentType, string presetID)
+    public EnsembleInstrument BindTrackToInstrument(Track track, ModuleTypes instrumentType, string presetID = null)
     {
         var instrument = GetInstrumentInstance(instrumentType);
         var bank = instrument.Bank;

@@ -44,13 +44,13 @@ public class ExpoBtnPModel : MonoBehaviour
     {
         switch (mode)
         {
-            case ViewController.Modes.MainMenu:
+            case ViewController.Modes.Intro:
                 fsm.ChangeState(States.Hidden);
                 break;
-            case ViewController.Modes.Expo:
-            case ViewController.Modes.Gameplay:
-            case ViewController.Modes.MasterySelect:
-            case ViewController.Modes.MasteryGameplay:
+            case ViewController.Modes.Play:
+            case ViewController.Modes.Edit:
+            case ViewController.Modes.Browse:
+            case ViewController.Modes.Overworld:
                 fsm.ChangeState(States.Idle);
                 break;
             default:

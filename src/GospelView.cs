@@ -1,6 +1,5 @@
 using UnityEngine;
 using MonsterLove;
-using MonsterLove.Audio;
 using MonsterLove.Collections;
 using System.Collections.Generic;
 using Utils.UI;

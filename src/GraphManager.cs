@@ -1,7 +1,5 @@
-using Mystery_Squiggle.Scripts.Gameplay.Island;
 using System;
 using System.Collections.Generic;
-using Velralio.Shared.Helpers;
 using MonsterLove.Collections;
 using UnityEngine;
 
@@ -87,7 +85,7 @@ public class GraphManager : MonoBehaviour
 
 		if (!levelManager.CurrentLevel.Solved && activated && hasOuts)
 		{
-			levelManager.CompleteLevel();
+			levelManager.CompleteLevel(true);
 			audioManager.PlaySuccess();
 		}
 		
@@ -321,7 +319,7 @@ public class GraphManager : MonoBehaviour
 				// True when this graph holds at least as many hubs as its aggregate count.
 				scoreData.hasAllNodes = graph.hubs.Count >= graph.AggregateCount();
 				if (Main.DebugGraph) Debug.LogFormat("{0}_START WALK islandID {1} ", tick.tickTime, graph.GraphID);
-				GraphData data = GraphData.Create(tick);
+				GraphData data = GraphData.Create(tick, true);
 				graph.StartWalk(data);
 			}
 		}
@@ -381,8 +379,8 @@ public class GraphManager : MonoBehaviour
 			}
 
 			// Solve before start 
-			bool doKillReset = busKill.Advance(nextTick.tickTime);
-			if (busSync.Advance(nextTick.tickTime))
+			bool doKillReset = busKill.Advance(nextTick.tickTime, 960);
+			if (busSync.Advance(nextTick.tickTime, 960))
 			{
 				StartGraphsWalk(nextTick);
 			}
@@ -397,7 +395,7 @@ public class GraphManager : MonoBehaviour
 			for (int i = 0; i < graphs.Count; i++)
 			{
 				if (Main.DebugGraph) Debug.LogFormat("{0}_WALK GRAPH  islandID {1} deltaTicks {2} target tick {3} target delta {4}", nextTick.tickTime, graphs[i].GraphID, nextTick.deltaTicks, t.tickTime, t.deltaTicks);
-				GraphData data = GraphData.Create(nextTick);
+				GraphData data = GraphData.Create(nextTick, true);
 				// WalkGraph runs first so every graph is walked; short-circuiting with || would
 				// skip the rest once one triggered.
 				trigger = graphs[i].WalkGraph(data) || trigger;
@@ -432,7 +430,7 @@ public class GraphManager : MonoBehaviour
 			IAudioEvent evt = evtList.Dequeue(t.tickTime - t.ahead);
 			evt.Dispatch();
 			// Events go back to the pool after dispatch and must not be kept by handlers.
-			evtPool.ReleaseItem(evt);
+			evtPool.ReleaseItem((GraphEvent)evt);
 		}
 	}
 
@@ -543,7 +541,7 @@ public class GraphManager : MonoBehaviour
 		audioManager.StopNotes();
 		busSync.Clear();
 		busKill.Clear();
-		GraphData data = GraphData.Create(now);
+		GraphData data = GraphData.Create(now, true);
 		for (int i = 0; i < graphs.Count; i++)
 		{
 			RemoveGraphHandlers(graphs[i]);
@@ -555,7 +553,7 @@ public class GraphManager : MonoBehaviour
 		while (evtList.HasNext())
 		{
 			IAudioEvent evt = evtList.Dequeue();
-			evtPool.ReleaseItem(evt);
+			evtPool.ReleaseItem((GraphEvent)evt);
 		}
 
 		if (p) Stopped.Dispatch();

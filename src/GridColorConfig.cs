@@ -61,11 +61,11 @@ public class GridColorConfig : ScriptableObject
         //Adjust darker and lighter based on restrictions
         switch ((Notes)note)
         {
-            case Notes.Db:
-            case Notes.Eb:
-            case Notes.Gb:
-            case Notes.Ab:
-            case Notes.Bb:
+            case Notes.Cs:
+            case Notes.Ds:
+            case Notes.Fs:
+            case Notes.Gs:
+            case Notes.As:
                 // Black keys are drawn at 80% of their octave colour.
                 color *= 0.8f;
                 break;

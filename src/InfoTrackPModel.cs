@@ -1,3 +1,4 @@
+using Cadence;
 using MonsterLove.Data;
 using UnityEngine;
 

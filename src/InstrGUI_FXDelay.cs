@@ -1,6 +1,5 @@
 using System;
 
-using forge3d;
 using UnityEngine;
 
 /** Maps FXDelayerManager into the FX editing tab */

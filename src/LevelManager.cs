@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 using RSG;
 
 using MonsterLove.Data;
-using BeauUtil;
 
 
 /*

@@ -24,8 +24,8 @@ public static class LibPdWrapper
         {
             case EnsembleManager.ModuleTypes.HELM:
                 return Singleton<PluginHost>.Instance.LoadHelm(moduleDef);
-            case EnsembleManager.ModuleTypes.NONLINEAR_CIRCUITS_CHAOS:
-            case EnsembleManager.ModuleTypes.NONLINEAR_CIRCUITS_CX7:
+            case EnsembleManager.ModuleTypes.BOB:
+            case EnsembleManager.ModuleTypes.CX7:
                 return Singleton<PluginHost>.Instance.LoadPd(moduleDef);
             default:
                 Debug.LogError("No plugin mapped for " + moduleType.ToString());

@@ -80,18 +80,18 @@ public class MaskController : MonoBehaviour
 
     void Update()
     {
-        fsm.Driver.Update();
+        fsm.Driver.Update.Invoke();
     }
 
     public void FocusTwoActors(IActor actorA, IActor actorB)
     {
         // Only handled in Idle; requests in other states are ignored.
-        fsm.Driver.FocusRequest(actorA.Cell, actorB.Cell);
+        fsm.Driver.FocusRequest.Invoke(actorA.Cell, actorB.Cell);
     }
 
     public void HideMask()
     {
-        fsm.Driver.Cancelled();
+        fsm.Driver.Cancelled.Invoke();
     }
 
     public void Reset()

@@ -14,7 +14,7 @@ public struct Tick
 	// describes how many ticks the metronome is looking ahead of the audio present. tick looks ahead so audio can be computed at the right time.
     public int ahead;
 
-    public Tick(int tickTime, int deltaTicks, int ahead)
+    public Tick(int tickTime, int deltaTicks, int ahead = 0)
     {
         this.tickTime = tickTime;
         this.deltaTicks = deltaTicks;

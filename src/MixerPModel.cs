@@ -1,7 +1,6 @@
 using I2.Loc;
 using System.Collections.Generic;
 using UnityEngine;
-using Cadence.UndoRedoSystem;
 using MonsterLove.StateMachine;
 using MonsterLove.Data;
 using Cadence;

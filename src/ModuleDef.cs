@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 #if UNITY_EDITOR
-using UnityEditor.IMGUI.Controls;
 using UnityEditor;
 #endif
 

@@ -1,5 +1,4 @@
 using Cadence;
-using UnityEngine.Assertions;
 using System.Collections.Generic;
 using System;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using MonsterLove.Data;
 /// <summary>
 /// Two-input AND: marks outputs only when at least two input edges carry a pulse this step.

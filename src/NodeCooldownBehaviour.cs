@@ -43,7 +43,7 @@ public class NodeCooldownBehaviour : INodeBehaviour, INodeBehaviourTimeline
                 Node.EdgesOutput[i].Marked = true;
             }
 
-            counter.SoftReset(0, data.tick);
+            counter.SetValue(0, data.tick);
         }
         count++;
 
@@ -99,8 +99,8 @@ public class NodeCooldownBehaviour : INodeBehaviour, INodeBehaviourTimeline
     {
         // The counter advances in steps of 30; at the timeline's length the cooldown ends and the
         // node disarms.
-        counter.UpdateInt(tick, 30);
-        if(counter.ValueInt >= timeline.tickLength)
+        counter.SetValue(counter.Value + 30, tick); counter.Update(tick);
+        if(counter.Value >= timeline.tickLength)
         {
             timeline.SetValue(false, tick);
             BitOn = false;

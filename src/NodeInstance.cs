@@ -209,7 +209,7 @@ public class NodeInstance : MonoBehaviour, IActorInstance
 
     public float GetVelocity()
     {
-        return node.verletPoint.velocity.magnitude;
+        return verletPoint.velocity.magnitude;
     }
 
     //=================

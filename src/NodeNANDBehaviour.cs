@@ -1,4 +1,3 @@
-using UnityEngine.Assertions;
 /// <summary>
 /// NAND: fires every Node.Length ticks unless two or more inputs carry a pulse at that moment.
 /// </summary>

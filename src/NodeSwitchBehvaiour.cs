@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.Characters.ThirdPerson;
 using MonsterLove.Data;
 
 public class NodeSwitchBehvaiour : INodeBehaviour, INodeBehaviourWithTarget, INodeBehaviourTimeline

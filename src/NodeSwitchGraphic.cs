@@ -83,8 +83,8 @@ public class NodeSwitchGraphic : MonoBehaviour {
             var edge = node.Hub.EdgesOutput[i];
 
             switch (edge.EdgeType) {
-                case Edge.Types.Full:
-                case Edge.Types.Partial:
+                case Edge.Types.Default:
+                case Edge.Types.Forward:
                 case Edge.Types.Instant:
                     // The hub's cell is compared with the four neighbour cells to find the
                     // direction.

@@ -15,14 +15,14 @@ public class NoteOnAudioEvent : AudioEvent
 
     }
 
-    public void SetNoteOnProps(int channel, int pitch, int velocity, int sample, Node node)
+    public void SetNoteOnProps(int channel, int pitch, int velocity, int tick, Node node = null)
     {
         this.channel = channel;
         this.pitch = pitch;
         this.velocity = velocity;
         this.node = node;
         // The sample position is stored as the tick used to sort the event.
-        this.tick = sample;
+        this.tick = tick;
     }
 
     public override void Dispatch()

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using MonsterLove.StateMachine;
-using StateMachine;
-using Generics.Dependencies;
 
 /// <summary>
 /// Previews an edge being drawn as a stretched sprite, with one sprite per edge type.

@@ -1,9 +1,6 @@
 using System;
 using MonsterLove.StateMachine;
-using Generics.Managers;
-using Generics.Dependencies;
 using UnityEngine;
-using StateMachine;
 
 public class StringManager : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using RSG.Utils;
 using UnityEngine;
 
 public class TempoView : MonoBehaviour

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FMODUnity;
-using Mystery_Squiggle;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

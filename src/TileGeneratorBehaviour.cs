@@ -1,8 +1,6 @@
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine;
-using FMODUnity;
-using Mystery_Squiggle;
 using TMPro;
 using System;
 using UnityEngine.SceneManagement;

@@ -1,5 +1,3 @@
-using FMODUnity;
-using Mystery_Squiggle;
 using UnityEngine;
 
 using RSG;
@@ -198,7 +196,7 @@ public class TileGeneratorGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProv
         }
     }
 
-    private void Running_OnBitonChanged(bool isBitOn)
+    private void Running_OnBitOnChanged(bool isBitOn)
     {
         if (!isBitOn)
         {

@@ -4,8 +4,6 @@ using UnityEngine;
 using DG.Tweening;
 using TMPro;
 
-using Generics.Dependencies;
-using DG.Tweening.Extensions;
 using MonsterLove.Data;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using MonsterLove.Data;
 using TMPro;
-using Cadence.Graph.Edges;
 using Cadence.Tiles;
 
 public class TileKillSequenceSegment : MonoBehaviour

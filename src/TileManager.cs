@@ -495,24 +495,13 @@ public class TileManager : MonoBehaviour, ISerializable
     #endregion
 
     /// <summary>
-    /// Every listed node type maps to a Blank tile; any other node type throws.
+    /// Every node type maps to a Blank tile (the listed legacy types are gone from Node.Types).
     /// </summary>
     private Tile.Types GetTileType(Node node)
     {
         switch (node.NodeType)
         {
-            case Node.Types.Blank:
-            case Node.Types.Dense_A:
-            case Node.Types.Dense_B:
-            case Node.Types.Dense_C:
-            case Node.Types.Random:
-            case Node.Types.Sustain:
-            case Node.Types.Step:
-            case Node.Types.Sweep:
-            case Node.Types.Chord_Maj:
-            case Node.Types.Chord_Min:
-            case Node.Types.Perc:
-            case Node.Types.DenseAdjacent:
+            default:
                 return Tile.Types.Blank;
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using MonsterLove;
 using MonsterLove.StateMachine;
-using MonsterLove.UI.MVCS;
 using Shapes;
 using TMPro;
 using UnityEngine;
@@ -403,9 +402,9 @@ public class TileMapGraphic : MonoBehaviour, ITileGraphic, IPointerDownHandler
 
     void Nil_Enter()
     {
-        tweenAvail.Stop();
-        tweenSolved.Stop();
-        tweenDrawLines.Stop();
+        tweenAvail.Stop(false);
+        tweenSolved.Stop(false);
+        tweenDrawLines.Stop(false);
     }
 
     void Locked_Enter()
@@ -537,7 +536,7 @@ public class TileMapGraphic : MonoBehaviour, ITileGraphic, IPointerDownHandler
 
     void CompletedAnim_Exit()
     {
-        tweenSolved.Stop();
+        tweenSolved.Stop(false);
     }
     
     void Special_Enter()
@@ -595,7 +594,7 @@ public class TileMapGraphic : MonoBehaviour, ITileGraphic, IPointerDownHandler
 
     void SpecialAnim_Exit()
     {
-        tweenSpecial.Stop();
+        tweenSpecial.Stop(false);
     }
 
     void InitTweens()

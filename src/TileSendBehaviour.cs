@@ -45,7 +45,7 @@ public class TileSendBehaviour : ITileBehaviour, ISerializable, INodeBehaviour, 
 		{
 			var edge = edgesIn[i];
 
-			if (edge.CheckPulse(hub, makeActive: false))
+			if (edge.CheckPulse(hub, false))
 			{
 				Marked = true;
 				break;

@@ -65,7 +65,7 @@ public class TileTimerBehaviour : ITileBehaviour, ISerializable, INodeBehaviour,
 		{
 			var edge = edgesIn[i];
 
-			if (edge.CheckPulse(hub, makeActive: false))
+			if (edge.CheckPulse(hub, false))
 			{
 				pulsed = true;
 				break;
@@ -102,7 +102,7 @@ public class TileTimerBehaviour : ITileBehaviour, ISerializable, INodeBehaviour,
 
 					// Outputs whose reverse edge already pulses toward this hub are not marked, so
 					// the pulse does not echo back.
-					if (edge.Reverse.CheckPulse(Tile.Hub, makeActive: false))
+					if (edge.Reverse.CheckPulse(Tile.Hub, false))
 					{
 						continue;
 					}

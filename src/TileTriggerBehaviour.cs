@@ -1,4 +1,3 @@
-using MonsterLove.Connect;
 using MonsterLove.Data;
 using System.Collections.Generic;
 

@@ -1,6 +1,4 @@
 using Cadence;
-using EnsembleManager = Cadence.CadenceSD4;
-using EnsembleInstrument = Cadence.CadenceInstrument;
 using UnityEngine;
 
 public class TrackInstanceGlyph : MonoBehaviour

@@ -485,11 +485,11 @@ public class TrackManager : MonoBehaviour, ISerializable
             track.Voice = Voices.Default;
         }
 
-        // Saves without an instrument load as Mind, and a missing preset passes null to
+        // Saves without an instrument load as CX7, and a missing preset passes null to
         // BindTrackToInstrument.
         var instrumentType = dict.ContainsKey("instrument") ? 
             (EnsembleManager.ModuleTypes)Enum.Parse(typeof(EnsembleManager.ModuleTypes), (string)dict["instrument"])
-            : EnsembleManager.ModuleTypes.Mind;
+            : EnsembleManager.ModuleTypes.CX7;
         
         var presetID = dict.ContainsKey("preset") ? 
             (string)dict["preset"]

@@ -19,7 +19,7 @@ public class UndoManager : MonoBehaviour {
 	/// </summary>
 	private void OnLevelLoad(LevelManager.LevelLoadKind kind) {
 		switch(kind) {
-			case LevelManager.LevelLoadKind.NewLevel:
+			case LevelManager.LevelLoadKind.LoadLevel:
 				Clear();
 				break;
 			case LevelManager.LevelLoadKind.PreviewLevelExit:

@@ -2,7 +2,6 @@ using MonsterLove.Data;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Networking;
 
 /// <summary>
 /// Owns the profile list and the active profile. Update saves the active profile whenever its

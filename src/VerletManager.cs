@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Keeps the rope simulation lists in step with nodes and edges: each node adds an anchor point,

@@ -2,7 +2,6 @@ using RSG;
 using System;
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Networking;
 
 
 

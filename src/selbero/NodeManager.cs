@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using MonsterLove.Data;
 using UnityEngine;
-using selbero.MIDI;
-using Cadence.Util;
 using Cadence;
-using Cadence.UI;
 
-namespace selbero
-{
 	/// <summary>
 	/// Owns every node in the level: the node list, the UID lookup and the scene instances.
 	/// Serialize and Deserialize round-trip them as lists of string-keyed dictionaries.
@@ -575,4 +570,3 @@ namespace selbero
 		#endregion
 
 	}
-}

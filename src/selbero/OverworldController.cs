@@ -1,14 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Cadence.UI;
-using JetBrains.Annotations;
 using MonsterLove.Data;
-using revenuecat;
 using UnityEngine;
 
-namespace selbero
-{
     /// <summary>
     /// Plays map feedback for pending progress. It needs three conditions together: the loaded
     /// level is the overworld, the view is in overworld mode, and ProgressManager is initialized.
@@ -97,7 +92,7 @@ namespace selbero
         {
             // Entering Edit or MainMenu flushes pending progress without animating it.
             if (mode == ViewController.Modes.Edit ||
-                mode == ViewController.Modes.MainMenu)
+                mode == ViewController.Modes.Intro)
             {
                 progressManager.FlushPendingProgress();
                 return;
@@ -443,4 +438,3 @@ namespace selbero
             viewController.LoadLevelFromOverworld(level);
         }
     }
-}

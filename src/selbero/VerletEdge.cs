@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 
-namespace selbero
-{
 	/// <summary>
 	/// Distance constraint that keeps two VerletPoints at the spacing they had when Init ran.
 	/// </summary>
@@ -79,4 +77,3 @@ namespace selbero
 			Gizmos.DrawLine (pointA.Position, pointB.Position);
 		}
 	}
-}

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace selbero
-{
 	public class VerletPoint : MonoBehaviour
 	{
 		public bool isFixed = false;
@@ -59,6 +57,8 @@ namespace selbero
 			Position += dir;
 		}
 
+		public Vector3 velocity => current - prev;
+
 		public Vector3 Position {
 			get {
 				return current;
@@ -73,4 +73,3 @@ namespace selbero
 			transform.position = current;
 		}
 	}
-}

@@ -132,17 +132,17 @@ namespace MonsterLove.Data
 		/// </summary>
 		public void SetValue( bool value, Tick tick )
 		{
-			_fsm.Driver.OnValueChanged(value, tick);
+			_fsm.Driver.OnValueChanged.Invoke(value, tick);
 		}
 
 		public void Update( Tick tick )
 		{
-			_fsm.Driver.OnUpdate(tick);
+			_fsm.Driver.OnUpdate.Invoke(tick);
 		}
 
 		public void Reset()
 		{
-			_fsm.Driver.OnReset();
+			_fsm.Driver.OnReset.Invoke();
 		}
 
 		private static float GetPerc( Tick tick, int startTick, int length )

@@ -14,6 +14,7 @@ namespace MonsterLove.Data
         public TickedProperty<float> valPerc = new TickedProperty<float>(0);
 
         private int length;
+        public int tickLength => length;
         private int startTick;
         private Tick currentTick;
         private FSM<States, Driver> _fsm;

@@ -1,15 +1,12 @@
 using MonsterLove.Data;
-using MonsterLoveClient.Actors;
 
-namespace MonsterLove.UserControl
-{
-    public class FindUtils
+    public static class FindUtils
     {
         /// <summary>
         /// Given a tile, returns the node occupying it. An empty tile or a non-tile actor comes
         /// back unchanged.
         /// </summary>
-        public static IActor ResolveNodeFromTile(IActor actor)
+        public static IActor ResolveNodeFromTile(this IActor actor)
         {
             if (actor == null) return null;
             if(actor.Kind.genus == Genus.Tile)
@@ -47,4 +44,3 @@ namespace MonsterLove.UserControl
             return found;
         }
     }
-}

@@ -1,0 +1,11 @@
+/// <summary>
+/// The time span the gallery's trending list covers.
+/// </summary>
+public enum GalleryDateOptions
+{
+    Day,
+    Week,
+    Month,
+    Year,
+    AllTime
+}
