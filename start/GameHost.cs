@@ -50,7 +50,6 @@ namespace Host
 					output.WriteLine("! " + e.Message);
 				}
 			}
-			Engine.Quit();
 		}
 
 		public void Execute(string line)
@@ -129,10 +128,9 @@ namespace Host
 		{
 			var go = Find(path);
 			if(!go.activeInHierarchy) throw new ArgumentException(path + " is not active");
-			var rect = go.transform as RectTransform;
 			var data = new PointerEventData(EventSystem.current)
 			{
-				position = rect != null ? (Vector2)RectTransformUtility.WorldToScreenPoint(null, rect.position) : (Vector2)Input.mousePosition,
+				position = CentreOf(go),
 				button = PointerEventData.InputButton.Left,
 				clickCount = 1
 			};
@@ -144,6 +142,16 @@ namespace Host
 			Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
 			Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
 			Engine.Frames(1);
+		}
+
+		// The screen point at the middle of a UI element; the pointer's place for other objects.
+		static Vector2 CentreOf(GameObject go)
+		{
+			if(!(go.transform is RectTransform rect)) return Input.mousePosition;
+			rect.ForceUpdateRectTransforms();
+			var corners = new Vector3[4];
+			rect.GetWorldCorners(corners);
+			return RectTransformUtility.WorldToScreenPoint(null, (corners[0] + corners[2]) / 2f);
 		}
 
 		// Like the event system: the nearest object up the hierarchy that handles the event gets it.

@@ -10,6 +10,7 @@ namespace Host
 			var host = new GameHost(Console.Out);
 			host.Start();
 			host.Run(Console.In);
+			UnityEngine.Engine.Quit();
 			return 0;
 		}
 	}
