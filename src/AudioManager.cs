@@ -481,12 +481,11 @@ public class AudioManager : MonoBehaviour {
 		get {
 			return metronome.bpm;
 		}
-		// Tempo is clamped to 40..220 before reaching the metronome and Helm, yet listeners get
-		// the unclamped value.
+		// Tempo is clamped to 40..220 before reaching the metronome, Helm and the listeners.
 		set {
 			metronome.SetBPM(Mathf.Clamp(value, MIN_BPM, MAX_BPM));
 			AudioHelm.Native.SetBpm(metronome.bpm);
-			EventExtensions.Dispatch<float>(BPMChaged, value);
+			EventExtensions.Dispatch<float>(BPMChaged, metronome.bpm);
 		}
 	}
 

@@ -692,9 +692,11 @@ public class
 	{
 		get
 		{
-			if(activeSelection.Value != null && activeSelection.Value.Kind == Genus.Node)
+			// The selection holds the tile; its node is the one standing on it.
+			IActor selected = activeSelection.Value.ResolveNodeFromTile();
+			if(selected != null && selected.Kind == Genus.Node)
 			{
-				return activeSelection.Value.GetActorAs<Node>();
+				return selected.GetActorAs<Node>();
 			}
 
 			return null;

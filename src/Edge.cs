@@ -460,7 +460,7 @@ public class Edge : IEdgeGraphicProvider
     private void SetShortCircuit(Pulse pulseA, Pulse pulseB)
     {
 
-        if (HubA.Actor != null && HubB.Actor.Instance != null)
+        if (HubA.Actor.Instance != null && HubB.Actor.Instance != null)
             shortCircuitPos = Vector3.Lerp(HubA.Actor.Instance.Transform.position, HubB.Actor.Instance.Transform.position, pulseA.t);
         else
             shortCircuitPos = Vector3.Lerp(HubA.Actor.Cell.WorldPosition, HubB.Actor.Cell.WorldPosition, pulseA.t);

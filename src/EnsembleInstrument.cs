@@ -10,6 +10,7 @@ public class EnsembleInstrument : IPatchable, IListDataProvider<EnsemblePresetMe
 {
     private EnsemblePresetBank bank;
     private EnsemblePresetMetaData selectedPreset;
+    private Track track;
 
     /// <summary>
     /// MIDI channel of the slot: EnsembleManager forces it to SlotID + 1.
@@ -33,9 +34,25 @@ public class EnsembleInstrument : IPatchable, IListDataProvider<EnsemblePresetMe
     public IModuleMapping Mapping { get; set; }
 
     /// <summary>
-    /// The track playing this instrument; null while it is idle and may be reused.
+    /// The track playing this instrument; null while it is idle and may be reused. A destroyed
+    /// track (a level being cleared) lets go of it, so the next level reuses or unloads it.
     /// </summary>
-    public Track Track { get; set; }
+    public Track Track
+    {
+        get { return track; }
+        set
+        {
+            if (track != null)
+            {
+                track.Destroyed -= UnbindTrack;
+            }
+            track = value;
+            if (track != null)
+            {
+                track.Destroyed += UnbindTrack;
+            }
+        }
+    }
     public bool Used => Track != null;
 
     /// <summary>

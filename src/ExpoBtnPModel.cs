@@ -90,10 +90,10 @@ public class ExpoBtnPModel : MonoBehaviour
             lastInteraction = Time.time;
         }
         
-        // The clock is not reset here, so while the confirm is open, Restart fires every frame
-        // until input resets it.
+        // The clock restarts with the confirm, so it is asked once per timeout, not every frame.
         if (Time.time - lastInteraction > timeout)
         {
+            lastInteraction = Time.time;
             Restart();
         }
     }

@@ -55,10 +55,12 @@ public class GridElementPModel : MonoBehaviour
 
     void OnDisable()
     {
-        // Only noteRange and expertMode are unbound here. Meter, grain and snapping stay bound
-        // across a disable, so each enable adds another binding to them.
+        // Every binding made in OnEnable is undone, so a pooled element does not pile them up.
         parentModel.noteRange.Unbind(OnNoteRangeChanged);
         parentModel.expertMode.Unbind(expertMode);
+        parentModel.meter.Unbind(meter);
+        parentModel.grain.Unbind(grain);
+        parentModel.snapping.Unbind(snapping);
 
         drawManager.NodeSelected -= OnDrawSelectedNodeChanged;
 

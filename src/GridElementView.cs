@@ -374,9 +374,9 @@ public class GridElementView : GridNodeViewBase,
 
     void KillNoteBtn(GridNoteBtn btn)
     {
-        // The Modified handler is not removed here, and SpawnNoteBtn adds it again on reuse. A
-        // pooled button can therefore end up carrying the handler more than once.
+        // Both handlers are removed, since SpawnNoteBtn adds them again on reuse.
         btn.Triggered -= OnNoteBtnTriggered;
+        btn.Modified -= ChangeNoteLength;
         noteBtns.Remove(btn);
         PoolManager.ReleaseObject(btn.gameObject); 
     }

@@ -94,9 +94,7 @@ public class GridView : MonoBehaviour
         {
             GridTrackBtn trackBtn = trackBtns[i];
             trackBtn.SetSelected(trackBtn.trackId == trackId);
-            // Tabs are matched to tracks by list position, so their child order must match track
-            // indices.
-            trackBtn.SetTrackExists(viewModel.TrackExists(i));
+            trackBtn.SetTrackExists(viewModel.TrackExists(trackBtn.trackId));
         }
     }
 

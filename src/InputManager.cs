@@ -35,7 +35,7 @@ public class InputManager : Singleton<InputManager> {
 			return false;
 		}
 		// Plain keys report false while any modifier is held, so Ctrl+A never also fires A.
-		if(getKey(KeyCodeSpecial.Ctrl) || getKey(KeyCodeSpecial.Alt) || getKey(KeyCodeSpecial.Shift)) {
+		if(getKey(KeyCodeSpecial.Ctrl, focus) || getKey(KeyCodeSpecial.Alt, focus) || getKey(KeyCodeSpecial.Shift, focus)) {
 			return false;
 		}			
 		return Input.GetKey(keyCode);
@@ -45,7 +45,7 @@ public class InputManager : Singleton<InputManager> {
 		if(focusElement != focus) {
 			return false;
 		}
-		if(getKey(KeyCodeSpecial.Ctrl) || getKey(KeyCodeSpecial.Alt) || getKey(KeyCodeSpecial.Shift)) {
+		if(getKey(KeyCodeSpecial.Ctrl, focus) || getKey(KeyCodeSpecial.Alt, focus) || getKey(KeyCodeSpecial.Shift, focus)) {
 			return false;
 		}
 			
@@ -56,7 +56,7 @@ public class InputManager : Singleton<InputManager> {
 		if(focusElement != focus) {
 			return false;
 		}
-		if(getKey(KeyCodeSpecial.Ctrl) || getKey(KeyCodeSpecial.Alt) || getKey(KeyCodeSpecial.Shift)) {
+		if(getKey(KeyCodeSpecial.Ctrl, focus) || getKey(KeyCodeSpecial.Alt, focus) || getKey(KeyCodeSpecial.Shift, focus)) {
 			return false;
 		}
 		return Input.GetKeyUp(keyCode);
@@ -114,7 +114,7 @@ public class InputManager : Singleton<InputManager> {
 		if(focusElement != focus) {
 			return false;
 		}
-		bool modified = getKey(KeyCodeSpecial.Ctrl) || getKey(KeyCodeSpecial.Alt) || getKey(KeyCodeSpecial.Shift);
+		bool modified = getKey(KeyCodeSpecial.Ctrl, focus) || getKey(KeyCodeSpecial.Alt, focus) || getKey(KeyCodeSpecial.Shift, focus);
 		return modified && Input.GetKeyDown(keyCode);
 	}
     public bool getKeyUp(KeyCodeSpecial keyCode, object focus = null) {//Special key press
@@ -141,7 +141,7 @@ public class InputManager : Singleton<InputManager> {
 		if(focusElement != focus) {
 			return false;
 		}
-		bool modified = getKey(KeyCodeSpecial.Ctrl) || getKey(KeyCodeSpecial.Alt) || getKey(KeyCodeSpecial.Shift);
+		bool modified = getKey(KeyCodeSpecial.Ctrl, focus) || getKey(KeyCodeSpecial.Alt, focus) || getKey(KeyCodeSpecial.Shift, focus);
 		return modified && Input.GetKeyUp(keyCode);
 	}   
 	public bool getMouseDown(int button, object focus = null){

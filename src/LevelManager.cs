@@ -387,11 +387,10 @@ public class LevelManager : MonoBehaviour {
 			int next = indexOfDeletion + 1;
 			int prev = indexOfDeletion - 1;
 			int len = root.levels.Count;
-			// Prefers the next level, then the previous one; prev must be greater than zero, so
-			// the first entry is never chosen and a new level is created instead.
+			// Prefers the next level, then the previous one, and creates a new level when none is left.
 			if( next < len ) { //next
 				Load(root.levels[next]);
-			} else if (prev > 0) { //prev
+			} else if (prev >= 0) { //prev
 				Load(root.levels[prev]);
 			} else {
 				AddNewLevel();
@@ -513,6 +512,8 @@ public class LevelManager : MonoBehaviour {
 			Debug.LogErrorFormat("Unable Load Level data for level {0}, aborting transfer", path );
 			return;
 		}
+		// The level is opened first, so Save snapshots its own content rather than the open level's.
+		LoadLevelSnapshot(levelData);
 		TransferLevel(levelData.metaData);
 	}
 
@@ -647,7 +648,7 @@ public class LevelManager : MonoBehaviour {
 			// The index is read from the Levels folder under the root's location whatever root is
 			// passed; any read or parse failure yields an empty list, so UpdateHashes then logs a
 			// missing hash for every level.
-			List<LevelHash> hashes = JsonConvert.DeserializeObject<List<LevelHash>>(SerializeService.LoadText(SerializeService.GetPath( root.Location, LEVEL_FOLDER, "index", LEVEL_EXT), root.Location));
+			List<LevelHash> hashes = JsonConvert.DeserializeObject<List<LevelHash>>(SerializeService.LoadText(SerializeService.GetPath( root.Location, LEVEL_FOLDER, "index", INDEX_EXT), root.Location));
 			return hashes;
 		} catch( Exception e ) {
 			Debug.LogError( "LevelManaged - failed to load index with hashes: " + e.Message );

@@ -185,8 +185,8 @@ public class LevelMetaData : ISerializable
 
     /// <summary>
     /// The copy gets a fresh uid and isOnDisk false, so saving it cannot overwrite the source. Its
-    /// Kind lists are new containers that share the same Kind objects. Preview, levelType,
-    /// completion and steamData are not copied.
+    /// Kind lists are new containers that share the same Kind objects. Preview, completion and
+    /// steamData are not copied.
     /// </summary>
     public LevelMetaData Clone() => new LevelMetaData
         {
@@ -194,6 +194,7 @@ public class LevelMetaData : ISerializable
             tonic = tonic,
             scale = scale,
             bpm = bpm,
+            levelType = new PropertyStore<Types>(levelType.Value),
             name = name + " " + ScriptLocalization.LevelCopySuffix,
             kinds = new List<Kind>(kinds),
             kindsLookup = new HashSet<Kind>(kindsLookup),

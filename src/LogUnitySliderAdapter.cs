@@ -8,7 +8,7 @@ public class LogUnitySliderAdapter : IMidiAdapter
     public float MidiToValue(int midi)
     {
         float input = AdapterUtils.MidiToValue(midi, 0, 1);
-        return ValueTo01(input);
+        return ValueFrom01(input);
     }
 
     public int ValueToMidi(float input)

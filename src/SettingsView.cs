@@ -84,9 +84,8 @@ public class SettingsView : MonoBehaviour
 
         resolutionDropdown.Triggered += OnResolutionDropdownTriggered;
 
-        // Unlike sections and menu buttons, only active scale toggles are collected here, so a
-        // toggle inactive at Awake never gets a Triggered handler or a silent update.
-        GetComponentsInChildren(scaleToggles);
+        // Inactive toggles too: the visible binding above may already have hidden this view.
+        GetComponentsInChildren(true, scaleToggles);
         for (int i = 0; i < scaleToggles.Count; i++)
         {
             scaleToggles[i].Triggered += OnScaleFactorTriggered;
@@ -95,8 +94,7 @@ public class SettingsView : MonoBehaviour
         // populated list.
         settingsPModel.scale.Bind(OnScaleFactorChanged);
 
-        // Also collects only active children, as with the scale toggles.
-        GetComponentsInChildren(langToggles);
+        GetComponentsInChildren(true, langToggles);
         for (int i = 0; i < langToggles.Count; i++)
         {
             langToggles[i].Triggered += OnLangTriggered;

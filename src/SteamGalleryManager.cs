@@ -204,13 +204,14 @@ public class SteamGalleryManager : MonoBehaviour
         if (currentLevel.Value != null && currentLevel.Value.votesCached != null)
         {
             userVote.Value = currentLevel.Value.votesCached.vote;
-            // voteScore is updated only when cached votes exist; otherwise it keeps the previous
-            // level's score.
-            voteScore.Value = lvl.GetVotes();
         }
         else
         {
             userVote.Value = 0;
+        }
+        if (lvl != null)
+        {
+            voteScore.Value = lvl.GetVotes();
         }
     }
 

@@ -155,9 +155,9 @@ public class SteamService : MonoBehaviour
                         break;
                 }
 
-                // Can run after a rejection from the switch; the Pending check below keeps a
-                // rejected promise from also being resolved.
-                if(ioFailure)
+                // Can run after a rejection from the switch; the Pending checks keep a rejected
+                // promise from being rejected again or also being resolved.
+                if(ioFailure && promise.CurState == PromiseState.Pending)
                 {
                     promise.Reject(new ServiceException(ServiceExceptionError.FileIOError));
                 }
@@ -253,7 +253,7 @@ public class SteamService : MonoBehaviour
                     promise.Reject(new ServiceException(ServiceExceptionError.Unknown, result.m_eResult.ToString()));
                 }
 
-                if(ioFailure)
+                if(ioFailure && promise.CurState == PromiseState.Pending)
                 {
                     promise.Reject(new ServiceException(ServiceExceptionError.FileIOError));
                 }
@@ -447,18 +447,19 @@ public class SteamService : MonoBehaviour
                     promise.Reject(new ServiceException(ServiceExceptionError.Unknown, result.m_eResult.ToString()));
                 }
 
-                if(ioFailure)
+                if(ioFailure && promise.CurState == PromiseState.Pending)
                 {
                     promise.Reject(new ServiceException(ServiceExceptionError.FileIOError));
                 }
 
-                // Runs even after a rejection; a later Resolve is expected to have no effect on a
-                // settled promise.
-                data.numResults = result.m_unNumResultsReturned;
-                data.totalResults = result.m_unTotalMatchingResults;
+                if(promise.CurState == PromiseState.Pending)
+                {
+                    data.numResults = result.m_unNumResultsReturned;
+                    data.totalResults = result.m_unTotalMatchingResults;
                 
-                Debug.Log("Query Fetched");
-                promise.Resolve(data);
+                    Debug.Log("Query Fetched");
+                    promise.Resolve(data);
+                }
             }
         );
 
@@ -489,8 +490,8 @@ public class SteamService : MonoBehaviour
         SteamUGCDetails_t details;
         string url;
         SteamUGC.GetQueryUGCResult(data.handle, index, out details);
-        // The preview file size is passed as the buffer length for the URL.
-        SteamUGC.GetQueryUGCPreviewURL(data.handle, index, out url, (uint)details.m_nPreviewFileSize);
+        // The largest URL length Steam may write into url.
+        SteamUGC.GetQueryUGCPreviewURL(data.handle, index, out url, 1024);
 
         result.steamFileID = details.m_nPublishedFileId.m_PublishedFileId;
         result.title = details.m_rgchTitle;
@@ -700,12 +701,13 @@ public class SteamService : MonoBehaviour
                     promise.Reject(new ServiceException(ServiceExceptionError.FileIOError));
                 }
 
-                if(result.m_eResult != EResult.k_EResultOK)
+                if(result.m_eResult != EResult.k_EResultOK && promise.CurState == PromiseState.Pending)
                 {
                     promise.Reject(new ServiceException(ServiceExceptionError.Unknown, result.m_eResult.ToString()));
                 }
 
                 // Maps the vote to 1 for up, -1 for down and 0 for none.
+                if(promise.CurState == PromiseState.Pending)
                 promise.Resolve(new ShareVoteVO(fileID.m_PublishedFileId, (result.m_bVotedUp ? 1 : 0) + (result.m_bVotedDown ? -1 : 0)));
             }
         );
@@ -737,12 +739,13 @@ public class SteamService : MonoBehaviour
                     promise.Reject(new ServiceException(ServiceExceptionError.FileIOError));
                 }
 
-                if(result.m_eResult != EResult.k_EResultOK)
+                if(result.m_eResult != EResult.k_EResultOK && promise.CurState == PromiseState.Pending)
                 {
                     promise.Reject(new ServiceException(ServiceExceptionError.Unknown, result.m_eResult.ToString()));
                 }
 
                 // Reports the result as 1 or -1, never 0.
+                if(promise.CurState == PromiseState.Pending)
                 promise.Resolve(new ShareVoteVO(fileID.m_PublishedFileId, (result.m_bVoteUp ? 1 : -1)));
                 Debug.Log(string.Format("set user vote result {0} votedUp {1} ", result.m_eResult, result.m_bVoteUp));
             }

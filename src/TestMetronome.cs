@@ -25,6 +25,9 @@ public class TestMetronome : TestCase
         metronome.bpm = 120;
         metronome.timeSigNumBeats = 4;
         metronome.timeSigBeatVal = 4;
+        // The expectations count ticks from the Play time itself, without the scheduling lookahead.
+        metronome.startLookahead = 0;
+        metronome.lookAhead = 0;
         // 48000 samples per second at 120 bpm is 24000 samples per beat; 25 samples per tick means
         // 960 ticks per beat.
         metronome.Setup(48000, 0);

@@ -63,7 +63,7 @@ public class TileCooldownGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvi
             behaviour.Updated -= OnBehaviorUpdated;
         }
 
-        tile = null;
+        this.tile = null;
     }
 
     public void OnClicked()

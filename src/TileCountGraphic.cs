@@ -99,7 +99,7 @@ public class TileCountGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvider
         behaviour.countPerc.valPerc.UnbindReal(OnCountChanged);
         behaviour.StartCount.Unbind(OnStartCountChanged);
         behaviour = null;
-        tile = null;
+        this.tile = null;
     }
 
     public void OnClicked()

@@ -94,7 +94,7 @@ public class TileGeneratorGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProv
             behaviour.Updated -= OnUpdated;
         }
 
-        tile = null;
+        this.tile = null;
     }
 
     public void OnClicked()

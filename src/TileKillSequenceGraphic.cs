@@ -326,7 +326,7 @@ public class TileKillSequenceGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorP
             behaviour.detectedGraphID.UnbindReal( OnGraphIDChanged );
         }
         behaviour = null;
-        tile = null;
+        this.tile = null;
     }
 
     public void OnClicked() {

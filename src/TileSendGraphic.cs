@@ -42,7 +42,7 @@ public class TileSendGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvider
 		{
 			behaviour.triggerID.Unbind(OnTriggerChanged);
 		}
-		tile = null;
+		this.tile = null;
 	}
 
 	public void OnClicked()

@@ -75,7 +75,7 @@ public class TileSyncGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvider
 			behaviour.Shielded.Unbind(OnShieldedChanged);
 		}
 
-		tile = null;
+		this.tile = null;
 		behaviour = null;
 	}
 

@@ -60,7 +60,7 @@ public class TileTimerGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvider
             behaviour.Updated -= OnBehaviourUpdated;
         }
 
-        tile = null;
+        this.tile = null;
     }
 
     public void OnClicked()

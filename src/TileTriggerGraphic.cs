@@ -90,7 +90,7 @@ public class TileTriggerGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvid
             behaviour.shielded.Unbind(OnShieldedChanged);
         }
 
-        tile = null;
+        this.tile = null;
         this.behaviour = null;
     }
 

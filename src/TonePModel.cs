@@ -91,8 +91,7 @@ public class TonePModel : MonoBehaviour
     }
 
     /// <summary>
-    /// Showing subscribes to track selection and draw-mode changes; hiding unbinds the draw modes
-    /// but leaves the TrackSelected subscription, so repeated shows add it again.
+    /// Showing subscribes to track selection and draw-mode changes; hiding unsubscribes them.
     /// </summary>
     public void SetVisible(bool visible)
     {
@@ -101,6 +100,7 @@ public class TonePModel : MonoBehaviour
 
         if (visible)
         {
+            trackManager.TrackSelected -= Track_Selected;
             trackManager.TrackSelected += Track_Selected;
             drawManager.actorMode.Bind(OnActorModeChanged);
             drawManager.nodeMode.Bind(OnNodeModeChanged);
@@ -112,6 +112,7 @@ public class TonePModel : MonoBehaviour
         }
         else
         {
+            trackManager.TrackSelected -= Track_Selected;
             drawManager.actorMode.Unbind(OnActorModeChanged);
             drawManager.nodeMode.Unbind(OnNodeModeChanged);
             drawManager.tileMode.Unbind(OnTileModeChanged);

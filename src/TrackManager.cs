@@ -67,6 +67,8 @@ public class TrackManager : MonoBehaviour, ISerializable
     {
         // Each newly created level starts with a single HELM track in slot 0.
         AddTrack(EnsembleManager.ModuleTypes.HELM, 0);
+        // LevelAdded comes before the new level is made current, so the track takes it from here.
+        FindTrackByID(0).level = lvl;
     }
 
 

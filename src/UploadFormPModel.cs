@@ -136,7 +136,12 @@ public class UploadFormPModel : MonoBehaviour
         };
 
         // Error types are mapped to localized messages; other exceptions show their raw message.
-        steamService.Upload(shareUploadObject).Catch(ex =>
+        steamService.Upload(shareUploadObject).Done(() => {
+            this.result.Value = ScriptLocalization.Sharing.ShareResultOkSteam;
+
+            fsm.ChangeState(States.Result);
+            SetVisilbe(true); //Keep Control Visible
+        }, ex =>
         {
             Debug.LogError(ex);
             string output = ex.Message;
@@ -178,11 +183,6 @@ public class UploadFormPModel : MonoBehaviour
 
             fsm.ChangeState(States.Result);
             // Reopening refreshes the label and screenshot and keeps the result panel on screen.
-            SetVisilbe(true); //Keep Control Visible
-        }).Done(() => {
-            this.result.Value = ScriptLocalization.Sharing.ShareResultOkSteam;
-
-            fsm.ChangeState(States.Result);
             SetVisilbe(true); //Keep Control Visible
         });
     }

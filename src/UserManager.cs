@@ -68,6 +68,8 @@ public class UserManager : MonoBehaviour, ISerializable
 
         // create user data
         UserData userData = UserData.CreateNewUser(newUserMetaData);
+        // A loaded profile gets every hint kind from its Deserialize; a new one needs them too.
+        NodeHintController.GetDefaultSeenHints(userData.progress.seenHints);
 
         // user directory
         CreateUserLevelsDir(userData);

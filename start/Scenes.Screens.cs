@@ -1,5 +1,13 @@
+using System;
+using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
+using Utils.UI;
 using Views.Credits;
+using Views.Gospel;
+using Views.Menu;
+using Views.Settings;
 
 namespace Host
 {
@@ -7,18 +15,324 @@ namespace Host
 	{
 		static partial void BuildScreens(Parts p)
 		{
-			Add<DialogPModel>(p.controllers, "DialogPModel");
-			Add<MenuPModel>(p.controllers, "MenuPModel");
-			Add<SettingsPModel>(p.controllers, "SettingsPModel");
-			Add<CreditsPModel>(p.controllers, "CreditsPModel");
-			Add<GospelPModel>(p.controllers, "GospelPModel");
-			Add<HudPModel>(p.controllers, "HudPModel");
-			Add<PlayButtonPModel>(p.controllers, "PlayButtonPModel");
-			Add<NextButtonPModel>(p.controllers, "NextButtonPModel");
-			Add<KindsPModel>(p.controllers, "KindsPModel");
-			Add<TutorialController>(p.controllers, "TutorialController");
-			Add<NodeHintController>(p.controllers, "NodeHintController");
-			Add<TooltipContainer>(p.controllers, "TooltipContainer");
+			var c = p.controllers;
+			var dialogPModel = Add<DialogPModel>(c, "DialogPModel");
+			Add<MenuPModel>(c, "MenuPModel");
+			var settingsPModel = Add<SettingsPModel>(c, "SettingsPModel");
+			Add<CreditsPModel>(c, "CreditsPModel");
+			var gospelPModel = Add<GospelPModel>(c, "GospelPModel");
+			Add<HudPModel>(c, "HudPModel");
+			Add<PlayButtonPModel>(c, "PlayButtonPModel");
+			Add<NextButtonPModel>(c, "NextButtonPModel");
+			Add<KindsPModel>(c, "KindsPModel");
+			var tutorial = Add<TutorialController>(c, "TutorialController");
+			Add<NodeHintController>(c, "NodeHintController");
+			var tooltips = Add<TooltipContainer>(c, "TooltipContainer");
+			Add<InfoPanelPModel>(c, "InfoPanelPModel");
+			Add<InfoTracksPModel>(c, "InfoTracksPModel");
+			Add<InfoTriggerPModel>(c, "InfoTriggerPModel");
+			Add<InfoCountPModel>(c, "InfoCountPModel");
+			Add<InfoShieldPModel>(c, "InfoShieldPModel");
+			Add<InfoNotePModel>(c, "InfoNotePModel");
+			Add<TrackSelectPModel>(c, "TrackSelectPModel");
+			// The editor's toolbar model, which the HUD, chrome and info panel read (the editor part may have made it).
+			if(p.root.GetComponentInChildren<ToolbarPModel>(true) == null) Add<ToolbarPModel>(c, "ToolbarPModel");
+
+			// Config assets.
+			dialogPModel.infoIcon = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+			dialogPModel.warningIcon = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
+			settingsPModel.resetRequest = Confirm("Warning/WarningTitle", "Settings/WarningResetProgress", "DialogReset", true);
+			settingsPModel.unlockAllRequest = Confirm("Warning/WarningTitle", "Settings/WarningUnlockAll", "DialogOk", false);
+			gospelPModel.database = StoryDatabase();
+
+			var canvas = p.canvas.gameObject;
+			// The start-up fade.
+			View<OverlayView>(canvas, "Overlay");
+
+			// Play mode: the HUD, the play button and the next-level button.
+			var hud = View<HudView>(canvas, "Hud");
+			hud.ejectButton.gameObject.AddComponent<TooltipTrigger>();
+			hud.toolbarButton.gameObject.AddComponent<TooltipTrigger>();
+			View<PlayButtonView>(canvas, "PlayButton").gameObject.AddComponent<Button>();
+			var next = View<NextButtonView>(canvas, "NextButton");
+			next.gameObject.AddComponent<Button>();
+			next.gameObject.AddComponent<NextButtonAttractor>();
+
+			// The editor's info panel and track select bar.
+			var info = View<InfoPanelView>(canvas, "InfoPanel");
+			View<InfoTracksView>(info.gameObject, "Tracks");
+			View<InfoTriggerSelectView>(info.gameObject, "TriggerSelect").prefab = Prefab<InfoTriggerButton>(p, "InfoTriggerButton", true);
+			View<InfoTriggerInputView>(info.gameObject, "TriggerInput");
+			View<InfoCountSelectView>(info.gameObject, "CountSelect").prefab = Prefab<InfoCountButton>(p, "InfoCountButton", true);
+			View<InfoShieldView>(info.gameObject, "Shield");
+			View<InfoNoteView>(info.gameObject, "Note");
+			var trackSelect = View<TrackSelectView>(canvas, "TrackSelect");
+			trackSelect.prefabTrackButton = Prefab<CadenceTrackButton>(p, "CadenceTrackButton", true).gameObject;
+
+			View<ChromeView>(canvas, "Chrome");
+			View<SongSettingsView>(canvas, "SongSettings");
+			View<MenuSettings>(canvas, "MenuSettings");
+
+			// Menu, settings, dialogs.
+			var menu = View<MenuView>(canvas, "Menu");
+			Under(menu.menuBtns, menu.editBtn, menu.settingsBtn, menu.jumpLevelBtn, menu.communityBtn, menu.restartBtn, menu.exitBtn, menu.quitBtn);
+			Label(menu.editBtn, "TopLevel/SendToEditor");
+			Label(menu.settingsBtn, "TopLevel/MenuSettings");
+			Label(menu.jumpLevelBtn, "TopLevel/JumpToLevel");
+			Label(menu.communityBtn, "TopLevel/Community");
+			Label(menu.restartBtn, "TopLevel/Restart");
+			Label(menu.exitBtn, "TopLevel/MainMenu");
+			Label(menu.quitBtn, "TopLevel/QuitToDesktop");
+
+			var settings = View<SettingsView>(canvas, "Settings", false);
+			settings.linkDiscord = "https://discord.gg/";
+			settings.resolutionDropdownTemplate = Engine.CreateAsset(() =>
+			{
+				var item = Widget<CadenceDropdownItem>(p.prefabs, "ResolutionItem");
+				item.gameObject.AddComponent<Button>();
+				var data = item.gameObject.AddComponent<SettingsResolutionData>();
+				data.dropdown = item;
+				return data;
+			});
+			foreach(SettingsPModel.SettingsFilter f in Enum.GetValues(typeof(SettingsPModel.SettingsFilter)))
+			{
+				if(f == SettingsPModel.SettingsFilter.Nil) continue;
+				var tab = Widget<SettingsMenuBtn>(settings.gameObject, "Tab" + f);
+				tab.data = f;
+				Label(tab, "Settings/SettingsHeader" + (f == SettingsPModel.SettingsFilter.Graphics ? "Visuals" : f.ToString()));
+				UiChild(settings.gameObject, "Section" + f).AddComponent<SettingsSection>().data = f;
+			}
+			Widgets(settings);
+			var audio = settings.transform.Find("SectionAudio").gameObject;
+			Under(audio, settings.sliderSfx, settings.sliderMusic);
+			var progress = settings.transform.Find("SectionProgress").gameObject;
+			Under(progress, settings.resetProgress, settings.unlockAll);
+			Label(settings.resetProgress, "Settings/SettingsResetProgress");
+			Label(settings.unlockAll, "Settings/SettingsUnlockLevels");
+			Label(settings.sliderSfx, "Settings/SettingsVolSFX");
+			Label(settings.sliderMusic, "Settings/SettingsVolMusic");
+			var graphics = settings.transform.Find("SectionGraphics").gameObject;
+			Under(graphics, settings.toggleFullscreen, settings.resolutionDropdown);
+			foreach(int scale in new[] { 1, 2 })
+			{
+				var t = Widget<Toggle>(graphics, "Scale" + scale);
+				var st = t.gameObject.AddComponent<SettingsScaleToggle>();
+				st.scale = scale;
+				st.toggle = t;
+			}
+			var language = settings.transform.Find("SectionLanguage").gameObject;
+			foreach(var code in I2.Loc.LocalizationManager.Sources[0].mLanguages)
+			{
+				var t = Widget<Toggle>(language, code.Code);
+				var lt = t.gameObject.AddComponent<SettingsLangToggle>();
+				lt.langCode = code.Code;
+				lt.toggle = t;
+				lt.label = Widget<TextMeshProUGUI>(t.gameObject, "label").gameObject.AddComponent<I2.Loc.Localize>();
+			}
+			var purchases = settings.transform.Find("SectionPurchases").gameObject;
+			Under(purchases, settings.upgradeGameButtonContainer.transform, settings.restorePurchasesButton);
+			Under(settings.upgradeGameButtonContainer, settings.upgradeGameButton);
+
+			View<DialogView>(canvas, "Dialog");
+
+			// Story panel, credits, tutorial and tooltips.
+			var gospel = View<GospelView>(canvas, "Gospel", false);
+			gospel.gospelPModel = gospelPModel;
+			gospel.settingsPModel = settingsPModel;
+			gospel.config = ScriptableObject.CreateInstance<GospelConfig>();
+			gospel.fontSizeDB = FontSizes();
+			Widgets(gospel);
+			Typewriter(gospel.textField.textField);
+			gospel.textField.textField.gameObject.AddComponent<I2.Loc.Localize>();
+			gospel.btnNextLvl.gameObject.AddComponent<CadenceButton>();
+			Typewriter(gospel.btnNextLvl.label);
+			var credits = View<CreditsView>(canvas, "Credits");
+			credits.crawlSpeed = 0.05f;
+			credits.delay = 1f;
+			credits.scrollRect.content = UiChild(credits.scrollRect.gameObject, "Content").GetComponent<RectTransform>();
+			credits.textContainer.transform.SetParent(credits.scrollRect.content, false);
+			Label(credits.textContainer, "TopLevel/MainCreditsBody");
+
+			var tutorialView = View<TutorialView>(canvas, "Tutorial");
+			tutorial.tutorialView = tutorialView;
+			tutorialView.maskRoot = Add<OrthographicRoot>(tutorialView.gameObject, "MaskRoot");
+			Add<PunchoutMask>(tutorialView.maskRoot.gameObject, "Punchout");
+			// The mask lesson: its controller, the punch-outs and arrows, and the overlay under the main camera.
+			var mask = Add<MaskController>(c, "MaskController");
+			tutorial.maskController = mask;
+			mask.maskCamera = p.camera;
+			mask.focusEase = mask.dragEase = mask.fadeEase = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+			mask.focusDuration = 0.5f;
+			mask.dragDuration = 1f;
+			mask.fadeDuration = 0.5f;
+			var overlay = Add<MaskOverlayView>(p.camera.gameObject, "MaskOverlay");
+			overlay.maskController = mask;
+			overlay.cam = p.camera;
+			overlay.mat = new Material(Shader.Find("Unlit/Color"));
+			var items = Add<MaskItemsView>(overlay.gameObject, "MaskItems");
+			items.maskController = mask;
+			items.punchoutA = Child(items.gameObject, "PunchoutA").transform;
+			items.punchoutB = Child(items.gameObject, "PunchoutB").transform;
+			items.punchoutTrunk = Add<PunchoutTrunk>(items.gameObject, "Trunk");
+			items.arrowController = Add<TutorialArrowLine>(items.gameObject, "Arrows");
+			items.arrowController.anchorA = items.punchoutA;
+			items.arrowController.anchorB = items.punchoutB;
+			tutorial.tooltipInGamePrefab = Engine.CreateAsset(() =>
+			{
+				var tip = UiChild(p.prefabs, "TooltipInGame");
+				tip.AddComponent<TooltipPModel>();
+				tip.AddComponent<TooltipActorAnchor>();
+				Add<TooltipRecycler>(tip, "Recycler");
+				return tip;
+			});
+			tooltips.oneTapNode = Tooltip(canvas, "TooltipOneTapNode", "Tutorial/TutOneTapNode");
+			tooltips.oneNextLevel = Tooltip(canvas, "TooltipNextLevel", "Tutorial/TutOneNextLevel");
+			tooltips.nextSection = Tooltip(canvas, "TooltipNextSection", "Tutorial/TutNextSection");
+			tutorial.dialogOneStart = new DialogRequest { titleID = "DialogWelcome", textID = "Tutorial/TutOneIntroBody", confirmLabelID = "DialogBegin" };
+			tutorial.dialogDifficultLevels = new DialogRequest { titleID = "Warning/InfoTilte", textID = "Tutorial/TutDifficultLevels", confirmLabelID = "DialogOk" };
+		}
+
+		// ---- helpers ----
+
+		static DialogConfirmRequest Confirm(string title, string text, string confirm, bool destructive)
+		{
+			return new DialogConfirmRequest { titleID = title, textID = text, confirmLabelID = confirm, cancelLabelID = "DialogCancel", confirmIsDestructive = destructive };
+		}
+
+		/// <summary>A view on the canvas with its widgets made for its serialized widget fields.</summary>
+		static T View<T>(GameObject parent, string name, bool widgets = true) where T : Component
+		{
+			var view = AddUi<T>(parent, name);
+			if(widgets) Widgets(view);
+			return view;
+		}
+
+		static readonly HashSet<Type> gameWidgets = new HashSet<Type>
+		{
+			typeof(PointerTrigger), typeof(GospelTextField), typeof(GospelBg), typeof(MixerInstrumentSelectList), typeof(CanvasGroup),
+		};
+
+		// Types that need a Button (and an Image) on their own object.
+		static readonly HashSet<Type> buttonLike = new HashSet<Type>
+		{
+			typeof(CadenceButton), typeof(ButtonTrigger), typeof(SelectableButton), typeof(CadenceDropdown), typeof(SettingsMenuBtnSimple),
+			typeof(GospelNextButton), typeof(SettingsMenuBtn),
+		};
+
+		static bool IsButtonLike(Type t) { return buttonLike.Contains(t); }
+
+		/// <summary>Makes a child widget, named after the field, for each unset serialized field of a widget type.</summary>
+		static void Widgets(Component view, int depth = 0)
+		{
+			if(depth > 3) return;
+			foreach(var f in SerializedFields.Serialized(view.GetType()))
+			{
+				var t = f.FieldType;
+				if(f.GetValue(view) as UnityEngine.Object != null) continue;
+				if(t == typeof(GameObject))
+				{
+					f.SetValue(view, UiChild(view.gameObject, f.Name));
+				}
+				else if(t == typeof(Transform) || t == typeof(RectTransform))
+				{
+					f.SetValue(view, UiChild(view.gameObject, f.Name).transform);
+				}
+				else if(typeof(Component).IsAssignableFrom(t) && !t.IsAbstract
+					&& (gameWidgets.Contains(t) || buttonLike.Contains(t) || t.Namespace == "UnityEngine.UI" || t.Namespace == "TMPro"))
+				{
+					f.SetValue(view, Widget(view.gameObject, f.Name, t, depth));
+				}
+			}
+		}
+
+		static T Widget<T>(GameObject parent, string name) where T : Component
+		{
+			return (T)Widget(parent, name, typeof(T), 0);
+		}
+
+		static Component Widget(GameObject parent, string name, Type t, int depth)
+		{
+			var go = UiChild(parent, name);
+			if(IsButtonLike(t) || t == typeof(Button) || t == typeof(Toggle) || t == typeof(Slider)) go.AddComponent<Image>();
+			if(IsButtonLike(t)) go.AddComponent<Button>();
+			var widget = go.GetComponent(t) ?? go.AddComponent(t);
+			if(go.GetComponent<Image>() is Image image) image.sprite = Sprite.Create(null, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+			Widgets(widget, depth + 1);
+			return widget;
+		}
+
+		/// <summary>Moves widgets under a parent object (a panel, a section).</summary>
+		static void Under(GameObject parent, params Component[] widgets)
+		{
+			foreach(var w in widgets) w.transform.SetParent(parent.transform, false);
+		}
+
+		/// <summary>A prefab: an asset object with the component (and a Button) and its widgets.</summary>
+		static T Prefab<T>(Parts p, string name, bool button) where T : Component
+		{
+			return Engine.CreateAsset(() =>
+			{
+				var go = UiChild(p.prefabs, name);
+				go.AddComponent<Image>();
+				if(button) go.AddComponent<Button>();
+				var c = go.AddComponent<T>();
+				Widgets(c);
+				return c;
+			});
+		}
+
+		static TooltipPModel Tooltip(GameObject canvas, string name, string textID)
+		{
+			var view = AddUi<TooltipView>(canvas, name);
+			view.gameObject.AddComponent<VerticalLayoutGroup>();
+			view.gameObject.AddComponent<CanvasGroup>();
+			var model = view.gameObject.AddComponent<TooltipPModel>();
+			model.textID = textID;
+			view.viewModel = model;
+			Widgets(view);
+			return model;
+		}
+
+		/// <summary>A child text showing the translation of a term (I2's Localize), as the buttons' labels.</summary>
+		static void Label(Component widget, string term)
+		{
+			var text = AddUi<TextMeshProUGUI>(widget.gameObject, "Label");
+			text.gameObject.AddComponent<I2.Loc.Localize>().mTerm = term;
+		}
+
+		static void Typewriter(TextMeshProUGUI text)
+		{
+			text.gameObject.AddComponent<Febucci.UI.TextAnimator_TMP>();
+			text.gameObject.AddComponent<Febucci.UI.TypewriterByCharacter>();
+		}
+
+		static GospelDB StoryDatabase()
+		{
+			// Story pages per campaign section and level (the shipped levels: section 1 has three, section 2 one), and the game end (6-1).
+			var db = ScriptableObject.CreateInstance<GospelDB>();
+			db.table1 = new List<GospelEntry> { Story("Gospel/W1L1a", "Gospel/W1L1b"), Story("Gospel/W1L2"), Story("Gospel/W1L3") };
+			db.table2 = new List<GospelEntry> { Story("Gospel/W2L1") };
+			db.table3 = new List<GospelEntry>();
+			db.table4 = new List<GospelEntry>();
+			db.table5 = new List<GospelEntry>();
+			db.table6 = new List<GospelEntry> { Story("Gospel/End1", "Gospel/End2") };
+			return db;
+		}
+
+		static GospelEntry Story(params string[] locIDs)
+		{
+			var items = new GospelItem[locIDs.Length];
+			for(int i = 0; i < locIDs.Length; i++) items[i] = new GospelItem { locID = locIDs[i], text = I2.Loc.LocalizationManager.GetTermTranslation(locIDs[i]) };
+			return new GospelEntry { items = items };
+		}
+
+		static FontSizeConfigDB FontSizes()
+		{
+			var db = ScriptableObject.CreateInstance<FontSizeConfigDB>();
+			var item = ScriptableObject.CreateInstance<FontSizeConfig>();
+			item.name = "Default";
+			db.items = new List<FontSizeConfig> { item };
+			return db;
 		}
 	}
 }

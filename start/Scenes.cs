@@ -13,7 +13,7 @@ namespace Host
 	{
 		public const int Home = 0;
 		public const int Game = 1;
-		public const int First = Game;
+		public const int First = Home;
 
 		/// <summary>The scene's main objects, handed to each part's builder.</summary>
 		public class Parts
@@ -32,6 +32,7 @@ namespace Host
 
 		public static void Register()
 		{
+			Engine.RegisterScene(Home, BuildHome);
 			Engine.RegisterScene(Game, BuildGame);
 		}
 

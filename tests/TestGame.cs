@@ -13,11 +13,14 @@ namespace Tests
 	{
 		readonly StringWriter output = new StringWriter();
 		readonly string dataPath;
+		readonly bool keepData;
 		public readonly GameHost Host;
 
-		public TestGame(int scene = Scenes.First)
+		/// <param name="dataFolder">An existing persistent data folder to run on (kept afterwards), as a restart would.</param>
+		public TestGame(int scene = Scenes.Game, string dataFolder = null)
 		{
-			dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			keepData = dataFolder != null;
+			dataPath = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dataPath);
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 			Debug.output = line => output.WriteLine(line);
@@ -39,8 +42,9 @@ namespace Tests
 		{
 			Engine.Quit();
 			Engine.Reset();
+			StaticState.Restore();
 			Debug.output = Console.WriteLine;
-			try { Directory.Delete(dataPath, true); } catch(IOException) { }
+			if(!keepData) try { Directory.Delete(dataPath, true); } catch(IOException) { }
 		}
 	}
 }

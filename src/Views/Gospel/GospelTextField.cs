@@ -68,7 +68,7 @@ namespace Views.Gospel
             {
                 if (localize == null) localize = textField.GetComponent<Localize>();
                 // Lazy fetch in case the setter runs before Awake.
-                if (typerwriter == null) typerwriter = GetComponent<TypewriterByCharacter>();
+                if (typerwriter == null) typerwriter = textField.GetComponent<TypewriterByCharacter>();
 
                 waitingForAnimation = false;
                 typerwriter.ShowText(value);

@@ -1,0 +1,181 @@
+using System;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		/// <summary>
+		/// The developer tools. GAME_DEV_MODE=1 makes a dev build (Main.devMode, false by default): the trailer tool
+		/// (kept on the camera in every build, it disables itself otherwise) answers its keys, and the debug overlays,
+		/// the tween demos and the audio monitor are placed. The tools nothing in the game calls are run by function
+		/// keys (DevKeys), as an inspector would: F1 the graph execution example, F2 the audio stress test,
+		/// F3 the instrument panels, F4 the visualizers. In the editor (GAME_IS_EDITOR=1): the ShowInfo toggle and
+		/// the map tile panel's model are placed, F5 generates a random level and F6 saves every campaign level.
+		/// </summary>
+		static partial void BuildDevTools(Parts p)
+		{
+			p.main.devMode = Environment.GetEnvironmentVariable("GAME_DEV_MODE") == "1";
+
+			var cameraObject = p.camera.gameObject;
+			cameraObject.AddComponent<VignetteEffect>();
+			var trailer = cameraObject.AddComponent<GameplayTrailerTool>();
+			DevField(trailer, "pcCanvasObject", p.canvas.gameObject);
+			DevField(trailer, "orbitCamera", cameraObject.GetComponent<Orbit>());
+			trailer.edgeCreatedSfx = AudioManager.SfxKeys.TutorialLineDrawn;
+
+			Add<InfoMapPModel>(p.controllers, "InfoMapPModel");
+			Add<ShowInfoPModel>(p.controllers, "ShowInfoPModel");
+			var showInfo = UiChild(p.canvas.gameObject, "ShowInfo");
+			showInfo.AddComponent<ShowInfoView>();
+			AddUi<SimpleSelectableBtn>(showInfo, "Button").bg = AddUi<Image>(showInfo, "Bg");
+
+			BuildLevelsMapList(p);
+
+			var tools = Child(p.root, "DevTools");
+			if(p.main.devMode)
+			{
+				BuildCanvasDebugPanel(p);
+				tools.AddComponent<RaycastDebugger>();
+				tools.AddComponent<AudioEventSystemValidator>().enableMonitoring = true;
+				tools.AddComponent<InstrGUI_CX7>();
+				// InstrGUI_FXDelay is internal to the game assembly: added by its name, drawn by message.
+				tools.AddComponent(typeof(InstrGUI_CX7).Assembly.GetType("InstrGUI_FXDelay"));
+
+				var basics = Add<Basics>(tools, "TweenBasics");
+				basics.cubeA = Child(basics.gameObject, "CubeA").transform;
+				basics.cubeB = Child(basics.gameObject, "CubeB").transform;
+				var sequences = Add<Sequences>(tools, "TweenSequences");
+				sequences.target = Child(sequences.gameObject, "Target").transform;
+
+				BuildVisualizers(p, tools);
+			}
+			if(Application.isEditor)
+			{
+				var generator = tools.AddComponent<LevelGenerator>();
+				generator.edgeProbabilty = 0.5f;
+				generator.edgeForwardProbability = 0.3f;
+			}
+			tools.AddComponent<DevKeys>();
+		}
+
+		// The map tile editor (Canvas/LevelsMap): shown by InfoMapPModel in the editor or a dev build, in Edit view on the
+		// overworld with a map tile selected; its rows are the level list's rows.
+		static void BuildLevelsMapList(Parts p)
+		{
+			var panel = UiChild(p.canvas.gameObject, "LevelsMap");
+			var list = panel.AddComponent<LevelsMapList>();
+			list.listItemPrefab = p.canvas.GetComponentInChildren<LevelsList>(true).listItemPrefab;
+			list.header = AddUi<TextMeshProUGUI>(panel, "Title");
+			list.headerContainer = UiChild(panel, "Header");
+			list.toggleDiff = AddUi<Toggle>(panel, "Difficult");
+			list.toggleSpecial = AddUi<Toggle>(panel, "Special");
+			list.inputField = AddUi<InputField>(panel, "LocalisationId");
+			var scroll = AddUi<ScrollRect>(panel, "List");
+			scroll.content = (RectTransform)UiChild(scroll.gameObject, "Content").transform;
+			list.listTransform = (RectTransform)scroll.transform;
+		}
+
+		// Device, dpi, scale and resolution labels with the three scale buttons (Canvas/CanvasDebugPanel/Scale1..3).
+		static void BuildCanvasDebugPanel(Parts p)
+		{
+			var panelObject = UiChild(p.canvas.gameObject, "CanvasDebugPanel");
+			var rect = (RectTransform)panelObject.transform;
+			rect.sizeDelta = new Vector2(400, 300);
+			panelObject.AddComponent<Image>();
+			var panel = panelObject.AddComponent<Utils.CanvasDebugPanel>();
+			panel.lblDevice = AddUi<TextMeshProUGUI>(panelObject, "Device");
+			panel.lblDpi = AddUi<TextMeshProUGUI>(panelObject, "Dpi");
+			panel.lblScale = AddUi<TextMeshProUGUI>(panelObject, "Scale");
+			panel.lblAppliedScale = AddUi<TextMeshProUGUI>(panelObject, "AppliedScale");
+			panel.lblRes = AddUi<TextMeshProUGUI>(panelObject, "Resolution");
+			panel.lblScreenResolution = AddUi<TextMeshProUGUI>(panelObject, "ScreenResolution");
+			panel.btn1 = AddUi<Button>(panelObject, "Scale1");
+			panel.btn2 = AddUi<Button>(panelObject, "Scale2");
+			panel.btn3 = AddUi<Button>(panelObject, "Scale3");
+			panel.canvasScaler = p.canvas.GetComponent<CanvasScaler>();
+		}
+
+		// The spectrum visualizers, inactive until F4: a ring of particles and a line, both on an audio source.
+		static void BuildVisualizers(Parts p, GameObject tools)
+		{
+			var particle = Engine.CreateAsset(() => new GameObject("VisualizerParticle"));
+			particle.AddComponent<VisualizerParticle>();
+			particle.transform.SetParent(p.prefabs.transform, false);
+
+			var visualizers = Child(tools, "Visualizers");
+			visualizers.SetActive(false);
+			visualizers.AddComponent<AudioSource>();
+			var ring = visualizers.AddComponent<Visualizer>();
+			ring.prefab = particle;
+			ring.numParticles = 64;
+			visualizers.AddComponent<LineRenderer>();
+			var line = visualizers.AddComponent<VisualizerLine>();
+			line.aSource = visualizers.GetComponent<AudioSource>();
+			line.samplesAmount = 64;
+		}
+
+		static void DevField(object target, string name, object value)
+		{
+			target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+		}
+
+		/// <summary>The function keys that run the dev tools nothing in the game calls (see BuildDevTools).</summary>
+		public class DevKeys : MonoBehaviour
+		{
+			void Update()
+			{
+				if(Main.instance.devMode)
+				{
+					if(Input.GetKeyDown(KeyCode.F1)) RunGraphExample();
+					if(Input.GetKeyDown(KeyCode.F2)) AudioEventSystemValidator.RunStressTest(1, 1000);
+					if(Input.GetKeyDown(KeyCode.F3))
+					{
+						SendMessage("Draw");
+						Debug.Log("Instrument panels drawn");
+					}
+					if(Input.GetKeyDown(KeyCode.F4))
+					{
+						var visualizers = transform.Find("Visualizers").gameObject;
+						visualizers.SetActive(!visualizers.activeSelf);
+					}
+				}
+				if(Application.isEditor)
+				{
+					if(Input.GetKeyDown(KeyCode.F5))
+					{
+						var generator = GetComponent<LevelGenerator>();
+						for(int i = 0; i < 6; i++) generator.Generate();
+						generator.GenerateEdge();
+						Debug.Log("Generated " + Main.GetManager<NodeManager>().Nodes.Count + " nodes");
+					}
+					if(Input.GetKeyDown(KeyCode.F6)) GetComponent<LevelGenerator>().SaveAll();
+				}
+			}
+
+			// The current level's board as one graph: its analysis printed, then the example run on it.
+			void RunGraphExample()
+			{
+				var graph = BoardGraph();
+				GraphIntegrationGuide.PrintGraphAnalysis(graph);
+				var example = new GameObject("GraphExecutionExample");
+				example.SetActive(false);
+				example.transform.SetParent(transform, false);
+				example.AddComponent<GraphExecutionExample>().exampleGraph = graph;
+				example.SetActive(true);
+			}
+		}
+
+		/// <summary>A graph of every node and hub-owning tile on the board.</summary>
+		public static Graph BoardGraph()
+		{
+			var graph = new Graph(0);
+			foreach(var node in Main.GetManager<NodeManager>().Nodes) graph.AddHub(node.Hub);
+			foreach(var owner in Main.GetManager<TileManager>().TilesHubOwner) graph.AddHub(owner.Hub);
+			return graph;
+		}
+	}
+}

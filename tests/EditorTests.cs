@@ -1,0 +1,311 @@
+using System.IO;
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The level editor: drawing on the board with the mouse, the draw modes and palette, undo and redo, the toolbars,
+	/// the note grid, the rope wobble and the cursor, all typed on the console as a player would.
+	/// </summary>
+	public class EditorTests
+	{
+		const string Top = "Main/Canvas/Toolbar/Top/";
+		const string Tools = "Main/Canvas/Toolbar/Tools/";
+
+		// From the home screen's Create button: scene 1 opens in edit mode on a new level (a Sync tile at 0,0).
+		static TestGame Editing()
+		{
+			var game = new TestGame(Scenes.Home);
+			game.Type("click Home/Canvas/HomeView/Create\nframes 5");
+			Assert.Equal(ViewController.Modes.Edit, Main.GetView<ViewController>().mode.Value);
+			return game;
+		}
+
+		static NodeManager Nodes { get { return Main.GetManager<NodeManager>(); } }
+		static TileManager Tiles { get { return Main.GetManager<TileManager>(); } }
+		static EdgeManager Edges { get { return Main.GetManager<EdgeManager>(); } }
+		static DrawManager Draw { get { return Main.GetManager<DrawManager>(); } }
+
+		static IActor At(float x, float y) { return Tiles.FindActorByCellPos(new Vector3(x, 0, y)); }
+
+		static Edge Link(float ax, float ay, float bx, float by)
+		{
+			return Edges.Edges.FirstOrDefault(e => e.HubA != null && e.HubB != null && e.HubA.Actor == At(ax, ay) && e.HubB.Actor == At(bx, by));
+		}
+
+		const string DragRight = "cell 0 0\npress\ncell 1 0\ncell 2 0\nrelease\nframes 2";
+		const string CtrlZ = "down LeftControl\nkey Z\nup LeftControl";
+		const string CtrlShiftZ = "down LeftControl\ndown LeftShift\nkey Z\nup LeftShift\nup LeftControl";
+
+		[Fact]
+		public void ADragDrawsPiecesAndLinksAndIsOneUndoStep()
+		{
+			using(var game = Editing())
+			{
+				var undo = Main.GetManager<UndoManager>();
+				game.Type("key Period\n" + DragRight);
+				Assert.Equal(Edge.Types.Default, Draw.lineMode.Value);
+				Assert.Equal(2, Nodes.Nodes.Count);
+				Assert.NotNull(Link(0, 0, 1, 0));
+				Assert.Equal(Edge.Types.Default, Link(1, 0, 2, 0).EdgeType);
+				Assert.Same(At(2, 0), Draw.SelectedNode);
+				Assert.True(undo.undoAvailable.Value);
+
+				game.Type(CtrlZ);
+				Assert.Empty(Nodes.Nodes);
+				Assert.Null(Link(0, 0, 1, 0));
+				Assert.True(undo.redoAvailable.Value);
+
+				game.Type(CtrlShiftZ);
+				Assert.Equal(2, Nodes.Nodes.Count);
+				Assert.NotNull(Link(1, 0, 2, 0));
+
+				// The toolbar buttons do the same.
+				game.Type("click " + Top + "Undo");
+				Assert.Empty(Nodes.Nodes);
+				game.Type("click " + Top + "Redo");
+				Assert.Equal(2, Nodes.Nodes.Count);
+			}
+		}
+
+		[Fact]
+		public void DrawingOverLinksReplacesErasesOrKeepsThem()
+		{
+			using(var game = Editing())
+			{
+				game.Type("key Period\n" + DragRight);
+
+				// Another line type over an existing link replaces it (the drag starts on a piece, not across a link).
+				game.Type("key Slash\ncell 2 0\npress\ncell 2 1\nrelease\nframes 2");
+				Assert.Equal(Edge.Types.Instant, Draw.lineMode.Value);
+				game.Type("cell 2 1\npress\ncell 2 0\nrelease\nframes 2");
+				Assert.NotNull(Link(2, 1, 2, 0));
+
+				// A first step across an existing link turns the drag into erasing, both ways.
+				game.Type("cell 1 0\npress\ncell 2 0\nrelease\nframes 2");
+				Assert.Null(Link(1, 0, 2, 0));
+				Assert.Null(Link(2, 0, 1, 0));
+
+				// A locked link is kept and shows a lock icon while the drag lasts.
+				game.Type("key Period\ncell 1 0\npress\ncell 2 0\nrelease\nframes 2");
+				var link = Link(1, 0, 2, 0);
+				Assert.NotNull(link);
+				link.Locked = true;
+				game.Type("key Comma\ncell 1 0\npress\ncell 2 0");
+				Assert.Single(Object.FindObjectsOfType<LockIcon>().Where(i => i.gameObject.activeInHierarchy));
+				game.Type("release\nframes 2");
+				Assert.Same(link, Link(1, 0, 2, 0));
+				Assert.Equal(Edge.Types.Default, link.EdgeType);
+				Assert.Empty(Object.FindObjectsOfType<LockIcon>().Where(i => i.gameObject.activeInHierarchy));
+			}
+		}
+
+		[Fact]
+		public void DoubleClickAddsThePaletteKindAndCanBeUndone()
+		{
+			using(var game = Editing())
+			{
+				game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/Count");
+				Assert.Equal(ActorTypes.Tile, Draw.actorMode.Value);
+				game.Type("cell 0 2\npress\nrelease\npress\nrelease\nframes 30");
+				Assert.Equal((Kind)Tile.Types.Count, At(0, 2).Kind);
+
+				game.Type(CtrlZ);
+				Assert.Null(At(0, 2));
+
+				// On a piece, a double click replaces it with the palette's kind.
+				game.Type("click Main/Canvas/BottomToolbar/Nodes/Switch\ncell 0 0\npress\nrelease\npress\nrelease\nframes 30");
+				Assert.Equal((Kind)Node.Types.Switch, At(0, 0).ResolveNodeFromTile().Kind);
+				game.Type(CtrlZ);
+				Assert.Equal((Kind)Tile.Types.Sync, At(0, 0).ResolveNodeFromTile().Kind);
+			}
+		}
+
+		[Fact]
+		public void EraseMoveAltAndTheModeButtons()
+		{
+			using(var game = Editing())
+			{
+				game.Type(DragRight + "\nframes 30");
+				game.Type("click " + Tools + "Erase\ncell 2 0\npress\nrelease\nframes 30");
+				Assert.Equal(DrawManager.Modes.Erase, Draw.mode.Value);
+				Assert.Equal(CursorIcons.Erase, Draw.cursor.Value);
+				Assert.Null(At(2, 0));
+				Assert.Single(Nodes.Nodes);
+
+				game.Type("click Main/Canvas/Toolbar/DrawModes/Move\ncell 1 0\npress\ncell 1 1\ncell 1 2\nrelease\nframes 2");
+				Assert.Equal(DrawManager.Modes.Move, Draw.mode.Value);
+				Assert.Null(At(1, 0));
+				Assert.Equal((Kind)Node.Types.Relay, At(1, 2).ResolveNodeFromTile().Kind);
+
+				// Alt held in Create mode erases until it is released.
+				game.Type("click " + Tools + "Create\ndown LeftAlt\nframes 2");
+				Assert.Equal(DrawManager.Modes.Erase, Draw.mode.Value);
+				game.Type("up LeftAlt\nframes 2");
+				Assert.Equal(DrawManager.Modes.Create, Draw.mode.Value);
+
+				// The line-mode buttons of both panels follow the keys.
+				game.Type("key Slash");
+				Assert.True(GameHost.Find(Tools + "LineInstant/Bg").activeSelf);
+				Assert.False(GameHost.Find(Tools + "LineForward/Bg").activeSelf);
+				game.Type("click Main/Canvas/BottomToolbar/Lines/LineForward");
+				Assert.Equal(Edge.Types.Forward, Draw.lineMode.Value);
+			}
+		}
+
+		[Fact]
+		public void TheViewModeLocksPiecesAndPicksTheDrawMode()
+		{
+			using(var game = Editing())
+			{
+				game.Type(DragRight);
+				Assert.False(Link(1, 0, 2, 0).Locked);
+				Main.GetView<ViewController>().SetViewMode(ViewController.Modes.Play);
+				game.Type("frames 2");
+				Assert.True(Link(1, 0, 2, 0).Locked);
+				Assert.True(At(2, 0).Locked);
+				Assert.Equal(DrawManager.Modes.Create, Draw.mode.Value);
+				Assert.False(GameHost.Find("Main/Canvas/Toolbar").activeSelf);
+
+				Main.GetView<ViewController>().SetViewMode(ViewController.Modes.Overworld);
+				game.Type("frames 2");
+				Assert.Equal(DrawManager.Modes.Select, Draw.mode.Value);
+			}
+		}
+
+		[Fact]
+		public void TheTopToolbarSavesResetsAndSwitchesPanels()
+		{
+			using(var game = Editing())
+			{
+				var toolbar = Main.GetView<ToolbarPModel>();
+				var levels = Main.GetManager<LevelManager>();
+				Assert.Equal(ToolbarPModel.ToolbarStates.Nil, toolbar.selectedState.Value);
+
+				game.Type(DragRight);
+				string saved = game.Type("click " + Top + "Save");
+				string file = saved.Split('\n').Select(l => l.Trim()).First(l => l.EndsWith(".cdl"));
+				Assert.True(File.Exists(file));
+				Assert.Contains(levels.CurrentLevel.name, file);
+
+				game.Type("click " + Top + "Grid");
+				Assert.Equal(ToolbarPModel.ToolbarStates.Editors, toolbar.selectedState.Value);
+				Assert.True(GameHost.Find("Main/Canvas/Grid").activeSelf);
+				game.Type("click Main/Canvas/Grid/Close");
+				Assert.Equal(ToolbarPModel.ToolbarStates.Nil, toolbar.selectedState.Value);
+				Assert.False(GameHost.Find("Main/Canvas/Grid").activeSelf);
+				game.Type("click " + Top + "Mixer");
+				Assert.Equal(ToolbarPModel.ToolbarStates.Mixer, toolbar.selectedState.Value);
+				game.Type("click " + Top + "Files");
+				Assert.Equal(ToolbarPModel.ToolbarStates.Levels, toolbar.selectedState.Value);
+				game.Type("click " + Top + "SongSettings");
+				Assert.True(toolbar.songSettingsVisible.Value);
+				Assert.True(GameHost.Find(Top + "SongSettings/Bg").activeSelf);
+
+				// Reset asks first: cancel keeps the drawing, confirm reloads the saved level.
+				game.Type("cell 2 0\npress\ncell 2 1\nrelease\nframes 2");
+				Assert.Equal(3, Nodes.Nodes.Count);
+				game.Type("click " + Top + "Reset\nframes 2\nclick Main/Canvas/Dialog/cancelButton\nframes 2");
+				Assert.Equal(3, Nodes.Nodes.Count);
+				game.Type("click " + Top + "Reset\nframes 2\nclick Main/Canvas/Dialog/confirmButton\nframes 5");
+				Assert.Equal(2, Nodes.Nodes.Count);
+
+				game.Type("click " + Top + "Preview\nframes 5");
+				Assert.Equal(ViewController.Modes.Play, Main.GetView<ViewController>().mode.Value);
+				Assert.Equal(ToolbarPModel.ToolbarStates.Hidden, toolbar.selectedState.Value);
+			}
+		}
+
+		[Fact]
+		public void TheNoteGridAddsLengthensDeletesAndFollowsExpertMode()
+		{
+			using(var game = Editing())
+			{
+				// The grid shows one element per beat the track's nodes played on.
+				game.Type(DragRight + "\nkey Space\nwait 4\nclick " + Top + "Grid\nframes 2");
+				var grid = Main.GetView<GridPModel>();
+				Assert.True(grid.gridElements.Count > 0);
+				var element = grid.gridElements[0];
+				var view = element.GetComponent<GridElementView>();
+				var corners = new Vector3[4];
+				view.grid.GetWorldCorners(corners);
+				int rows = element.noteRange.Value.Count;
+				Assert.True(rows >= 7);
+				int top = element.noteRange.Value[rows - 1];
+
+				// Press on the top row at the start of the measure, drag right: one note, lengthened to the grains it covers.
+				float x = corners[0].x + 10, y = corners[1].y - 5;
+				game.Type($"mouse {x} {y}\npress\nmouse {x + 20} {y}\nmouse {x + 60} {y}\nrelease\nframes 2");
+				var note = element.noteList.Value.Single(n => n.midi == top);
+				Assert.Equal(0, note.start);
+				int grainTicks = Mathf.RoundToInt(Metronome.MeterToTicks(element.meter.Value) / element.grain.Value);
+				Assert.Equal(0, note.length % grainTicks);
+				Assert.True(note.length > grainTicks);
+
+				// A tap on a note of the selected node deletes it.
+				var noteButton = view.GetComponentsInChildren<GridNoteBtn>().Single(b => b.Data == note);
+				var rect = (RectTransform)noteButton.transform;
+				rect.GetWorldCorners(corners);
+				game.Type($"mouse {corners[0].x + 2} {corners[1].y - 2}\npress\nrelease\nframes 2");
+				Assert.DoesNotContain(note, element.noteList.Value);
+
+				// Expert mode shows every note of the range (chromatic rows).
+				game.Type("click Main/Canvas/Grid/Piano\nframes 2");
+				Assert.True(grid.expertMode.Value);
+				Assert.True(grid.noteRange.Value.Count > rows);
+				Assert.Equal(Enumerable.Range(grid.noteRangeMin.Value, grid.noteRangeMax.Value - grid.noteRangeMin.Value + 1), grid.noteRange.Value);
+
+				// Meter and grain pickers change the track.
+				Main.GetView<GridMeterPModel>().SetExpanded(true);
+				game.Type("frames 1\nclick Main/Canvas/Grid/Meter/Meter2");
+				Assert.Equal(2f, grid.meter.Value);
+			}
+		}
+
+		[Fact]
+		public void TheGridRangeKeepsAnOctaveAndIsCachedPerTrack()
+		{
+			using(var game = Editing())
+			{
+				game.Type(DragRight + "\nclick " + Top + "Grid\nframes 2");
+				var grid = Main.GetView<GridPModel>();
+				var all = grid.noteRangeAll.Value;
+				Assert.NotEmpty(all);
+				int mid = all[all.Count / 2];
+				grid.SetRangeMin(mid);
+				Assert.Equal(mid, grid.noteRangeMin.Value);
+				Assert.True(grid.noteRangeMax.Value - grid.noteRangeMin.Value >= 12);
+				grid.SetRangeMax(mid);
+				Assert.True(grid.noteRangeMax.Value - grid.noteRangeMin.Value >= 12);
+				Assert.Equal(grid.noteRangeMin.Value, Main.GetManager<TrackManager>().GetSelectedTrack().gridCache.rangeMin);
+				Assert.True(Main.GetManager<TrackManager>().GetSelectedTrack().gridCache.initialized);
+				Assert.True(grid.noteRange.Value.All(n => n >= grid.noteRangeMin.Value && n <= grid.noteRangeMax.Value));
+			}
+		}
+
+		[Fact]
+		public void NodesWobbleOnTheirRopesAndSettle()
+		{
+			using(var game = Editing())
+			{
+				game.Type(DragRight + "\nframes 10");
+				var anchors = Object.FindObjectsOfType<VerletNodeAnchor>().Where(a => a.gameObject.activeInHierarchy && a.Node != null).ToList();
+				Assert.Equal(2, anchors.Count);
+				var node = Nodes.Nodes[0];
+				var point = node.instance.VerletPoint;
+				Vector3 rest = point.transform.position;
+				point.Trigger();
+				Vector3 pushed = point.transform.position;
+				Assert.NotEqual(rest, pushed);
+				game.Type("frames 1");
+				Vector3 next = point.transform.position;
+				Assert.True(Vector3.Distance(next, rest) < Vector3.Distance(pushed, rest));
+				game.Type("frames 120");
+				Assert.True(Vector3.Distance(point.transform.position, rest) < 0.05f);
+			}
+		}
+	}
+}
