@@ -185,6 +185,8 @@ public class LevelManager : MonoBehaviour {
 					seq = "Diff:\n";
 					diffLookup.ForEach(( kvp ) => { seq = seq + kvp.Key + "\t " + kvp.Value + " \n"; } );
 					Debug.Log( seq );
+				} else {
+					UpdateHashes(LoadHashes(campaign), campaign);
 				}
 			}
 		}

@@ -60,6 +60,7 @@ public class TileCooldownGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvi
         {
             behaviour.perc.UnbindReal(OnPercChanged);
             behaviour.count.UnbindReal(OnCountChanged);
+            behaviour.startCount.Unbind(OnStartCountChanged);
             behaviour.Updated -= OnBehaviorUpdated;
         }
 

@@ -91,6 +91,7 @@ public class TileGeneratorGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProv
         {
             behaviour.perc.UnbindReal(OnPercChanged);
             behaviour.disabled.UnbindReal(OnDisabledChanged);
+            behaviour.bitOn.UnbindReal(OnBitOnChanged);
             behaviour.Updated -= OnUpdated;
         }
 

@@ -161,19 +161,17 @@ public class TileInstance : MonoBehaviour, IActorInstance
             }
             PoolManager.ReleaseObject(graphicGameObject);
         }
-        // OnTileDestroyed unbinds position and contents only, leaving the IslandID and TrackID
-        // bindings in place.
         graphicGameObject = null;
 
         // Unbind
         tile.Cell.position.Unbind(OnCellPosChanged);
         tile.contents.Unbind(OnOccupantChanged);
+        tile.IslandID.Unbind(OnIslandIDChanged);
+        tile.TrackID.Unbind(OnTrackIDChanged);
 
         tile.TileDestroyed -= OnTileDestroyed;
         tile.TypeUpdated -= OnTileTypeChanged;
 
-        // tile is cleared here, so handlers that are still bound, such as the ID label updates,
-        // would dereference null.
         tile = null;
 
         tileManager.showInfo.Unbind(OnShowInfoChanged);

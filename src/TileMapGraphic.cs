@@ -179,7 +179,7 @@ public class TileMapGraphic : MonoBehaviour, ITileGraphic, IPointerDownHandler
         specialItem.OnRemove();
         behaviour = null;
         tile.Hub.Changed -= OnHubChanged;
-        tile = null;
+        this.tile = null;
     }
 
     public void OnClicked()

@@ -66,7 +66,6 @@ public class TileTriggerGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvid
         {
             behaviour.triggerID.Bind(OnTriggerChanged);
             behaviour.playing.Bind(OnPlayingChanged);
-            // BindReal is used for the latch percent; OnRemove does not unbind it.
             behaviour.latched.valPerc.BindReal(OnLatchedChanged);
             behaviour.countdown.Bind(OnCountdownChanged);
             behaviour.shielded.Bind(OnShieldedChanged);
@@ -86,6 +85,7 @@ public class TileTriggerGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorProvid
         {
             behaviour.triggerID.Unbind(OnTriggerChanged);
             behaviour.playing.Unbind(OnPlayingChanged);
+            behaviour.latched.valPerc.UnbindReal(OnLatchedChanged);
             behaviour.countdown.Unbind(OnCountdownChanged);
             behaviour.shielded.Unbind(OnShieldedChanged);
         }

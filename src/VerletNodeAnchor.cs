@@ -48,6 +48,10 @@ public class VerletNodeAnchor : MonoBehaviour
 
         Point.isFixed = true;
         MoveToRest();
+        // The node's point starts where its anchor is (it woke before the node placed its instance),
+        // so the rope is slack until the node is pushed.
+        node.instance.VerletPoint.Init();
+        node.instance.VerletPoint.Position = Point.Position;
         Edge.Init(Point, node.instance.VerletPoint);
     }
 

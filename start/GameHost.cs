@@ -47,7 +47,7 @@ namespace Host
 				}
 				catch(Exception e)
 				{
-					output.WriteLine("! " + e.Message);
+					output.WriteLine("! " + e);
 				}
 			}
 		}

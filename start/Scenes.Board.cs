@@ -62,6 +62,30 @@ namespace Host
 			});
 			tileManager.tileDefs = ScriptableObject.CreateInstance<TileDefinitionCollection>();
 			tileManager.tileDefs.definitions = new List<TileDefinition>();
+			// The Kill-sequence tile stacks one segment per key: two letter labels, four panels and two exploding panels.
+			var sequenceProps = ScriptableObject.CreateInstance<TileKillSequenceProps>();
+			sequenceProps.rachetDown = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			sequenceProps.resetUp = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			sequenceProps.ratchetEndT = 1f;
+			sequenceProps.segmentYIncrement = 0.1f;
+			sequenceProps.ringImages = RingSprites();
+			sequenceProps.colors = new TileKillSequenceColors();
+			var segmentPrefab = Prefab(p, "KillSequenceSegment", go =>
+			{
+				var segment = go.AddComponent<TileKillSequenceSegment>();
+				segment.props = sequenceProps;
+				segment.labelA = Child(go, "LabelA").AddComponent<TextMeshPro>();
+				segment.labelB = Child(go, "LabelB").AddComponent<TextMeshPro>();
+				segment.panel1 = Child(go, "Panel1").AddComponent<Animator>();
+				segment.panel2 = Child(go, "Panel2").AddComponent<Animator>();
+				segment.panel3 = Child(go, "Panel3").AddComponent<Animator>();
+				segment.panel4 = Child(go, "Panel4").AddComponent<Animator>();
+				segment.panelExploded1 = Child(go, "PanelExploded1");
+				segment.panelExploded2 = Child(go, "PanelExploded2");
+				segment.explodeAnchor1 = Child(go, "ExplodeAnchor1").transform;
+				segment.explodeAnchor2 = Child(go, "ExplodeAnchor2").transform;
+				segment.panelExpLabel = Child(segment.panelExploded1, "Label").AddComponent<TextMeshPro>();
+			}).GetComponent<TileKillSequenceSegment>();
 			foreach(var entry in tileGraphics)
 			{
 				var def = ScriptableObject.CreateInstance<TileDefinition>();
@@ -72,7 +96,25 @@ namespace Host
 				{
 					go.AddComponent<MeshRenderer>();
 					go.AddComponent<ActorMaterialSwitcher>();
-					go.AddComponent(entry.Value);
+					var graphic = go.AddComponent(entry.Value);
+					if(graphic is TileCountGraphic count) CountGraphic(go, count);
+					if(graphic is TileCooldownGraphic cooldown)
+					{
+						cooldown.props = ScriptableObject.CreateInstance<TileCooldownProps>();
+						cooldown.props.images = RingSprites();
+						cooldown.props.offsets = new float[RingSteps + 1];
+					}
+					if(graphic is TileKillSequenceGraphic sequence)
+					{
+						sequence.props = sequenceProps;
+						sequence.segmentPrefab = segmentPrefab;
+					}
+					if(graphic is TileTimerGraphic timer)
+					{
+						timer.props = ScriptableObject.CreateInstance<TileTimerGraphicProps>();
+						timer.props.images = RingSprites();
+						timer.props.offsets = new float[RingSteps + 1];
+					}
 				});
 				tileManager.tileDefs.definitions.Add(def);
 			}
@@ -115,6 +157,22 @@ namespace Host
 					graphic.core.gameObject.AddComponent<NodeCore>().config = coreParams;
 					Type extra;
 					if(nodeGraphics.TryGetValue(type, out extra)) go.AddComponent(extra);
+					if(go.GetComponent<NodeXorGraphic>() is NodeXorGraphic xor)
+					{
+						// One clip per count of simultaneous inputs (the graphic picks clips[edgeCount]).
+						xor.animation = go.AddComponent<Animation>();
+						xor.animParams = ScriptableObject.CreateInstance<NodeXorParams>();
+						xor.animParams.clips = new AnimationClip[5];
+						for(int i = 0; i < xor.animParams.clips.Length; i++) xor.animParams.clips[i] = new AnimationClip { name = "Xor" + i };
+					}
+					if(go.GetComponent<NodeSwitchGraphic>() is NodeSwitchGraphic sw)
+					{
+						sw.arrow = Child(go, "Arrow").transform;
+						sw.signNorth = Signpost(go, "SignNorth");
+						sw.signEast = Signpost(go, "SignEast");
+						sw.signSouth = Signpost(go, "SignSouth");
+						sw.signWest = Signpost(go, "SignWest");
+					}
 				});
 				nodeManager.nodeDefs.definitions.Add(def);
 			}
@@ -132,6 +190,48 @@ namespace Host
 			{
 				Add<Unity3D_TestRunner>(p.modules, "TestRunner");
 			}
+		}
+
+		/// <summary>The Count tile's stack: four links in an assembly, the ring images, and props with one ring sprite per start count.</summary>
+		static void CountGraphic(GameObject go, TileCountGraphic count)
+		{
+			count.assembly = Child(go, "Assembly").transform;
+			count.link1 = Child(count.assembly.gameObject, "Link1").transform;
+			count.link2 = Child(count.assembly.gameObject, "Link2").transform;
+			count.link3 = Child(count.assembly.gameObject, "Link3").transform;
+			count.link4 = Child(count.assembly.gameObject, "Link4").transform;
+			count.ring = AddUi<UnityEngine.UI.Image>(go, "Ring");
+			count.ringBg = AddUi<UnityEngine.UI.Image>(go, "RingBg");
+			count.props = ScriptableObject.CreateInstance<TileCountGraphicProps>();
+			count.props.startY = 0.5f;
+			count.props.plateH = 0.17f;
+			count.props.easePlateDown = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+			count.props.easePlatesUp = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+			count.props.images = RingSprites();
+		}
+
+		/// <summary>A Switch node's signpost toward one side: an image and the output's number.</summary>
+		static NodeSwitchSignpost Signpost(GameObject parent, string name)
+		{
+			var sign = Child(parent, name).AddComponent<NodeSwitchSignpost>();
+			sign.image = AddUi<UnityEngine.UI.Image>(sign.gameObject, "Image");
+			sign.text = AddUi<TextMeshProUGUI>(sign.gameObject, "Text");
+			return sign;
+		}
+
+		/// <summary>The highest start count the Count, Cooldown and Timer tiles show a ring sprite for.</summary>
+		const int RingSteps = 8;
+
+		/// <summary>One ring sprite per start count (the graphics index them by startCount - 1).</summary>
+		static Sprite[] RingSprites()
+		{
+			var sprites = new Sprite[RingSteps];
+			for(int i = 0; i < sprites.Length; i++)
+			{
+				sprites[i] = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+				sprites[i].name = "Ring" + (i + 1);
+			}
+			return sprites;
 		}
 
 		/// <summary>A prefab under p.prefabs, built by fill, its other serialized references given blank placeholders.</summary>

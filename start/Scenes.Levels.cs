@@ -35,14 +35,20 @@ namespace Host
 			select.confirmReload = new DialogConfirmRequest { textID = "DialogReload", confirmLabelID = "DialogReload", cancelLabelID = "DialogCancel" };
 			var menuLevels = Add<MenuLevelListPModel>(p.controllers, "MenuLevelListPModel");
 
-			// The toolbar and share models come from later parts: joined when the scene wakes, before any Awake below Main.
-			var links = p.root.AddComponent<LevelsSceneLinks>();
-			links.levelSelect = select;
-
 			var row = Engine.CreateAsset(() => LevelRowPrefab());
 			BuildLevelsList(p, row);
 			BuildLevelLabel(p);
-			links.menuLevels = BuildMenuLevels(p, row, menuLevels);
+			var menuPanel = BuildMenuLevels(p, row, menuLevels);
+
+			// The toolbar and share models and the in-game menu come from later parts.
+			p.links.Add(() =>
+			{
+				select.toolbarPModel = p.root.GetComponentInChildren<ToolbarPModel>(true);
+				select.shareToPModel = p.root.GetComponentInChildren<ShareToPModel>(true);
+				// The in-game menu's "jump to level" panel is the campaign list.
+				var menu = p.root.GetComponentInChildren<MenuView>(true);
+				if(menu != null) menu.levelsList = menuPanel;
+			});
 		}
 
 		static void BuildLevelsList(Parts p, GameObject row)
@@ -74,13 +80,24 @@ namespace Host
 
 		static void BuildLevelLabel(Parts p)
 		{
+			// At the top of the screen, in the middle of the toolbar's row (its parts fill it).
 			var go = UiChild(p.canvas.gameObject, "LevelLabel");
+			var rect = (RectTransform)go.transform;
+			rect.anchorMin = rect.anchorMax = rect.pivot = new Vector2(0.5f, 1f);
+			rect.sizeDelta = new Vector2(400f, 40f);
 			go.AddComponent<Button>();
 			var view = go.AddComponent<LevelLabelView>();
 			view.label = Label(go, "Caption");
 			view.textField = FallbackText(go, "Name");
 			view.campaingIcon = AddUi<Image>(go, "CampaignIcon");
 			view.fileBrowserIcon = AddUi<Image>(go, "FileIcon");
+			foreach(var part in go.GetComponentsInChildren<RectTransform>(true))
+			{
+				if(part == rect) continue;
+				part.anchorMin = Vector2.zero;
+				part.anchorMax = Vector2.one;
+				part.sizeDelta = Vector2.zero;
+			}
 		}
 
 		static GameObject BuildMenuLevels(Parts p, GameObject row, MenuLevelListPModel model)
@@ -143,28 +160,6 @@ namespace Host
 			label.primary = Label(label.gameObject, "Text");
 			label.fallback = Label(label.gameObject, "Fallback");
 			return label;
-		}
-	}
-
-	/// <summary>
-	/// What the scene file would hold as references: LevelSelectPModel's toolbar and share models, and the
-	/// menu's campaign list, whose owners the editor, community and screens parts add after this part. It runs first when the scene wakes (it sits on
-	/// Main), so LevelSelectPModel.Awake finds them set.
-	/// </summary>
-	public class LevelsSceneLinks : MonoBehaviour
-	{
-		public LevelSelectPModel levelSelect;
-		public GameObject menuLevels;
-
-		void Awake()
-		{
-			var toolbar = GetComponentInChildren<ToolbarPModel>(true);
-			if (toolbar != null) levelSelect.toolbarPModel = toolbar;
-			var share = GetComponentInChildren<ShareToPModel>(true);
-			if (share != null) levelSelect.shareToPModel = share;
-			// The in-game menu's "jump to level" panel is the campaign list.
-			var menu = GetComponentInChildren<MenuView>(true);
-			if (menu != null) menu.levelsList = menuLevels;
 		}
 	}
 }

@@ -40,29 +40,95 @@ namespace Host
 			}
 
 			Add<ToneManager>(p.managers, "ToneManager");
-			Add<FxManager>(p.managers, "FxManager");
+			BuildMusicFx(p);
 
 			BuildMusicViews(p, m, tracks.trackDefs);
+		}
+
+		/// <summary>
+		/// The visual effects: FxManager's particle systems (short circuits, dying pulses, node debris), the standing-waves
+		/// prefab on NodeManager, a glyph per track showing its instrument, and a backdrop object bobbing on a sine.
+		/// </summary>
+		static void BuildMusicFx(Parts p)
+		{
+			var fx = Add<FxManager>(p.managers, "FxManager");
+			fx.pulseShortCircuit = Add<ParticleSystem>(fx.gameObject, "ShortCircuit");
+			fx.shortProps = new FxShortProps { speed = 4f, size = 0.3f, sizeRandom = 0.5f, lifetime = 0.6f };
+			fx.pulseDeath = Add<ParticleSystem>(fx.gameObject, "PulseDeath");
+			fx.deathProps = new FxShortProps { speed = 2f, size = 0.2f, sizeRandom = 0.5f, lifetime = 0.4f };
+			fx.nodeDebrisParticles = Add<ParticleSystem>(fx.gameObject, "NodeDebris");
+			fx.nodeDebrisProps = new FxParticleProps { minCount = 6f, maxCount = 10f, minSize = 0.1f, maxSize = 0.3f, minEnergy = 1f, maxEnergy = 3f, minLifetime = 0.5f, maxLifetime = 1f, startColor = Color.white };
+			fx.nodeStateParticleColor = new Color(0.9f, 0.4f, 0.2f);
+
+			var waves = Engine.CreateAsset(() =>
+			{
+				var go = new GameObject("StandingWaves");
+				go.AddComponent<AnchorToNode>().offset = new Vector3(0f, 0.2f, 0f);
+				var sw = go.AddComponent<StandingWaves>();
+				sw.waveA = Child(go, "WaveA");
+				sw.waveB = Child(go, "WaveB");
+				sw.speedA = 40f;
+				sw.speedB = -25f;
+				return go;
+			});
+			p.links.Add(() =>
+			{
+				var nodes = p.managers.GetComponentInChildren<NodeManager>(true);
+				if(nodes != null) nodes.prefabStandingWaves = waves;
+			});
+
+			var glyphs = Child(p.scene, "TrackGlyphs");
+			for(int i = 0; i < TrackManager.MAX_TRACKS; i++)
+			{
+				var go = Child(glyphs, "Glyph" + i);
+				go.AddComponent<SpriteRenderer>();
+				var glyph = go.AddComponent<TrackInstanceGlyph>();
+				glyph.spriteSynth = Icon("Synth glyph");
+				glyph.spriteDrums = Icon("Drums glyph");
+			}
+
+			var backdrop = Child(p.scene, "Backdrop");
+			backdrop.transform.position = new Vector3(0f, -2f, 0f);
+			var motor = backdrop.AddComponent<SinWaveMotor>();
+			motor.maxHeight = 0.5f;
+			motor.minHeight = -0.5f;
+			motor.speed = 0.5f;
 		}
 
 		// ---- Views: tool palette with the tempo slider, key signature, mixer with its channels and preset list ----
 
 		static T MusicUi<T>(GameObject parent, string name, float x, float y, float w, float h) where T : Component
 		{
+			return MusicUi<T>(parent, name, Vector2.zero, x, y, w, h);
+		}
+
+		/// <summary>A UI object placed from a corner or edge of its parent (anchor and pivot alike, e.g. (1,0) for the bottom-right).</summary>
+		static T MusicUi<T>(GameObject parent, string name, Vector2 anchor, float x, float y, float w, float h) where T : Component
+		{
 			var go = UiChild(parent, name);
 			var rect = (RectTransform)go.transform;
-			rect.anchorMin = rect.anchorMax = new Vector2(0f, 0f);
-			rect.pivot = new Vector2(0f, 0f);
+			rect.anchorMin = rect.anchorMax = anchor;
+			rect.pivot = anchor;
 			rect.anchoredPosition = new Vector2(x, y);
 			rect.sizeDelta = new Vector2(w, h);
-			return go.AddComponent<T>();
+			return go.GetComponent<T>() ?? go.AddComponent<T>();
 		}
 
 		static TextMeshProUGUI MusicLabel(GameObject parent, string name, string text = "")
 		{
-			var label = AddUi<TextMeshProUGUI>(parent, name);
+			var label = Fill(AddUi<TextMeshProUGUI>(parent, name));
 			label.text = text;
 			return label;
+		}
+
+		/// <summary>Stretches a widget over its parent's rect, as a button's label or icon is.</summary>
+		static T Fill<T>(T widget) where T : Component
+		{
+			var rect = (RectTransform)widget.transform;
+			rect.anchorMin = Vector2.zero;
+			rect.anchorMax = Vector2.one;
+			rect.sizeDelta = Vector2.zero;
+			return widget;
 		}
 
 		static ResourceIdentifier MusicId(string name)
@@ -88,22 +154,38 @@ namespace Host
 			Add<KeySigPModel>(p.controllers, "KeySigPModel");
 			p.root.AddComponent<MusicSceneLinks>().tone = tone;
 
-			// Tempo: a 360 px slider from 40 to 220 BPM (half a BPM per pixel).
-			var tempo = MusicUi<TempoView>(p.canvas.gameObject, "Tempo", 40f, 40f, 400f, 60f);
+			// Tempo: at the bottom-right corner, clear of the editor's palettes; a 360 px slider from 40 to 220 BPM
+			// (half a BPM per pixel) spans x = 1520..1880, y = 30..60 on a 1920 x 1080 screen.
+			var tempo = MusicUi<TempoView>(p.canvas.gameObject, "Tempo", new Vector2(1f, 0f), -20f, 20f, 400f, 60f);
 			var slider = MusicUi<Image>(tempo.gameObject, "Slider", 20f, 10f, 360f, 30f).gameObject.AddComponent<Slider>();
 			var cadenceSlider = slider.gameObject.AddComponent<CadenceSlider>();
 			cadenceSlider.slider = slider;
 			cadenceSlider.labelValue = MusicLabel(slider.gameObject, "Value");
 			tempo.cadenceSlider = cadenceSlider;
 
-			// Key signature: one button per tonic, one per scale.
-			var keySig = UiChild(p.canvas.gameObject, "KeySig");
+			// Key signature: two rows of six tonic buttons over the scale buttons, filling the song settings panel
+			// (the toolbar's SongSettings button shows it), moved there once the screens part has made the panel.
+			var keySig = MusicUi<RectTransform>(p.canvas.gameObject, "KeySig", new Vector2(0.5f, 0.5f), 0f, 0f, 450f, 240f).gameObject;
 			keySig.SetActive(false);
 			keySig.AddComponent<KeySigView>();
+			p.links.Add(() =>
+			{
+				var songSettings = p.canvas.transform.Find("SongSettings");
+				if(songSettings != null)
+				{
+					keySig.transform.SetParent(songSettings, false);
+					Fill(keySig.transform);
+				}
+			});
+			int key = 0;
 			foreach(Notes note in System.Enum.GetValues(typeof(Notes)))
 			{
-				var go = UiChild(keySig, note.ToString());
-				go.AddComponent<Image>();
+				var go = MusicUi<Image>(keySig, note.ToString(), new Vector2(0f, 1f), key % 6 * 50f, -10f - key / 6 * 50f, 48f, 48f).gameObject;
+				key++;
+				var sound = go.AddComponent<CadenceSoundTrigger>();
+				sound.onOver = AudioManager.SfxKeys.ItemOver;
+				sound.onOut = AudioManager.SfxKeys.ItemOut;
+				sound.onClick = AudioManager.SfxKeys.Acknowledgement1;
 				var btn = go.AddComponent<KeySigBtn>();
 				btn.tonic = note;
 				btn.button = go.AddComponent<Button>();
@@ -113,21 +195,43 @@ namespace Host
 				btn.defaultLabelColor = Color.white;
 				btn.selectedLabelColor = Color.yellow;
 			}
+			key = 0;
 			foreach(Scales scale in System.Enum.GetValues(typeof(Scales)))
 			{
-				var go = UiChild(keySig, scale.ToString());
+				var go = MusicUi<RectTransform>(keySig, scale.ToString(), new Vector2(0f, 1f), key % 3 * 150f, -120f - key / 3 * 50f, 148f, 48f).gameObject;
+				key++;
 				go.AddComponent<Button>();
 				var btn = go.AddComponent<KeySigScaleBtn>();
 				btn.scale = scale;
-				btn.icon = AddUi<Image>(go, "Icon");
+				btn.icon = Fill(AddUi<Image>(go, "Icon"));
 				btn.text = MusicLabel(go, "Text", scale.ToString());
-				btn.bg = AddUi<Image>(go, "Bg");
+				btn.bg = Fill(AddUi<Image>(go, "Bg"));
 				btn.defaultLabelColor = Color.white;
 				btn.selectedLabelColor = Color.yellow;
 			}
 			keySig.SetActive(true);
 
 			BuildMixer(p, m, trackDefs);
+			BuildXYPanel(p);
+		}
+
+		/// <summary>The XY pad the toolbar's XY state shows (bound to the selected CX7's filter): a 300 px pad at the top-right, under the mixer's place.</summary>
+		static void BuildXYPanel(Parts p)
+		{
+			var panel = MusicUi<XYPanel>(p.canvas.gameObject, "XYPanel", new Vector2(1f, 1f), -100f, -60f, 360f, 400f);
+			panel.gameObject.SetActive(false);
+			panel.title = MusicLabel(panel.gameObject, "Title");
+			panel.title.raycastTarget = false;
+			panel.pad = MusicUi<Image>(panel.gameObject, "Pad", new Vector2(0.5f, 0.5f), 0f, -20f, 300f, 300f).rectTransform;
+			panel.xAxisLabel = MusicUi<TextMeshProUGUI>(panel.gameObject, "XLabel", Vector2.zero, 30f, 0f, 300f, 20f);
+			panel.yAxisLabel = MusicUi<TextMeshProUGUI>(panel.gameObject, "YLabel", Vector2.zero, 0f, 30f, 20f, 300f);
+			var thumb = MusicUi<Image>(panel.pad.gameObject, "Thumb", new Vector2(0.5f, 0.5f), 0f, 0f, 30f, 30f);
+			panel.thumb = thumb.gameObject.AddComponent<XYPanelThumb>();
+			p.links.Add(() =>
+			{
+				var toolbar = p.controllers.GetComponentInChildren<ToolbarPModel>(true);
+				if(toolbar != null) toolbar.filterPanel = panel;
+			});
 		}
 
 		/// <summary>The mixer: MixerPModel under the toolbar's object (ToolbarPModel finds it among its children), four channels, the add-instrument buttons and the preset list.</summary>
@@ -140,29 +244,40 @@ namespace Host
 			var presetListId = MusicId("MixerPresetList");
 			Mark(mixerModel.presetList.gameObject, presetListId);
 
-			var view = UiChild(p.canvas.gameObject, "Mixer");
+			// The mixer panel hangs from the top-right, under the top bar and left of the draw-mode buttons
+			// (x = 1120..1820, y = 620..1020): channel rows on its left, the add-instrument buttons or the preset list on its right.
+			var view = MusicUi<RectTransform>(p.canvas.gameObject, "Mixer", new Vector2(1f, 1f), -100f, -60f, 700f, 400f).gameObject;
 			view.SetActive(false);
 			var mixer = view.AddComponent<MixerView>();
 			mixer.trackDefinitionCollection = trackDefs;
-			mixer.channelsContainer = (RectTransform)UiChild(view, "Channels").transform;
-			mixer.divider = AddUi<Image>(view, "Divider");
+			mixer.channelsContainer = MusicUi<RectTransform>(view, "Channels", new Vector2(0f, 1f), 0f, 0f, 400f, 400f);
+			mixer.divider = MusicUi<Image>(view, "Divider", new Vector2(0f, 1f), 405f, 0f, 4f, 400f);
 			mixer.overlay = AddUi<PointerTrigger>(view, "Overlay");
-			mixer.closeButton = MusicUi<Button>(view, "Close", 0f, 0f, 10f, 10f).gameObject.AddComponent<ButtonTrigger>();
-			mixer.reassignButton = MusicUi<Button>(view, "Reassign", 0f, 0f, 10f, 10f).gameObject.AddComponent<ButtonTrigger>();
+			mixer.closeButton = MusicUi<Image>(view, "Close", new Vector2(1f, 1f), 0f, 0f, 40f, 40f).gameObject.AddComponent<Button>().gameObject.AddComponent<ButtonTrigger>();
+			var closeSound = mixer.closeButton.gameObject.AddComponent<MenuSoundTrigger>();
+			closeSound.overClip = Clip("ui_over", AudioManager.SfxKeys.None, 1f).clip;
+			closeSound.clickClip = Clip("ui_click", AudioManager.SfxKeys.None, 1f).clip;
+			mixer.reassignButton = MusicUi<Image>(view, "Reassign", new Vector2(1f, 1f), -50f, 0f, 40f, 40f).gameObject.AddComponent<Button>().gameObject.AddComponent<ButtonTrigger>();
 
-			mixer.addNew = UiChild(view, "AddNew");
+			mixer.addNew = MusicUi<RectTransform>(view, "AddNew", new Vector2(0f, 1f), 420f, -50f, 220f, 300f).gameObject;
+			float addY = 0f;
 			foreach(var def in m.defs)
 			{
 				if(def.moduleFamily != EnsembleManager.ModuleFamily.Instrument) continue;
-				var go = UiChild(mixer.addNew, def.moduleType.ToString());
+				var go = MusicUi<Image>(mixer.addNew, def.moduleType.ToString(), new Vector2(0f, 1f), 0f, addY, 220f, 60f).gameObject;
+				addY -= 70f;
 				go.AddComponent<Button>();
+				var sound = go.AddComponent<CadenceSoundTrigger>();
+				sound.onOver = AudioManager.SfxKeys.ItemOver;
+				sound.onOut = AudioManager.SfxKeys.ItemOut;
+				sound.onClick = AudioManager.SfxKeys.BtnVeryPolite;
 				go.AddComponent<ButtonTrigger>();
 				var add = go.AddComponent<MixerAddInstrBtn>();
 				add.instrModuleDef = def;
 				add.label = MusicLabel(go, "Label");
 				add.desc = MusicLabel(go, "Desc");
 				add.desc.gameObject.AddComponent<Localize>();
-				add.icon = AddUi<Image>(go, "Icon");
+				add.icon = MusicUi<Image>(go, "Icon", Vector2.zero, 0f, 0f, 60f, 60f);
 			}
 
 			for(int i = 0; i < TrackManager.MAX_TRACKS; i++)
@@ -177,47 +292,50 @@ namespace Host
 				Mark(model.presetPModel.gameObject, presetId);
 				Mark(model.gameObject, id);
 
-				var channel = UiChild(mixer.channelsContainer.gameObject, "Channel" + i);
+				// A channel row: select button, preset dropdown (or the add button), solo, mute.
+				var channel = MusicUi<RectTransform>(mixer.channelsContainer.gameObject, "Channel" + i, new Vector2(0f, 1f), 0f, -i * 100f, 400f, 90f).gameObject;
 				var cv = channel.AddComponent<MixerChannelView>();
 				cv.trackDefs = trackDefs;
 				cv.id = id;
 				cv.channel = i;
 				cv.channelLabel = MusicLabel(channel, "Number");
-				cv.instrIcon = AddUi<Image>(channel, "Icon");
-				cv.dropDownBgImage = AddUi<Image>(channel, "DropDownBg");
-				cv.activeSep = AddUi<Image>(channel, "Sep");
+				cv.channelLabel.raycastTarget = false;
+				cv.instrIcon = MusicUi<Image>(channel, "Icon", Vector2.zero, 0f, 0f, 80f, 80f);
+				cv.dropDownBgImage = MusicUi<Image>(channel, "DropDownBg", Vector2.zero, 90f, 0f, 180f, 90f);
+				cv.activeSep = MusicUi<Image>(channel, "Sep", Vector2.zero, 85f, 0f, 2f, 90f);
 
-				var anim = MusicUi<Image>(channel, "Select", 0f, 0f, 10f, 10f).gameObject.AddComponent<MixerChannelAnim>();
+				var anim = MusicUi<Image>(channel, "Select", 0f, 0f, 80f, 90f).gameObject.AddComponent<MixerChannelAnim>();
 				anim.id = id;
 				anim.duration = 0.2f;
-				anim.bg = (RectTransform)AddUi<Image>(anim.gameObject, "Bg").transform;
+				anim.bg = (RectTransform)Fill(AddUi<Image>(anim.gameObject, "Bg")).transform;
 				anim.cornerTL = AddUi<Image>(anim.gameObject, "CornerTL");
 				anim.cornerBL = AddUi<Image>(anim.gameObject, "CornerBL");
 				cv.channelButton = anim;
 
-				cv.addTrackButton = AddUi<Button>(channel, "Add");
-				cv.activePanel = UiChild(channel, "Active");
-				var preset = UiChild(cv.activePanel, "Preset");
+				cv.addTrackButton = MusicUi<Image>(channel, "Add", Vector2.zero, 90f, 0f, 180f, 90f).gameObject.AddComponent<Button>();
+				cv.activePanel = Fill(AddUi<RectTransform>(channel, "Active")).gameObject;
+				var preset = MusicUi<RectTransform>(cv.activePanel, "Preset", Vector2.zero, 90f, 0f, 180f, 90f).gameObject;
 				preset.AddComponent<Button>();
 				var dropdown = preset.AddComponent<DropdownLabelView>();
 				dropdown.id = presetId;
-				dropdown.bg = AddUi<Image>(preset, "Bg");
-				dropdown.label = AddUi<FallbackLabel>(preset, "Label");
+				dropdown.bg = Fill(AddUi<Image>(preset, "Bg"));
+				dropdown.label = Fill(AddUi<FallbackLabel>(preset, "Label"));
 				dropdown.label.primary = MusicLabel(dropdown.label.gameObject, "Text");
 				dropdown.label.fallback = MusicLabel(dropdown.label.gameObject, "Fallback");
-				preset.AddComponent<PresetLabelView>().icon = AddUi<Image>(preset, "Icon");
+				preset.AddComponent<PresetLabelView>().icon = MusicUi<Image>(preset, "Icon", Vector2.zero, 0f, 0f, 40f, 40f);
 				cv.presetSelect = dropdown;
-				cv.soloButton = MixerToggle(cv.activePanel, "Solo");
-				cv.muteButton = MixerToggle(cv.activePanel, "Mute");
+				cv.soloButton = MixerToggle(cv.activePanel, "Solo", 280f);
+				cv.muteButton = MixerToggle(cv.activePanel, "Mute", 340f);
 			}
 
 			// The preset list: one row per preset of the selected channel's instrument.
-			var list = UiChild(view, "PresetList");
-			var scroll = AddUi<ScrollRect>(list, "Scroll");
-			scroll.content = (RectTransform)UiChild(scroll.gameObject, "Content").transform;
+			var list = MusicUi<RectTransform>(view, "PresetList", new Vector2(0f, 1f), 420f, -50f, 260f, 350f).gameObject;
+			var scroll = Fill(AddUi<ScrollRect>(list, "Scroll"));
+			scroll.content = Fill(AddUi<RectTransform>(scroll.gameObject, "Content"));
 			var presetList = list.AddComponent<PresetList>();
 			presetList.id = presetListId;
 			presetList.header = MusicLabel(list, "Header");
+			presetList.header.raycastTarget = false;
 			presetList.listItemPrefab = Engine.CreateAsset(() =>
 			{
 				var go = new GameObject("Preset", typeof(RectTransform));
@@ -233,9 +351,9 @@ namespace Host
 			view.SetActive(true);
 		}
 
-		static MixerSelecteableButton MixerToggle(GameObject parent, string name)
+		static MixerSelecteableButton MixerToggle(GameObject parent, string name, float x)
 		{
-			var go = UiChild(parent, name);
+			var go = MusicUi<RectTransform>(parent, name, Vector2.zero, x, 0f, 50f, 90f).gameObject;
 			var button = go.AddComponent<Button>();
 			var toggle = go.AddComponent<MixerSelecteableButton>();
 			toggle.button = button;

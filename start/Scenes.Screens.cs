@@ -26,7 +26,7 @@ namespace Host
 			Add<NextButtonPModel>(c, "NextButtonPModel");
 			Add<KindsPModel>(c, "KindsPModel");
 			var tutorial = Add<TutorialController>(c, "TutorialController");
-			Add<NodeHintController>(c, "NodeHintController");
+			var hints = Add<NodeHintController>(c, "NodeHintController");
 			var tooltips = Add<TooltipContainer>(c, "TooltipContainer");
 			Add<InfoPanelPModel>(c, "InfoPanelPModel");
 			Add<InfoTracksPModel>(c, "InfoTracksPModel");
@@ -38,6 +38,16 @@ namespace Host
 			// The editor's toolbar model, which the HUD, chrome and info panel read (the editor part may have made it).
 			if(p.root.GetComponentInChildren<ToolbarPModel>(true) == null) Add<ToolbarPModel>(c, "ToolbarPModel");
 
+			// The main-menu level's Menu tiles: the graphic with a world-space canvas over the cell (a hit image and the label).
+			var tileManager = p.root.GetComponentInChildren<TileManager>(true);
+			if(tileManager != null && tileManager.tileDefs != null)
+			{
+				foreach(var def in tileManager.tileDefs.definitions)
+				{
+					if(def.type == Tile.Types.Menu) def.prefab = MenuTilePrefab(p);
+				}
+			}
+
 			// Config assets.
 			dialogPModel.infoIcon = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
 			dialogPModel.warningIcon = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
@@ -47,31 +57,35 @@ namespace Host
 
 			var canvas = p.canvas.gameObject;
 			// The start-up fade.
-			View<OverlayView>(canvas, "Overlay");
+			Stretch(View<OverlayView>(canvas, "Overlay"));
 
 			// Play mode: the HUD, the play button and the next-level button.
-			var hud = View<HudView>(canvas, "Hud");
+			// Widgets sit at the screen's edges, as a HUD and toolbars do, leaving the board free for the pointer.
+			var hud = Dock(View<HudView>(canvas, "Hud"), new Vector2(0f, 1f), new Vector2(400f, 100f));
 			hud.ejectButton.gameObject.AddComponent<TooltipTrigger>();
 			hud.toolbarButton.gameObject.AddComponent<TooltipTrigger>();
-			View<PlayButtonView>(canvas, "PlayButton").gameObject.AddComponent<Button>();
-			var next = View<NextButtonView>(canvas, "NextButton");
-			next.gameObject.AddComponent<Button>();
-			next.gameObject.AddComponent<NextButtonAttractor>();
+			Dock(View<PlayButtonView>(canvas, "PlayButton"), new Vector2(0.5f, 0f), new Vector2(100f, 100f)).gameObject.AddComponent<Button>();
+			var next = Dock(View<NextButtonView>(canvas, "NextButton"), new Vector2(1f, 0f), new Vector2(100f, 100f));
+			// The pulse hint hides its own object in Awake: it sits on a child with its image.
+			var attractor = AddUi<Image>(next.gameObject, "Attractor").gameObject.AddComponent<NextButtonAttractor>();
+			attractor.duration = 1f;
+			attractor.ease = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 
 			// The editor's info panel and track select bar.
-			var info = View<InfoPanelView>(canvas, "InfoPanel");
+			var info = Dock(View<InfoPanelView>(canvas, "InfoPanel"), new Vector2(1f, 0.5f), new Vector2(300f, 600f));
 			View<InfoTracksView>(info.gameObject, "Tracks");
 			View<InfoTriggerSelectView>(info.gameObject, "TriggerSelect").prefab = Prefab<InfoTriggerButton>(p, "InfoTriggerButton", true);
 			View<InfoTriggerInputView>(info.gameObject, "TriggerInput");
 			View<InfoCountSelectView>(info.gameObject, "CountSelect").prefab = Prefab<InfoCountButton>(p, "InfoCountButton", true);
 			View<InfoShieldView>(info.gameObject, "Shield");
 			View<InfoNoteView>(info.gameObject, "Note");
-			var trackSelect = View<TrackSelectView>(canvas, "TrackSelect");
+			var trackSelect = Dock(View<TrackSelectView>(canvas, "TrackSelect"), new Vector2(0f, 0f), new Vector2(600f, 100f));
 			trackSelect.prefabTrackButton = Prefab<CadenceTrackButton>(p, "CadenceTrackButton", true).gameObject;
 
-			View<ChromeView>(canvas, "Chrome");
-			View<SongSettingsView>(canvas, "SongSettings");
-			View<MenuSettings>(canvas, "MenuSettings");
+			Dock(View<ChromeView>(canvas, "Chrome"), new Vector2(0.5f, 1f), new Vector2(600f, 80f));
+			// The song settings panel at the top-right (the music part fills it with the key signature).
+			Dock(View<SongSettingsView>(canvas, "SongSettings"), new Vector2(1f, 1f), new Vector2(300f, 400f));
+			Dock(View<MenuSettings>(canvas, "MenuSettings"), new Vector2(1f, 1f), new Vector2(100f, 100f));
 
 			// Menu, settings, dialogs.
 			var menu = View<MenuView>(canvas, "Menu");
@@ -180,14 +194,27 @@ namespace Host
 			tutorial.tooltipInGamePrefab = Engine.CreateAsset(() =>
 			{
 				var tip = UiChild(p.prefabs, "TooltipInGame");
-				tip.AddComponent<TooltipPModel>();
+				tip.AddComponent<VerticalLayoutGroup>();
+				tip.AddComponent<CanvasGroup>();
+				var view = tip.AddComponent<TooltipView>();
+				view.viewModel = tip.AddComponent<TooltipPModel>();
+				Widgets(view);
 				tip.AddComponent<TooltipActorAnchor>();
 				Add<TooltipRecycler>(tip, "Recycler");
 				return tip;
 			});
+			// The node hints (the HUD's help button): the board's definitions give each kind's hint term.
+			hints.tooltipInGamePrefab = tutorial.tooltipInGamePrefab;
+			hints.textMinCharsForMultiLine = 40f;
+			hints.tileDatabase = tileManager != null ? tileManager.tileDefs : null;
+			var nodeManager = p.root.GetComponentInChildren<NodeManager>(true);
+			hints.nodeDatabase = nodeManager != null ? nodeManager.nodeDefs : null;
 			tooltips.oneTapNode = Tooltip(canvas, "TooltipOneTapNode", "Tutorial/TutOneTapNode");
 			tooltips.oneNextLevel = Tooltip(canvas, "TooltipNextLevel", "Tutorial/TutOneNextLevel");
 			tooltips.nextSection = Tooltip(canvas, "TooltipNextSection", "Tutorial/TutNextSection");
+			// The drag lesson of the first campaign level (01 First Light): from its first node to its second.
+			tutorial.nodeIDs = new NodeIDProps { oneDragID_A = "l01-node-1", oneDragID_B = "l01-node-2" };
+			tutorial.tooltipTwoDraw = new TooltipTutConfig { textID = "Tutorial/TutTwoDragBody" };
 			tutorial.dialogOneStart = new DialogRequest { titleID = "DialogWelcome", textID = "Tutorial/TutOneIntroBody", confirmLabelID = "DialogBegin" };
 			tutorial.dialogDifficultLevels = new DialogRequest { titleID = "Warning/InfoTilte", textID = "Tutorial/TutDifficultLevels", confirmLabelID = "DialogOk" };
 		}
@@ -205,6 +232,24 @@ namespace Host
 			var view = AddUi<T>(parent, name);
 			if(widgets) Widgets(view);
 			return view;
+		}
+
+		/// <summary>Anchors a view at a point of the screen's edge (its pivot there too), with a size.</summary>
+		static T Dock<T>(T view, Vector2 anchor, Vector2 size) where T : Component
+		{
+			var rect = (RectTransform)view.transform;
+			rect.anchorMin = rect.anchorMax = rect.pivot = anchor;
+			rect.anchoredPosition = Vector2.zero;
+			rect.sizeDelta = size;
+			return view;
+		}
+
+		static void Stretch(Component view)
+		{
+			var rect = (RectTransform)view.transform;
+			rect.anchorMin = Vector2.zero;
+			rect.anchorMax = Vector2.one;
+			rect.sizeDelta = Vector2.zero;
 		}
 
 		static readonly HashSet<Type> gameWidgets = new HashSet<Type>
@@ -304,6 +349,30 @@ namespace Host
 		{
 			text.gameObject.AddComponent<Febucci.UI.TextAnimator_TMP>();
 			text.gameObject.AddComponent<Febucci.UI.TypewriterByCharacter>();
+		}
+
+		static GameObject MenuTilePrefab(Parts p)
+		{
+			return Prefab(p, "TileMenu", go =>
+			{
+				go.AddComponent<MeshRenderer>();
+				go.AddComponent<ActorMaterialSwitcher>();
+				var graphic = go.AddComponent<TileMenuGraphic>();
+				graphic.overOffset = new Vector3(0f, 0.1f, 0f);
+				// Lying flat under the top-down camera: 100 canvas units make one cell.
+				var canvas = AddUi<Canvas>(go, "Canvas");
+				canvas.renderMode = RenderMode.WorldSpace;
+				var rect = (RectTransform)canvas.transform;
+				rect.sizeDelta = new Vector2(100f, 100f);
+				rect.localScale = Vector3.one * 0.01f;
+				rect.localRotation = Quaternion.Euler(90f, 0f, 0f);
+				var button = AddUi<Image>(canvas.gameObject, "Button");
+				((RectTransform)button.transform).sizeDelta = new Vector2(100f, 100f);
+				button.gameObject.AddComponent<TileMenuGraphicHelper>().tileMenuGraphic = graphic;
+				graphic.text = AddUi<TextMeshProUGUI>(button.gameObject, "Label");
+				graphic.text.raycastTarget = false;
+				graphic.text.gameObject.AddComponent<I2.Loc.Localize>();
+			});
 		}
 
 		static GospelDB StoryDatabase()

@@ -28,6 +28,8 @@ namespace Host
 			public Camera camera;
 			public Canvas canvas;
 			public GameObject prefabs;
+			/// <summary>Links between parts, run once every part has built its objects (before placeholders and waking).</summary>
+			public readonly System.Collections.Generic.List<System.Action> links = new System.Collections.Generic.List<System.Action>();
 		}
 
 		public static void Register()
@@ -105,6 +107,7 @@ namespace Host
 			BuildOverworld(p);
 			BuildCommunity(p);
 			BuildDevTools(p);
+			foreach(var link in p.links) link();
 
 			SerializedFields.FillPlaceholders(p.root);
 			p.root.SetActive(true);

@@ -19,6 +19,52 @@ namespace Tests
 			return game;
 		}
 
+		/// <summary>A cleared board on the game scene in Play, built piece by piece through the managers, and what the walk fires.</summary>
+		sealed class Board : System.IDisposable
+		{
+			public readonly TestGame game;
+			public readonly TileManager tiles;
+			public readonly NodeManager nodes;
+			public readonly EdgeManager edges;
+			public readonly GraphManager graph;
+			public readonly List<string> fired;
+
+			public Board()
+			{
+				game = PlayLevel(out fired);
+				tiles = Main.GetManager<TileManager>();
+				nodes = Main.GetManager<NodeManager>();
+				edges = Main.GetManager<EdgeManager>();
+				graph = Main.GetManager<GraphManager>();
+				foreach(var node in nodes.Nodes.ToList()) nodes.DeleteNode(node);
+				foreach(var tile in tiles.Tiles.ToList()) tile.Destroy();
+				game.Type("frames 2");
+			}
+
+			static Vector3 World(int x, int z) { return CellEntity.TransformCellToWorldFloor(new Vector3(x, 0f, z)); }
+
+			public Tile Tile(Tile.Types type, int x, int z) { return tiles.AddTile(type, World(x, z)); }
+			public Node Node(Node.Types type, int x, int z) { return nodes.AddNode(type, World(x, z)).node; }
+			public Edge Link(IActor a, IActor b, Edge.Types kind = Edge.Types.Forward) { return edges.AddEdge(a.Hub, b.Hub, kind); }
+
+			/// <summary>Sends the sync message A (as the Sync tile's key does) and runs for the given beats; returns the fires by uid.</summary>
+			public List<string> Play(float beats, string trigger = "A")
+			{
+				fired.Clear();
+				graph.SendSyncMesssage(trigger);
+				game.Type("wait " + (beats * 60f / Main.GetManager<Metronome>().bpm).ToString(System.Globalization.CultureInfo.InvariantCulture));
+				var result = fired.ToList();
+				graph.StopWalk();
+				game.Type("frames 2");
+				return result;
+			}
+
+			/// <summary>How many times a node fired in the last play.</summary>
+			public static int Count(List<string> fires, Node node) { return fires.Count(f => f.StartsWith(node.Identity.UID + "@")); }
+
+			public void Dispose() { game.Dispose(); }
+		}
+
 		[Fact]
 		public void TheStartLevelPlaysToSolvedFromTheSyncKey()
 		{
@@ -138,6 +184,214 @@ namespace Tests
 				nodes.DeleteNode(again);
 				Assert.Null(nodes.Nodes.Find(n => n.Identity.UID == added.Identity.UID));
 				Assert.Equal(edgeCount - 1, edges.Edges.Count);
+			}
+		}
+
+		/// <summary>The beats (of 960 ticks, counted from the first fire) at which a node fired in a play.</summary>
+		static List<int> Beats(List<string> fires, Node node)
+		{
+			var ticks = fires.Select(f => int.Parse(f.Substring(f.IndexOf('@') + 1))).ToList();
+			int first = ticks.Min();
+			return fires.Where(f => f.StartsWith(node.Identity.UID + "@")).Select(f => (int.Parse(f.Substring(f.IndexOf('@') + 1)) - first + 480) / 960).ToList();
+		}
+
+		[Fact]
+		public void CountCooldownAndTimerTilesMeterTheGeneratorsBeat()
+		{
+			using(var b = new Board())
+			{
+				// A Generator fires every beat into n1; n1 feeds a Count of 3, a Cooldown of 2 and a Timer of 2, each into its own node.
+				var n1 = b.Node(Node.Types.Relay, 1, 0);
+				b.Link(b.Tile(Tile.Types.Generator, 0, 0), n1);
+				var count = b.Tile(Tile.Types.Count, 2, 0);
+				var cooldown = b.Tile(Tile.Types.Cooldown, 2, 1);
+				var timer = b.Tile(Tile.Types.Timer, 2, 2);
+				((TileCountBehaviour)count.Behaviour).SetCount(3);
+				((TileCooldownBehaviour)cooldown.Behaviour).SetCount(2);
+				((TileTimerBehaviour)timer.Behaviour).SetCount(2);
+				var afterCount = b.Node(Node.Types.Relay, 3, 0);
+				var afterCooldown = b.Node(Node.Types.Relay, 3, 1);
+				var afterTimer = b.Node(Node.Types.Relay, 3, 2);
+				b.Link(n1, count); b.Link(count, afterCount);
+				b.Link(n1, cooldown); b.Link(cooldown, afterCooldown);
+				b.Link(n1, timer); b.Link(timer, afterTimer);
+
+				var fires = b.Play(10);
+				Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, Beats(fires, n1));
+				// Count: every third pulse (pulses reach it on beats 1, 2, 3...; it fires on the 3rd and 6th, one beat on).
+				Assert.Equal(new[] { 4, 7 }, Beats(fires, afterCount));
+				// Cooldown: a pulse passes, then the tile is shut for 2 beats.
+				Assert.Equal(new[] { 2, 4, 6, 8 }, Beats(fires, afterCooldown));
+				// Timer: a pulse arms it, it fires 2 beats later (pulses while armed are dropped) and re-arms from the pulse of that beat.
+				Assert.Equal(new[] { 4, 6, 8 }, Beats(fires, afterTimer));
+				// Stop puts the tiles back to their start values.
+				Assert.Equal(3, ((TileCountBehaviour)count.Behaviour).count.Value);
+				Assert.False(((TileTimerBehaviour)timer.Behaviour).bitOn.Value);
+			}
+		}
+
+		[Fact]
+		public void AndGatesNeedTwoPulsesAtOnceXorExactlyOneAndNandRunsOnItsOwn()
+		{
+			using(var b = new Board())
+			{
+				// n1 splits into n2 and n3 (one beat each) and into n5 -> n6 (two beats): n2+n3 meet, n3+n6 miss by a beat.
+				var sync = b.Tile(Tile.Types.Sync, 0, 0);
+				var n1 = b.Node(Node.Types.Relay, 1, 0);
+				var n2 = b.Node(Node.Types.Relay, 2, 0);
+				var n3 = b.Node(Node.Types.Relay, 2, 1);
+				var n5 = b.Node(Node.Types.Relay, 2, 3);
+				var n6 = b.Node(Node.Types.Relay, 3, 3);
+				b.Link(sync, n1); b.Link(n1, n2); b.Link(n1, n3); b.Link(n1, n5); b.Link(n5, n6);
+				var andTile = b.Tile(Tile.Types.NodeAnd, 3, 0);
+				var afterAndTile = b.Node(Node.Types.Relay, 4, 0);
+				var andMissed = b.Tile(Tile.Types.NodeAnd, 4, 3);
+				var afterAndMissed = b.Node(Node.Types.Relay, 5, 3);
+				b.Link(n2, andTile); b.Link(n3, andTile); b.Link(andTile, afterAndTile);
+				b.Link(n6, andMissed); b.Link(n3, andMissed); b.Link(andMissed, afterAndMissed);
+				// The And and XOR nodes on the same inputs: And fires when both arrive, XOR only when one arrives alone.
+				var andNode = b.Node(Node.Types.And, 3, 1);
+				var xorBoth = b.Node(Node.Types.XOR, 3, 2);
+				var xorAlone = b.Node(Node.Types.XOR, 4, 2);
+				b.Link(n2, andNode); b.Link(n3, andNode);
+				b.Link(n2, xorBoth); b.Link(n3, xorBoth);
+				b.Link(n6, xorAlone); b.Link(n3, xorAlone);
+				// NAND with no inputs fires every beat on its own; fed by two pulses at once it holds.
+				var nand = b.Node(Node.Types.NAND, 6, 0);
+				var afterNand = b.Node(Node.Types.Relay, 7, 0);
+				b.Link(nand, afterNand);
+
+				var fires = b.Play(5);
+				Assert.Equal(new[] { 1 }, Beats(fires, n2));
+				Assert.Equal(new[] { 3 }, Beats(fires, afterAndTile));
+				Assert.Empty(Beats(fires, afterAndMissed));
+				Assert.Equal(new[] { 2 }, Beats(fires, andNode));
+				Assert.Empty(Beats(fires, xorBoth));
+				Assert.Equal(new[] { 2, 3 }, Beats(fires, xorAlone));
+				// NAND with no inputs: its first Mark (before a whole beat has passed) marks nothing, so its graph ends at once, as written.
+				Assert.Empty(Beats(fires, afterNand));
+			}
+		}
+
+		[Fact]
+		public void SwitchProgramStateAndReverseNodesRouteAGeneratorsPulses()
+		{
+			using(var b = new Board())
+			{
+				var n1 = b.Node(Node.Types.Relay, 1, 0);
+				b.Link(b.Tile(Tile.Types.Generator, 0, 0), n1);
+				var sw = b.Node(Node.Types.Switch, 2, 0);
+				var swA = b.Node(Node.Types.Relay, 3, 0);
+				var swB = b.Node(Node.Types.Relay, 3, 1);
+				var program = b.Node(Node.Types.Program, 2, 2);
+				var progA = b.Node(Node.Types.Relay, 3, 2);
+				var progB = b.Node(Node.Types.Relay, 3, 3);
+				var state = b.Node(Node.Types.State, 2, 4);
+				var afterState = b.Node(Node.Types.Relay, 3, 4);
+				var reverse = b.Node(Node.Types.Reverse, 2, 5);
+				var afterReverse = b.Node(Node.Types.Relay, 3, 5);
+				b.Link(n1, sw); b.Link(sw, swA); b.Link(sw, swB);
+				b.Link(n1, program); b.Link(program, progA); b.Link(program, progB);
+				b.Link(n1, state); b.Link(state, afterState);
+				b.Link(n1, reverse); b.Link(reverse, afterReverse);
+
+				var fires = b.Play(9);
+				// Switch: each pulse takes the next output in turn.
+				Assert.Equal(new[] { 2, 4, 6 }, Beats(fires, swA));
+				Assert.Equal(new[] { 3, 5, 7 }, Beats(fires, swB));
+				// Program with its limit of 1: every pulse takes the second output.
+				Assert.Empty(Beats(fires, progA));
+				Assert.Equal(new[] { 2, 3, 4, 5, 6, 7 }, Beats(fires, progB));
+				// State: the first pulse arms it, the next fires it.
+				Assert.Equal(new[] { 2, 4, 6 }, Beats(fires, state));
+				Assert.Equal(new[] { 3, 5, 7 }, Beats(fires, afterState));
+				// Reverse fed on a Forward edge (its reverse AntiForward) sends on through every output.
+				Assert.Equal(new[] { 2, 3, 4, 5, 6, 7 }, Beats(fires, afterReverse));
+			}
+		}
+
+		[Fact]
+		public void SendTriggerRelayAndKillTilesThroughTheBuses()
+		{
+			using(var b = new Board())
+			{
+				// Sync A -> n1 -> Send "B": the Sync tile keyed B starts its own walk when the pulse arrives.
+				var n1 = b.Node(Node.Types.Relay, 1, 0);
+				b.Link(b.Tile(Tile.Types.Sync, 0, 0), n1);
+				var send = b.Tile(Tile.Types.Send, 2, 0);
+				((TileSendBehaviour)send.Behaviour).Key = "B";
+				b.Link(n1, send);
+				var syncB = b.Tile(Tile.Types.Sync, 0, 3);
+				((TileSyncBehaviour)syncB.Behaviour).Key = "B";
+				var n2 = b.Node(Node.Types.Relay, 1, 3);
+				b.Link(syncB, n2);
+				// A Trigger tile fires with the sync message; a Relay tile passes the pulse on.
+				var n3 = b.Node(Node.Types.Relay, 1, 5);
+				var relay = b.Tile(Tile.Types.Relay, 2, 5);
+				var n4 = b.Node(Node.Types.Relay, 3, 5);
+				b.Link(b.Tile(Tile.Types.Trigger, 0, 5), n3); b.Link(n3, relay); b.Link(relay, n4);
+				// A Generator keeps a node busy until the Kill tile, reached from n4, stops the whole walk.
+				var busy = b.Node(Node.Types.Relay, 1, 8);
+				b.Link(b.Tile(Tile.Types.Generator, 0, 8), busy);
+				var kill = b.Tile(Tile.Types.Kill, 4, 5);
+				b.Link(n4, kill);
+				int stopped = 0;
+				b.graph.Stopped += () => stopped++;
+
+				var fires = b.Play(10);
+				Assert.Equal(new[] { 0 }, Beats(fires, n1));
+				Assert.Equal(new[] { 1 }, Beats(fires, n2));
+				Assert.Equal(new[] { 1 }, Beats(fires, n3));
+				Assert.Equal(new[] { 3 }, Beats(fires, n4));
+				// The kill lands on beat 4: the stop is dispatched with the sounds scheduled ahead, so the generator's node fires up to beat 5 and no more.
+				Assert.InRange(Beats(fires, busy).Max(), 4, 5);
+				Assert.Equal(1, stopped);
+			}
+		}
+
+		[Fact]
+		public void InfoLabelsAndMovingAndDeletingPiecesThroughTheManagers()
+		{
+			using(var b = new Board())
+			{
+				var sync = b.Tile(Tile.Types.Sync, 0, 0);
+				var n1 = b.Node(Node.Types.Relay, 1, 0);
+				var n2 = b.Node(Node.Types.Relay, 2, 0);
+				b.Link(sync, n1); b.Link(n1, n2);
+				b.game.Type("frames 2");
+
+				// Info labels: off by default, on for tiles and nodes through NodeManager.SetShowInfo.
+				Assert.False(sync.instance.infoText.gameObject.activeSelf);
+				b.nodes.SetShowInfo(true);
+				b.game.Type("frames 1");
+				Assert.True(sync.instance.infoText.gameObject.activeSelf);
+				Assert.True(n1.instance.infoLabel.gameObject.activeSelf);
+				Assert.StartsWith("Sync \nIs. " + sync.IslandID.Value + " \nTr. 0", sync.instance.infoText.text);
+				Assert.Contains("\nIs. " + n1.IslandID.Value, n1.instance.infoLabel.text);
+				b.nodes.SetShowInfo(false);
+				Assert.False(sync.instance.infoText.gameObject.activeSelf);
+
+				// Move: the node's tile goes to the free cell, carrying the node; an occupied cell is refused.
+				var tile2 = n2.Tile;
+				b.tiles.UpdateTilePos(tile2, CellEntity.TransformCellToWorldFloor(new Vector3(2f, 0f, 2f)));
+				Assert.Same(tile2, b.tiles.FindTileByCellPos(new Vector3(2f, 0f, 2f)));
+				Assert.Null(b.tiles.FindTileByCellPos(new Vector3(2f, 0f, 0f)));
+				Assert.Same(n2, b.nodes.FindNodeByCellPos(new Vector3(2f, 0f, 2f)));
+				b.tiles.UpdateTilePos(tile2, CellEntity.TransformCellToWorldFloor(new Vector3(1f, 0f, 0f)));
+				Assert.Same(tile2, b.tiles.FindTileByCellPos(new Vector3(2f, 0f, 2f)));
+				Assert.Equal(new[] { 1 }, Beats(b.Play(3), n2));
+
+				// Delete: a node goes with its edges; a tile goes with its node.
+				int edgeCount = b.edges.Edges.Count;
+				b.nodes.DeleteNode(n2);
+				b.game.Type("frames 2");
+				Assert.DoesNotContain(b.nodes.Nodes, n => ReferenceEquals(n, n2));
+				Assert.Equal(edgeCount - 1, b.edges.Edges.Count);
+				n1.Tile.Destroy();
+				b.game.Type("frames 2");
+				Assert.DoesNotContain(b.nodes.Nodes, n => ReferenceEquals(n, n1));
+				Assert.Null(b.tiles.FindTileByCellPos(new Vector3(1f, 0f, 0f)));
+				Assert.Equal(new[] { sync }, b.tiles.Tiles.Where(t => t.TileType != Tile.Types.Blank));
 			}
 		}
 

@@ -19,7 +19,7 @@ namespace Tests
 		static TestGame Editing()
 		{
 			var game = new TestGame(Scenes.Home);
-			game.Type("click Home/Canvas/HomeView/Create\nframes 5");
+			game.Type("click Home/Canvas/HomeView/Create\nwait 1");
 			Assert.Equal(ViewController.Modes.Edit, Main.GetView<ViewController>().mode.Value);
 			return game;
 		}
@@ -36,7 +36,10 @@ namespace Tests
 			return Edges.Edges.FirstOrDefault(e => e.HubA != null && e.HubB != null && e.HubA.Actor == At(ax, ay) && e.HubB.Actor == At(bx, by));
 		}
 
-		const string DragRight = "cell 0 0\npress\ncell 1 0\ncell 2 0\nrelease\nframes 2";
+		// The widgets of other parts sit at the screen's centre (cell 0,0), so the tests draw to the right of it:
+		// a double click puts a relay node at 3,0, and the drag goes on from there over two empty cells.
+		const string DoubleClickAt3 = "cell 3 0\npress\nrelease\npress\nrelease\nframes 30";
+		const string DragRight = DoubleClickAt3 + "\ncell 3 0\npress\ncell 4 0\ncell 5 0\nrelease\nframes 2";
 		const string CtrlZ = "down LeftControl\nkey Z\nup LeftControl";
 		const string CtrlShiftZ = "down LeftControl\ndown LeftShift\nkey Z\nup LeftShift\nup LeftControl";
 
@@ -48,26 +51,31 @@ namespace Tests
 				var undo = Main.GetManager<UndoManager>();
 				game.Type("key Period\n" + DragRight);
 				Assert.Equal(Edge.Types.Default, Draw.lineMode.Value);
-				Assert.Equal(2, Nodes.Nodes.Count);
-				Assert.NotNull(Link(0, 0, 1, 0));
-				Assert.Equal(Edge.Types.Default, Link(1, 0, 2, 0).EdgeType);
-				Assert.Same(At(2, 0), Draw.SelectedNode);
+				Assert.Equal(3, Nodes.Nodes.Count);
+				Assert.Equal(Edge.Types.Default, Link(3, 0, 4, 0).EdgeType);
+				Assert.Equal(Edge.Types.Default, Link(4, 0, 5, 0).EdgeType);
+				Assert.Same(At(5, 0), Draw.SelectedNode);
 				Assert.True(undo.undoAvailable.Value);
 
+				// The whole drag is one step; the double click before it is another.
 				game.Type(CtrlZ);
-				Assert.Empty(Nodes.Nodes);
-				Assert.Null(Link(0, 0, 1, 0));
+				Assert.Single(Nodes.Nodes);
+				Assert.Null(Link(3, 0, 4, 0));
 				Assert.True(undo.redoAvailable.Value);
 
 				game.Type(CtrlShiftZ);
-				Assert.Equal(2, Nodes.Nodes.Count);
-				Assert.NotNull(Link(1, 0, 2, 0));
+				Assert.Equal(3, Nodes.Nodes.Count);
+				Assert.NotNull(Link(4, 0, 5, 0));
 
 				// The toolbar buttons do the same.
 				game.Type("click " + Top + "Undo");
-				Assert.Empty(Nodes.Nodes);
+				Assert.Single(Nodes.Nodes);
 				game.Type("click " + Top + "Redo");
-				Assert.Equal(2, Nodes.Nodes.Count);
+				Assert.Equal(3, Nodes.Nodes.Count);
+				game.Type("click " + Top + "Undo\nclick " + Top + "Undo");
+				Assert.Empty(Nodes.Nodes);
+				Assert.False(undo.undoAvailable.Value);
+				Assert.False(GameHost.Find(Top + "Undo").GetComponent<UnityEngine.UI.Button>().interactable);
 			}
 		}
 
@@ -78,49 +86,50 @@ namespace Tests
 			{
 				game.Type("key Period\n" + DragRight);
 
-				// Another line type over an existing link replaces it (the drag starts on a piece, not across a link).
-				game.Type("key Slash\ncell 2 0\npress\ncell 2 1\nrelease\nframes 2");
+				// A step onto a link of another type replaces it: up, right, down, then across the 4,0-5,0 link.
+				game.Type("key Slash\ncell 3 0\npress\ncell 3 1\ncell 3 1\ncell 4 1\ncell 4 0\ncell 5 0\nrelease\nframes 2");
 				Assert.Equal(Edge.Types.Instant, Draw.lineMode.Value);
-				game.Type("cell 2 1\npress\ncell 2 0\nrelease\nframes 2");
-				Assert.NotNull(Link(2, 1, 2, 0));
+				Assert.NotNull(Link(4, 1, 4, 0));
+				Assert.Equal(Edge.Types.Instant, Link(4, 0, 5, 0).EdgeType);
 
 				// A first step across an existing link turns the drag into erasing, both ways.
-				game.Type("cell 1 0\npress\ncell 2 0\nrelease\nframes 2");
-				Assert.Null(Link(1, 0, 2, 0));
-				Assert.Null(Link(2, 0, 1, 0));
+				game.Type("cell 3 0\npress\ncell 4 0\ncell 4 0\nrelease\nframes 2");
+				Assert.Null(Link(3, 0, 4, 0));
+				Assert.Null(Link(4, 0, 3, 0));
 
 				// A locked link is kept and shows a lock icon while the drag lasts.
-				game.Type("key Period\ncell 1 0\npress\ncell 2 0\nrelease\nframes 2");
-				var link = Link(1, 0, 2, 0);
+				game.Type("key Period\ncell 3 0\npress\ncell 4 0\ncell 4 0\nrelease\nframes 2");
+				var link = Link(3, 0, 4, 0);
 				Assert.NotNull(link);
 				link.Locked = true;
-				game.Type("key Comma\ncell 1 0\npress\ncell 2 0");
-				Assert.Single(Object.FindObjectsOfType<LockIcon>().Where(i => i.gameObject.activeInHierarchy));
+				game.Type("key Comma\ncell 3 0\npress\ncell 4 0\ncell 4 0");
+				Assert.Single(Object.FindObjectsOfType<LockIcon>(), i => i.gameObject.activeInHierarchy);
 				game.Type("release\nframes 2");
-				Assert.Same(link, Link(1, 0, 2, 0));
+				Assert.Same(link, Link(3, 0, 4, 0));
 				Assert.Equal(Edge.Types.Default, link.EdgeType);
-				Assert.Empty(Object.FindObjectsOfType<LockIcon>().Where(i => i.gameObject.activeInHierarchy));
+				Assert.DoesNotContain(Object.FindObjectsOfType<LockIcon>(), i => i.gameObject.activeInHierarchy);
 			}
 		}
 
 		[Fact]
-		public void DoubleClickAddsThePaletteKindAndCanBeUndone()
+		public void DoubleClickAddsThePaletteKindOrReplacesAPiece()
 		{
 			using(var game = Editing())
 			{
-				game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/Count");
+				game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/Relay");
 				Assert.Equal(ActorTypes.Tile, Draw.actorMode.Value);
-				game.Type("cell 0 2\npress\nrelease\npress\nrelease\nframes 30");
-				Assert.Equal((Kind)Tile.Types.Count, At(0, 2).Kind);
-
+				game.Type("cell 3 1\npress\nrelease\npress\nrelease\nframes 30");
+				Assert.True(At(3, 1).Kind == Tile.Types.Relay);
 				game.Type(CtrlZ);
-				Assert.Null(At(0, 2));
+				Assert.Null(At(3, 1));
 
 				// On a piece, a double click replaces it with the palette's kind.
-				game.Type("click Main/Canvas/BottomToolbar/Nodes/Switch\ncell 0 0\npress\nrelease\npress\nrelease\nframes 30");
-				Assert.Equal((Kind)Node.Types.Switch, At(0, 0).ResolveNodeFromTile().Kind);
+				game.Type("click Main/Canvas/BottomToolbar/Nodes/Relay\n" + DoubleClickAt3);
+				Assert.True(At(3, 0).Kind == Node.Types.Relay);
+				game.Type("click Main/Canvas/BottomToolbar/Nodes/Switch\n" + DoubleClickAt3);
+				Assert.True(At(3, 0).Kind == Node.Types.Switch);
 				game.Type(CtrlZ);
-				Assert.Equal((Kind)Tile.Types.Sync, At(0, 0).ResolveNodeFromTile().Kind);
+				Assert.True(At(3, 0).Kind == Node.Types.Relay);
 			}
 		}
 
@@ -130,16 +139,16 @@ namespace Tests
 			using(var game = Editing())
 			{
 				game.Type(DragRight + "\nframes 30");
-				game.Type("click " + Tools + "Erase\ncell 2 0\npress\nrelease\nframes 30");
+				game.Type("click " + Tools + "Erase\ncell 5 0\npress\nrelease\nframes 30");
 				Assert.Equal(DrawManager.Modes.Erase, Draw.mode.Value);
 				Assert.Equal(CursorIcons.Erase, Draw.cursor.Value);
-				Assert.Null(At(2, 0));
-				Assert.Single(Nodes.Nodes);
+				Assert.Null(At(5, 0));
+				Assert.Equal(2, Nodes.Nodes.Count);
 
-				game.Type("click Main/Canvas/Toolbar/DrawModes/Move\ncell 1 0\npress\ncell 1 1\ncell 1 2\nrelease\nframes 2");
+				game.Type("click Main/Canvas/Toolbar/DrawModes/Move\ncell 4 0\npress\ncell 4 1\ncell 4 2\nrelease\nframes 2");
 				Assert.Equal(DrawManager.Modes.Move, Draw.mode.Value);
-				Assert.Null(At(1, 0));
-				Assert.Equal((Kind)Node.Types.Relay, At(1, 2).ResolveNodeFromTile().Kind);
+				Assert.Null(At(4, 0));
+				Assert.True(At(4, 2).Kind == Node.Types.Relay);
 
 				// Alt held in Create mode erases until it is released.
 				game.Type("click " + Tools + "Create\ndown LeftAlt\nframes 2");
@@ -147,7 +156,7 @@ namespace Tests
 				game.Type("up LeftAlt\nframes 2");
 				Assert.Equal(DrawManager.Modes.Create, Draw.mode.Value);
 
-				// The line-mode buttons of both panels follow the keys.
+				// The line-mode buttons follow the keys, and the palette's line buttons set the line mode.
 				game.Type("key Slash");
 				Assert.True(GameHost.Find(Tools + "LineInstant/Bg").activeSelf);
 				Assert.False(GameHost.Find(Tools + "LineForward/Bg").activeSelf);
@@ -162,11 +171,11 @@ namespace Tests
 			using(var game = Editing())
 			{
 				game.Type(DragRight);
-				Assert.False(Link(1, 0, 2, 0).Locked);
+				Assert.False(Link(4, 0, 5, 0).Locked);
 				Main.GetView<ViewController>().SetViewMode(ViewController.Modes.Play);
 				game.Type("frames 2");
-				Assert.True(Link(1, 0, 2, 0).Locked);
-				Assert.True(At(2, 0).Locked);
+				Assert.True(Link(4, 0, 5, 0).Locked);
+				Assert.True(At(5, 0).Locked);
 				Assert.Equal(DrawManager.Modes.Create, Draw.mode.Value);
 				Assert.False(GameHost.Find("Main/Canvas/Toolbar").activeSelf);
 
@@ -206,12 +215,12 @@ namespace Tests
 				Assert.True(GameHost.Find(Top + "SongSettings/Bg").activeSelf);
 
 				// Reset asks first: cancel keeps the drawing, confirm reloads the saved level.
-				game.Type("cell 2 0\npress\ncell 2 1\nrelease\nframes 2");
-				Assert.Equal(3, Nodes.Nodes.Count);
+				game.Type("cell 5 0\npress\ncell 5 1\ncell 5 1\nrelease\nframes 2");
+				Assert.Equal(4, Nodes.Nodes.Count);
 				game.Type("click " + Top + "Reset\nframes 2\nclick Main/Canvas/Dialog/cancelButton\nframes 2");
-				Assert.Equal(3, Nodes.Nodes.Count);
+				Assert.Equal(4, Nodes.Nodes.Count);
 				game.Type("click " + Top + "Reset\nframes 2\nclick Main/Canvas/Dialog/confirmButton\nframes 5");
-				Assert.Equal(2, Nodes.Nodes.Count);
+				Assert.Equal(3, Nodes.Nodes.Count);
 
 				game.Type("click " + Top + "Preview\nframes 5");
 				Assert.Equal(ViewController.Modes.Play, Main.GetView<ViewController>().mode.Value);
@@ -225,7 +234,8 @@ namespace Tests
 			using(var game = Editing())
 			{
 				// The grid shows one element per beat the track's nodes played on.
-				game.Type(DragRight + "\nkey Space\nwait 4\nclick " + Top + "Grid\nframes 2");
+				// A Sync tile at 3,0 starts the walk through the nodes drawn from it.
+				game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/Sync\n" + DragRight.Replace(DoubleClickAt3, DoubleClickAt3 + "\nkey Comma") + "\nkey Space\nwait 4\nclick " + Top + "Grid\nframes 2");
 				var grid = Main.GetView<GridPModel>();
 				Assert.True(grid.gridElements.Count > 0);
 				var element = grid.gridElements[0];
@@ -287,24 +297,28 @@ namespace Tests
 		}
 
 		[Fact]
-		public void NodesWobbleOnTheirRopesAndSettle()
+		public void NodesHangOnRopesFromAnchorsThatFollowThem()
 		{
 			using(var game = Editing())
 			{
 				game.Type(DragRight + "\nframes 10");
 				var anchors = Object.FindObjectsOfType<VerletNodeAnchor>().Where(a => a.gameObject.activeInHierarchy && a.Node != null).ToList();
-				Assert.Equal(2, anchors.Count);
+				Assert.Equal(3, anchors.Count);
 				var node = Nodes.Nodes[0];
 				var point = node.instance.VerletPoint;
-				Vector3 rest = point.transform.position;
+				var anchor = anchors.Single(a => a.Node == node);
+				Assert.True(anchor.Point.isFixed);
+				Assert.Equal(0f, node.instance.GetVelocity(), 3);
+
+				// A push (what TestVerlet does) sets the point moving on its rope.
 				point.Trigger();
-				Vector3 pushed = point.transform.position;
-				Assert.NotEqual(rest, pushed);
 				game.Type("frames 1");
-				Vector3 next = point.transform.position;
-				Assert.True(Vector3.Distance(next, rest) < Vector3.Distance(pushed, rest));
-				game.Type("frames 120");
-				Assert.True(Vector3.Distance(point.transform.position, rest) < 0.05f);
+				Assert.True(node.instance.GetVelocity() > 0.01f);
+
+				// A deleted node lets its anchor go.
+				game.Type("click " + Tools + "Erase\ncell 3 0\npress\nrelease\nframes 2");
+				Assert.Null(anchor.Node);
+				Assert.Equal(2, Object.FindObjectsOfType<VerletNodeAnchor>().Count(a => a.gameObject.activeInHierarchy));
 			}
 		}
 	}

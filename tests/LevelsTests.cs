@@ -14,6 +14,7 @@ namespace Tests
 		const string Play = "frames 2";
 		const string OpenBrowser = "click Main/Canvas/LevelLabel";
 		const string Confirm = "frames 2\nclick Main/Canvas/Dialog/confirmButton\nframes 2";
+		const string OpenSettings = "key Escape\nframes 2\nclick Main/Canvas/Menu/menuBtns/settingsBtn\nframes 2";
 
 		static LevelManager Levels { get { return Main.GetManager<LevelManager>(); } }
 		static UserData User { get { return Main.GetManager<UserManager>().CurrentUser; } }
@@ -63,7 +64,9 @@ namespace Tests
 				Assert.True(Main.GetManager<ProgressManager>().Initialized);
 				Assert.Equal(new[] { "01 First Light", "02 Three Steps", "03 The Fork", "04 Far Shore" },
 					Levels.LevelsCampaign.levels.ConvertAll(h => h.name));
-				Assert.Equal("87d365eb4082caa8fb7087cb9e3e8a89", Levels.LevelsCampaign.levels[0].md5);
+				var index = Newtonsoft.Json.JsonConvert.DeserializeObject<List<LevelHash>>(
+					File.ReadAllText(Path.Combine(UnityEngine.Application.streamingAssetsPath, "Data", "Levels", "index.txt")));
+				Assert.Equal(index.ConvertAll(h => h.hash), Levels.LevelsCampaign.levels.ConvertAll(h => h.md5));
 				Assert.Equal(2, Main.GetManager<ProgressManager>().GraphCount);
 			}
 		}
@@ -122,7 +125,7 @@ namespace Tests
 
 				game.Type(OpenBrowser + "\nclick Main/Canvas/Levels/Buttons/SaveAs\nframes 2");
 				string copy = Levels.CurrentLevel.name;
-				Assert.StartsWith("Blue Meadow ", copy);
+				Assert.Equal("Blue Meadow copy", copy);
 				Assert.True(File.Exists(Path.Combine(folder, copy + ".cdl")));
 				string list = game.Type(OpenBrowser + "\ntext Main/Canvas/Levels/List");
 				Assert.Contains("1. " + copy, list);
@@ -164,7 +167,8 @@ namespace Tests
 		{
 			using(var game = Start(ViewController.Modes.Play))
 			{
-				game.Type(Play + "\nkey Space\nwait 8");
+				Assert.Contains("LevelLabel/Name/Text: 01 First Light", game.Type(Play + "\ntext Main/Canvas/LevelLabel"));
+				game.Type("key Space\nwait 8");
 				var progress = Main.GetManager<ProgressManager>();
 				var first = Levels.LevelsCampaign.levels[0];
 				var second = Levels.LevelsCampaign.levels[1];
@@ -177,17 +181,17 @@ namespace Tests
 				string saved = File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_PATH"), "Data", "Saves", User.metaData.uid, User.metaData.uid + ".txt"));
 				Assert.Contains("\"md5\":\"" + first.md5 + "\",\"completed\":true", saved);
 
-				ProgressManager.NextLevelResult next;
-				Assert.True(Levels.NextLevel(out next));
-				Assert.Equal(ProgressManager.NextLevelType.Lvl, next.type);
+				// The next-level button loads the next campaign level; the toolbar's level label follows.
+				string label = game.Type("click Main/Canvas/NextButton\nframes 2\ntext Main/Canvas/LevelLabel");
 				Assert.Equal("02 Three Steps", Levels.CurrentLevel.name);
+				Assert.Contains("LevelLabel/Name/Text: 02 Three Steps", label);
 
-				// The settings screen's reset and unlock all.
-				progress.ResetAllLevels();
+				// The settings screen's reset and unlock all, each behind its confirm.
+				game.Type(OpenSettings + "\nclick Main/Canvas/Settings/SectionProgress/resetProgress\n" + Confirm);
 				Assert.False(User.progress.HasCompletedLevel(first.md5));
 				Assert.True(progress.IsLocked(second));
 				Assert.False(progress.DoesUserHaveProgress());
-				progress.SetUnlockAllLevels(true);
+				game.Type(OpenSettings + "\nclick Main/Canvas/Settings/SectionProgress/unlockAll\n" + Confirm);
 				Assert.False(progress.IsLocked(Levels.LevelsCampaign.levels[3]));
 				progress.SetHasSeenEndGame();
 				progress.SetHasUserSeenNextSection(true);
@@ -206,6 +210,12 @@ namespace Tests
 				game.Type(Play);
 				var progress = Main.GetManager<ProgressManager>();
 				var campaign = Levels.LevelsCampaign.levels;
+				// A changed campaign folder is read again with its hashes (as after a save into it).
+				string md5 = campaign[2].md5;
+				Levels.LevelsCampaign.Invalidate();
+				game.Type("frames 1");
+				Assert.Equal(md5, campaign[2].md5);
+				Assert.NotEmpty(md5);
 				// 03 ends the first section; 04 opens the next one through the MapMeta link once 03 is done
 				// (as LevelManager.CompleteLevel records it).
 				Levels.Load(campaign[2]);

@@ -10,13 +10,33 @@ namespace Tests
 		// Level 01 "First Light": Sync -> n1 (60) -> n2 (64) -> Out, 90 bpm, C major, one HELM track (slot 0).
 		static TestGame PlayFirstLevel()
 		{
-			// Identity's uid lookup is static and outlives Engine.Reset; a level loaded by an earlier game in this
-			// process would clash with itself (the lead is asked to clear it in TestGame).
-			var lookup = typeof(Identity).GetField("lookup", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
-			((System.Collections.IDictionary)lookup.GetValue(null)).Clear();
 			var game = new TestGame(Scenes.Home);
 			game.Type("click Home/Canvas/HomeView/Play\nframes 10");
 			return game;
+		}
+
+		// The editor on a new level (a Sync tile at 0,0), as the home screen's Create button opens it.
+		static TestGame CreateLevel()
+		{
+			var game = new TestGame(Scenes.Home);
+			game.Type("click Home/Canvas/HomeView/Create\nframes 10");
+			return game;
+		}
+
+		// The mixer opened from the editor's top bar, with CX7 added on channel 2 (track 1).
+		static string AddCX7OnChannel2(TestGame game)
+		{
+			game.Type("click Main/Canvas/Toolbar/Top/Mixer\nframes 2");
+			return game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select\nclick Main/Canvas/Mixer/AddNew/CX7");
+		}
+
+		// The pointer put on the middle of a UI element, as a player would.
+		static string PointAt(string path)
+		{
+			var corners = new Vector3[4];
+			((RectTransform)GameHost.Find(path).transform).GetWorldCorners(corners);
+			var centre = (corners[0] + corners[2]) / 2f;
+			return $"mouse {centre.x} {centre.y}";
 		}
 
 		static Node[] TrackNodes(int trackID)
@@ -72,20 +92,19 @@ namespace Tests
 		[Fact]
 		public void TheTempoSliderRoundsSnapsWithShiftAndSetsTheDelay()
 		{
-			using(var game = new TestGame(Scenes.Home))
+			using(var game = CreateLevel())
 			{
-				// The tool palette with the tempo slider shows while editing.
-				game.Type("click Home/Canvas/HomeView/Create\nframes 10");
-				// The slider spans 40..220 over 360 px from x=60: x=240 is 130 bpm, x=245 is 132.5.
-				string set = game.Type("mouse 240 55\npress\nrelease");
+				// The tool palette's tempo slider, at the bottom-right while editing, spans 40..220 over 360 px
+				// from x=1520: x=1700 is 130 bpm, x=1705 is 132.5.
+				string set = game.Type("mouse 1700 45\npress\nrelease");
 				Assert.Contains("[helm] bpm = 130", set);
 				Assert.Contains("[mixer] DelayTime = 461.539", set);
 				Assert.Equal("130", game.Type("text Main/Canvas/Tempo").Split(": ").Last().Trim());
-				game.Type("mouse 246 55\npress\nrelease");
+				game.Type("mouse 1706 45\npress\nrelease");
 				Assert.Equal(133f, Main.GetManager<AudioManager>().BPM);
-				game.Type("down LeftShift\nmouse 245 55\npress\nrelease\nup LeftShift");
+				game.Type("down LeftShift\nmouse 1705 45\npress\nrelease\nup LeftShift");
 				Assert.Equal(130f, Main.GetManager<AudioManager>().BPM);
-				game.Type("down LeftControl\nmouse 245 55\npress\nrelease\nup LeftControl");
+				game.Type("down LeftControl\nmouse 1705 45\npress\nrelease\nup LeftControl");
 				Assert.Equal(132.5f, Main.GetManager<AudioManager>().BPM);
 			}
 		}
@@ -93,37 +112,48 @@ namespace Tests
 		[Fact]
 		public void KeySignatureButtonsRepitchTheNodesAndNewNotesComeFromTheKey()
 		{
-			using(var game = PlayFirstLevel())
+			using(var game = CreateLevel())
 			{
 				var tone = Main.GetManager<ToneManager>();
-				Assert.Equal(new[] { 60, 64 }, TrackNodes(0).Select(n => n.GetNote()).OrderBy(x => x));
-				game.Type("click Main/Canvas/KeySig/D");
-				Assert.Equal("D", tone.key.Value);
-				Assert.Equal(new[] { 62, 66 }, TrackNodes(0).Select(n => n.GetNote()).OrderBy(x => x));
-				game.Type("click Main/Canvas/KeySig/Minor");
-				Assert.Equal("Dm", tone.key.Value);
-				Assert.Equal(new[] { 62, 65 }, TrackNodes(0).Select(n => n.GetNote()).OrderBy(x => x));
+				// The song settings panel (top bar) holds the key buttons. In C major, a relay node drawn by a double
+				// click on an empty cell gets a note of the key.
+				game.Type("click Main/Canvas/Toolbar/Top/SongSettings\nclick Main/Canvas/SongSettings/KeySig/C\nclick Main/Canvas/SongSettings/KeySig/Major");
+				game.Type("cell 3 0\npress\nrelease\npress\nrelease\nframes 30");
+				int[] before = TrackNodes(0).Where(n => n.NodeType == Node.Types.Relay).Select(n => n.GetNote()).ToArray();
+				Assert.NotEmpty(before);
+				Assert.All(before, n => Assert.Contains(n % 12, new[] { 0, 2, 4, 5, 7, 9, 11 }));
 
-				// A new note is in D minor and in the playable range.
-				var track = Main.GetManager<TrackManager>().FindTrackByID(0);
+				// Hovering and pressing a key button sounds.
+				string hover = game.Type(PointAt("Main/Canvas/SongSettings/KeySig/D") + "\nframes 2\npress\nrelease\nframes 2");
+				Assert.Contains("[audio] play sfx_ItemOver", hover);
+				Assert.Contains("[audio] play sfx_Acknowledgement1", hover);
+				Assert.Equal("D", tone.key.Value);
+				Assert.Equal(before.Select(n => n + 2), TrackNodes(0).Where(n => n.NodeType == Node.Types.Relay).Select(n => n.GetNote()));
+				game.Type("click Main/Canvas/SongSettings/KeySig/Minor");
+				Assert.Equal("Dm", tone.key.Value);
+
+				// Notes, old and new, are in D minor and in the playable range.
 				int[] dMinor = { 2, 4, 5, 7, 9, 10, 0 };
+				Assert.All(TrackNodes(0).Where(n => n.NodeType == Node.Types.Relay), n => Assert.Contains(n.GetNote() % 12, dMinor));
+				var track = Main.GetManager<TrackManager>().FindTrackByID(0);
 				for(int i = 0; i < 20; i++)
 				{
 					int note = tone.GetRandomNote(track);
 					Assert.InRange(note, ToneManager.RANGE_MIN, ToneManager.RANGE_MAX);
 					Assert.Contains(note % 12, dMinor);
 				}
+				// Closed, the panel no longer takes the pointer.
+				game.Type("click Main/Canvas/Toolbar/Top/SongSettings");
+				Assert.False(GameHost.Find("Main/Canvas/SongSettings").activeSelf);
 			}
 		}
 
 		[Fact]
 		public void AMixerTrackWithAChosenPresetIsSavedWithTheLevelAndComesBack()
 		{
-			using(var game = PlayFirstLevel())
+			using(var game = CreateLevel())
 			{
-				Main.GetView<MixerPModel>().SetVisible(true);
-				game.Type("frames 2");
-				string added = game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select\nclick Main/Canvas/Mixer/AddNew/CX7");
+				string added = AddCX7OnChannel2(game);
 				Assert.Contains("Adding new track in track 1 as CX7", added);
 				Assert.Contains("-midich = 2", added);
 				var tracks = Main.GetManager<TrackManager>();
@@ -146,16 +176,10 @@ namespace Tests
 				Assert.Equal("Bright Pluck.txt", cx7.Instrument.SelectedItem.uid);
 				Assert.Contains("-cutoff = ", chosen);
 
-				// Solo mutes the others through the mixer.
-				string solo = game.Type("click Main/Canvas/Mixer/Channels/Channel1/Active/Solo");
-				Assert.True(cx7.soloed.Value);
-				Assert.Contains("[mixer] Vol_0 = -80", solo);
-
-				// Save, then load the level again: the CX7 track and its preset come back.
+				// Save from the top bar, then load the level again: the CX7 track and its preset come back.
+				game.Type("click Main/Canvas/Toolbar/Top/Save\nframes 2");
 				var levels = Main.GetManager<LevelManager>();
-				var level = levels.CurrentLevel;
-				levels.Save(level);
-				levels.Load(level);
+				levels.Load(levels.CurrentLevel);
 				game.Type("frames 2");
 				var back = tracks.FindTrackByID(1);
 				Assert.NotNull(back);
@@ -163,6 +187,146 @@ namespace Tests
 				Assert.Equal("Bright Pluck.txt", back.Instrument.SelectedItem.uid);
 				Assert.Equal(EnsembleManager.ModuleTypes.HELM, tracks.FindTrackByID(0).Instrument.ModuleType);
 			}
+		}
+
+		[Fact]
+		public void MixerSoloMuteAndDeleteAct()
+		{
+			using(var game = CreateLevel())
+			{
+				AddCX7OnChannel2(game);
+				var tracks = Main.GetManager<TrackManager>();
+				var cx7 = tracks.FindTrackByID(1);
+				// Hover and press on an add-instrument button sound; the close button has its own clips.
+				Assert.Contains("[audio] play sfx_ItemOver", game.Type("click Main/Canvas/Mixer/Channels/Channel2/Select\nframes 2\n" + PointAt("Main/Canvas/Mixer/AddNew/CX7") + "\nframes 2"));
+				Assert.Contains("[audio] play ui_over", game.Type(PointAt("Main/Canvas/Mixer/Close") + "\nframes 2"));
+				game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select");
+
+				// Solo mutes the others through the mixer; again, it lets them back.
+				string solo = game.Type("click Main/Canvas/Mixer/Channels/Channel1/Active/Solo");
+				Assert.True(cx7.soloed.Value);
+				Assert.Contains("[mixer] Vol_0 = -80", solo);
+				string unsolo = game.Type("click Main/Canvas/Mixer/Channels/Channel1/Active/Solo");
+				Assert.False(cx7.soloed.Value);
+				Assert.Contains("[mixer] Vol_0 = 0", unsolo);
+				string mute = game.Type("click Main/Canvas/Mixer/Channels/Channel0/Active/Mute");
+				Assert.Contains("[mixer] Vol_0 = -80", mute);
+				Assert.DoesNotContain("Vol_1 = -80", mute);
+
+				// Deleting the selected channel's track frees its channel: the row shows its add button again.
+				Main.GetView<MixerPModel>().DeleteInstrument();
+				game.Type("frames 2");
+				Assert.Null(tracks.FindTrackByID(1));
+				Assert.True(GameHost.Find("Main/Canvas/Mixer/Channels/Channel1/Add").activeInHierarchy);
+				Assert.Equal(EnsembleManager.ModuleTypes.HELM, tracks.FindTrackByID(0).Instrument.ModuleType);
+			}
+		}
+
+		[Fact]
+		public void TheXYPadDrivesTheSelectedCX7sFilter()
+		{
+			using(var game = CreateLevel())
+			{
+				AddCX7OnChannel2(game);
+				// Nothing in the game's own code selects the XY state yet; the toolbar model is asked as a button would.
+				string shown = game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select\nframes 1");
+				Main.GetView<ToolbarPModel>().SetSelection(ToolbarPModel.ToolbarStates.XY);
+				shown = game.Type("frames 2");
+				var panel = GameHost.Find("Main/Canvas/XYPanel").GetComponent<XYPanel>();
+				Assert.True(panel.gameObject.activeInHierarchy);
+				Assert.False(GameHost.Find("Main/Canvas/Mixer").activeSelf);
+				Assert.Equal("cutoff", panel.Binding.xAxis.id);
+				Assert.Equal("Gentle Giant.txt", Main.GetManager<TrackManager>().FindTrackByID(1).Instrument.SelectedItem.uid);
+
+				// Drag the thumb past the pad's top-right corner.
+				var pad = new Vector3[4];
+				panel.pad.GetWorldCorners(pad);
+				string dragged = game.Type(PointAt("Main/Canvas/XYPanel/Pad/Thumb") + $"\npress\nmouse {pad[2].x - 50} {pad[2].y - 50}\nmouse {pad[2].x + 10} {pad[2].y + 10}\nrelease");
+				Assert.Contains("[pd] 1001-cutoff = 1", dragged);
+				Assert.Contains("[pd] 1001-resonance = 1", dragged);
+				Assert.Equal(new Vector2(1f, 1f), panel.Value);
+			}
+		}
+
+		[Fact]
+		public void SnapshotsFollowTheViewModeAndVolumesComeFromSettingsAndTheProfile()
+		{
+			string data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "music-" + System.Guid.NewGuid().ToString("N"));
+			System.IO.Directory.CreateDirectory(data);
+			try
+			{
+				ViewController.VIEW_MODE = ViewController.Modes.Overworld;
+				using(var game = new TestGame(Scenes.Game, data))
+				{
+					game.Type("frames 10");
+					Assert.Contains("[mixer] snapshot Intro", game.Output);
+					Assert.Contains("[mixer] VolSFX = 0", game.Output);
+					int before = game.Output.Length;
+					Main.GetView<ViewController>().SetViewMode(ViewController.Modes.Edit, true);
+					Assert.Contains("[mixer] snapshot Play", game.Output.Substring(before));
+
+					// The settings' SFX slider sets the mixer at once and the profile on close.
+					game.Type("key Escape\nclick Main/Canvas/Menu/menuBtns/settingsBtn");
+					before = game.Output.Length;
+					GameHost.Find("Main/Canvas/Settings/SectionAudio/sliderSfx").GetComponent<UnityEngine.UI.Slider>().value = 0.25f;
+					Assert.Matches(@"\[mixer\] VolSFX = -\d", game.Output.Substring(before));
+					game.Type("click Main/Canvas/Settings/closeButton\nframes 10");
+				}
+				// On the next start the profile's volume reaches the mixer.
+				using(var game = new TestGame(Scenes.Game, data))
+				{
+					game.Type("frames 10");
+					Assert.Matches(@"\[mixer\] VolSFX = -\d", game.Output);
+				}
+			}
+			finally
+			{
+				System.IO.Directory.Delete(data, true);
+			}
+		}
+
+		[Fact]
+		public void TheMusicsVisualEffectsRun()
+		{
+			using(var game = PlayFirstLevel())
+			{
+				var fx = Main.GetManager<FxManager>();
+				var node = TrackNodes(0).First();
+				fx.PlayShortCircuit(node.WorldPosition);
+				fx.PlayPulseDeath(node.WorldPosition);
+				fx.PlayNodeShatter(node.WorldPosition, Node.Types.State);
+				game.Type("wait 0.5");
+				Assert.Equal(270, Emitted(fx.pulseShortCircuit));
+				Assert.Equal(75, Emitted(fx.pulseDeath));
+				Assert.InRange(Emitted(fx.nodeDebrisParticles), 6, 10);
+
+				// Standing waves anchored to a node grow in, turn and follow it.
+				var waves = Object.Instantiate(Main.GetManager<NodeManager>().prefabStandingWaves).GetComponent<StandingWaves>();
+				waves.Node = node;
+				game.Type("wait 0.5");
+				Assert.Equal(1f, waves.transform.localScale.x, 2);
+				Assert.Equal(node.WorldPosition + new Vector3(0f, 0.2f, 0f), waves.transform.position);
+				Assert.NotEqual(Quaternion.identity, waves.waveA.transform.localRotation);
+
+				// A track's glyph shows its instrument; the backdrop bobs.
+				var glyph = GameHost.Find("Main/Scene/TrackGlyphs/Glyph1").GetComponent<TrackInstanceGlyph>();
+				var tracks = Main.GetManager<TrackManager>();
+				tracks.AddTrack(EnsembleManager.ModuleTypes.BOB, 1);
+				glyph.SetTrack(tracks.FindTrackByID(1));
+				tracks.AddTrack(EnsembleManager.ModuleTypes.CX7, 1);
+				game.Type("frames 2");
+				Assert.Same(glyph.spriteSynth, glyph.GetComponent<SpriteRenderer>().sprite);
+				var backdrop = GameHost.Find("Main/Scene/Backdrop").transform;
+				float y = backdrop.position.y;
+				game.Type("wait 1");
+				Assert.NotEqual(y, backdrop.position.y);
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		static int Emitted(ParticleSystem system)
+		{
+			return (int)typeof(ParticleSystem).GetField("emittedCount", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(system);
 		}
 	}
 }

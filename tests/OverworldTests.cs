@@ -14,24 +14,15 @@ namespace Tests
 		readonly ITestOutputHelper log;
 		public OverworldTests(ITestOutputHelper log) { this.log = log; }
 
-		// Starts the game scene in the given view mode (and build flags), restoring the static flags afterwards.
+		// Starts the game scene in the given view mode (and build flags); TestGame puts the static flags back afterwards.
 		static void WithGame(ViewController.Modes mode, Action<TestGame> body, bool mobile = false, bool exhibit = false)
 		{
 			ViewController.VIEW_MODE = mode;
 			Main.isMobile = mobile;
 			Main.exhibitMode = exhibit;
-			try
+			using(var game = new TestGame(Scenes.Game))
 			{
-				using(var game = new TestGame(Scenes.Game))
-				{
-					body(game);
-				}
-			}
-			finally
-			{
-				ViewController.VIEW_MODE = ViewController.Modes.Intro;
-				Main.isMobile = false;
-				Main.exhibitMode = false;
+				body(game);
 			}
 		}
 
@@ -62,45 +53,47 @@ namespace Tests
 		[Fact]
 		public void HomeSplashFadesOnceAndItsButtonsLeadIntoEachMode()
 		{
-			HomeSplashScreen.seen = false;
-			ViewController.VIEW_MODE = ViewController.Modes.Intro;
-			try
+			using(var game = new TestGame(Scenes.Home))
 			{
-				using(var game = new TestGame(Scenes.Home))
+				Assert.Contains("Splash [CanvasGroup, HomeSplashScreen]", game.Type("tree Home/Canvas"));
+				game.Type("wait 2.5");
+				Assert.DoesNotContain("Splash", game.Type("tree Home/Canvas"));
+				Assert.True(HomeSplashScreen.seen);
+
+				var output = game.Type("click Home/Canvas/HomeView/Play\nframes 5");
+				Assert.Contains("Play Triggered", output);
+				Assert.Equal(ViewController.Modes.Play, Main.GetView<ViewController>().mode.Value);
+				Assert.Equal("01 First Light", Main.GetManager<LevelManager>().CurrentLevel.name);
+				Assert.Null(Object.FindObjectOfType<HomeView>());
+				Assert.Contains("SteamService [SteamService]", game.Type("tree Persistent"));
+				Assert.NotNull(Persistent.GetPersistent<WebSerivce>());
+
+				// On to the map: the Escape menu's jump to level, then its way to the main menu, whose Play tile opens the map again.
+				output = game.Type("key Escape\nframes 5\nclick Main/Canvas/Menu/menuBtns/jumpLevelBtn\nframes 30");
+				Assert.DoesNotContain("Exception", output);
+				Assert.Equal(ViewController.Modes.Overworld, ViewController.VIEW_MODE);
+				Assert.True(Main.GetManager<LevelManager>().IsCurrentLevelOverworld);
+				game.Type("key Escape\nframes 5\nclick Main/Canvas/Menu/menuBtns/exitBtn\nframes 30");
+				Assert.Equal(ViewController.Modes.Intro, ViewController.VIEW_MODE);
+				game.Type("cell -2 0\npress\nrelease\nframes 30");
+				Assert.Equal(ViewController.Modes.Overworld, ViewController.VIEW_MODE);
+				Assert.True(Main.GetManager<LevelManager>().IsCurrentLevelOverworld);
+
+				// Back home: the splash is already seen, so it is gone at once; each button sets its mode in the game scene.
+				var modes = new[] { ("Create", ViewController.Modes.Edit), ("Community", ViewController.Modes.Browse) };
+				foreach(var (button, mode) in modes)
 				{
-					Assert.Contains("Splash [CanvasGroup, HomeSplashScreen]", game.Type("tree Home/Canvas"));
-					game.Type("wait 2.5");
-					Assert.DoesNotContain("Splash", game.Type("tree Home/Canvas"));
-					Assert.True(HomeSplashScreen.seen);
-
-					var output = game.Type("click Home/Canvas/HomeView/Play\nframes 5");
-					Assert.Contains("Play Triggered", output);
-					Assert.Equal(ViewController.Modes.Play, Main.GetView<ViewController>().mode.Value);
-					Assert.Equal("01 First Light", Main.GetManager<LevelManager>().CurrentLevel.name);
-					Assert.Null(Object.FindObjectOfType<HomeView>());
-					Assert.Contains("SteamService [SteamService]", game.Type("tree Persistent"));
-					Assert.NotNull(Persistent.GetPersistent<WebSerivce>());
-
-					// Back home: the splash is already seen, so it is gone at once; each button sets its mode in the game scene.
-					var modes = new[] { ("Create", ViewController.Modes.Edit), ("Community", ViewController.Modes.Browse) };
-					foreach(var (button, mode) in modes)
-					{
-						UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Home);
-						Assert.DoesNotContain("Splash", game.Type("frames 2\ntree Home/Canvas"));
-						game.Type("click Home/Canvas/HomeView/" + button + "\nframes 5");
-						Assert.Equal(mode, ViewController.VIEW_MODE);
-						Assert.Equal(mode, Main.GetView<ViewController>().mode.Value);
-					}
-					Assert.Single(Object.FindObjectsOfType<Persistent>());
-
 					UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Home);
-					Assert.Contains("[app] quit", game.Type("frames 2\nclick Home/Canvas/HomeView/Quit"));
-					Assert.True(Application.QuitRequested);
+					Assert.DoesNotContain("Splash", game.Type("frames 2\ntree Home/Canvas"));
+					game.Type("click Home/Canvas/HomeView/" + button + "\nframes 5");
+					Assert.Equal(mode, ViewController.VIEW_MODE);
+					Assert.Equal(mode, Main.GetView<ViewController>().mode.Value);
 				}
-			}
-			finally
-			{
-				ViewController.VIEW_MODE = ViewController.Modes.Intro;
+				Assert.Single(Object.FindObjectsOfType<Persistent>());
+
+				UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Home);
+				Assert.Contains("[app] quit", game.Type("frames 2\nclick Home/Canvas/HomeView/Quit"));
+				Assert.True(Application.QuitRequested);
 			}
 		}
 
@@ -130,36 +123,41 @@ namespace Tests
 				game.Type("click Main/Canvas/OverworldView/Prev\nwait 3");
 				Assert.Equal(0, overworld.currentGraphIndex.Value);
 
-				// Locked tiles ignore a click; the available one plays its level.
-				game.Type("cell 2 0\npress\nrelease\nframes 5");
+				// Locked tiles ignore a click; the available one plays its level (clicked after the double-click window).
+				game.Type("cell 2 0\npress\nrelease\nwait 1");
 				Assert.Equal(ViewController.Modes.Overworld, ViewController.VIEW_MODE);
 				game.Type("cell 0 0\npress\nrelease\nframes 5");
 				Assert.Equal(ViewController.Modes.Play, ViewController.VIEW_MODE);
-				Assert.Equal("01 First Light", Main.GetManager<LevelManager>().CurrentLevel.name);
+				var levels = Main.GetManager<LevelManager>();
+				Assert.Equal("01 First Light", levels.CurrentLevel.name);
 
-				// Solved: the next level follows at once; after the section's last level the way on leads back to the map,
-				// which telegraphs the new progress (completed, then the newly open tile).
-				Main.GetManager<LevelManager>().CompleteLevel(true);
-				overworld.TryToGoToNextLevel();
-				Assert.Equal("02 Three Steps", Main.GetManager<LevelManager>().CurrentLevel.name);
-				Solve("03 The Fork");
-				overworld.TryToGoToNextLevel();
-				output = game.Type("frames 10");
+				// Solved (GraphManager's call when the walk is done), the next-level button plays the section's next level;
+				// after the section's last level it leads back to the map, which telegraphs the new progress.
+				levels.CompleteLevel(true);
+				game.Type("click Main/Canvas/NextButton\nframes 5");
+				Assert.Equal("02 Three Steps", levels.CurrentLevel.name);
+				levels.CompleteLevel(true);
+				game.Type("click Main/Canvas/NextButton\nframes 5");
+				Assert.Equal("03 The Fork", levels.CurrentLevel.name);
+				levels.CompleteLevel(true);
+				output = game.Type("click Main/Canvas/NextButton\nframes 10");
 				Assert.Equal(ViewController.Modes.Overworld, ViewController.VIEW_MODE);
-				Assert.True(Main.GetManager<LevelManager>().IsCurrentLevelOverworld);
-				Assert.Equal("C L C A", States());
+				Assert.True(levels.IsCurrentLevelOverworld);
+				Assert.Equal("C C C A", States());
 				output += game.Type("wait 6");
 				Assert.Contains("sfx_OverworldCompleted", output);
 				Assert.Contains("sfx_OverworldAvailable", output);
 
-				// The end of the campaign: the last level leads back to the map, and from there on to the credits.
-				Solve("02 Three Steps");
-				Solve("04 Far Shore");
-				overworld.TryToGoToNextLevel();
-				game.Type("frames 10");
-				Assert.True(Main.GetManager<LevelManager>().IsCurrentLevelOverworld);
+				// The end of the campaign: the last level leads back to the map, and from there (the story panel's
+				// next-level call) on to the credits.
+				game.Type("cell 8 0\npress\nrelease\nframes 5");
+				Assert.Equal("04 Far Shore", levels.CurrentLevel.name);
+				levels.CompleteLevel(true);
+				game.Type("click Main/Canvas/NextButton\nframes 10");
+				Assert.True(levels.IsCurrentLevelOverworld);
 				Assert.Equal("C C C C", States());
-				overworld.TryToGoToNextLevel();
+				Assert.False(Main.GetView<Views.Credits.CreditsPModel>().visible.Value);
+				Main.GetView<GospelPModel>().NextLevel();
 				Assert.True(Main.GetView<Views.Credits.CreditsPModel>().visible.Value);
 			});
 		}
@@ -274,16 +272,18 @@ namespace Tests
 				var dialog = Main.GetView<DialogPModel>();
 				var expo = Main.GetView<ExpoBtnPModel>();
 				Assert.True(expo.visible.Value);
-				game.Type("wait 30\nmouse 100 100\nwait 40");
+				// The serialized timeout (60 s in the scene) is shortened to 5 s for the test.
+				expo.timeout = 5f;
+				game.Type("wait 3\nmouse 100 100\nwait 4");
 				Assert.False(dialog.visible.Value);
-				game.Type("wait 25");
+				game.Type("wait 2");
 				Assert.True(dialog.visible.Value);
 
 				// Cancelled, it stays closed until the next timeout.
 				dialog.Cancel();
-				game.Type("wait 30");
+				game.Type("wait 3");
 				Assert.False(dialog.visible.Value);
-				game.Type("wait 35");
+				game.Type("wait 3");
 				Assert.True(dialog.visible.Value);
 
 				// Confirmed, the hints are reset and the game returns to the main menu.

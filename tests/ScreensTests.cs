@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using Host;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Views.Credits;
 using Xunit;
 
@@ -105,6 +107,164 @@ namespace Tests
 				Assert.True(Main.GetView<CreditsPModel>().visible.Value);
 				game.Type("click Main/Canvas/Credits/closeButton\nframes 2");
 				Assert.False(Main.GetView<CreditsPModel>().visible.Value);
+			}
+		}
+
+		const string Play = "click Home/Canvas/HomeView/Play\nframes 30";
+
+		[Fact]
+		public void TheNextLevelButtonLeadsOnAfterASolvedLevel()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				game.Type(Play + "\nclick Main/Canvas/Dialog/confirmButton\nwait 1");
+				var next = Main.GetView<NextButtonPModel>();
+				var button = GameHost.Find("Main/Canvas/NextButton").GetComponent<UnityEngine.UI.Button>();
+				Assert.True(next.disabled.Value);
+				Assert.False(button.interactable);
+
+				game.Type("key A\nwait 4");
+				Assert.False(next.disabled.Value);
+				Assert.True(button.interactable);
+				// The tutorial points at the button a moment after the solve.
+				game.Type("wait 4");
+				Assert.True(Main.GetView<TooltipContainer>().oneNextLevel.visible.Value);
+
+				game.Type("click Main/Canvas/NextButton\nframes 10");
+				Assert.Equal("02 Three Steps", Main.GetManager<LevelManager>().CurrentLevel.name);
+				Assert.True(next.disabled.Value);
+				Assert.False(Main.GetView<TooltipContainer>().oneNextLevel.visible.Value);
+			}
+		}
+
+		[Fact]
+		public void MenuTilesSwitchTheModeOrOpenTheCommunityBrowser()
+		{
+			using(var game = new TestGame(Scenes.Game))
+			{
+				string shown = game.Type("frames 10\ntext");
+				Assert.Contains("Tile/TileMenu/Canvas/Button/Label: Play", shown);
+				Assert.Contains("Tile/TileMenu/Canvas/Button/Label: Community", shown);
+
+				game.Type("cell -2 0\npress\nrelease\nframes 10");
+				Assert.Equal(ViewController.Modes.Overworld, ViewController.VIEW_MODE);
+
+				game.Type("key Escape\nclick " + Menu + "/menuBtns/exitBtn\nframes 10");
+				Assert.Equal(ViewController.Modes.Intro, ViewController.VIEW_MODE);
+				Assert.False(Main.GetView<GalleryPModel>().visible.Value);
+				game.Type("cell 2 0\npress\nrelease\nframes 10");
+				Assert.True(Main.GetView<GalleryPModel>().visible.Value);
+			}
+		}
+
+		[Fact]
+		public void TheScreensWidgetsLeaveTheBoardToThePointer()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				var ours = new[] { "Hud", "PlayButton", "NextButton", "InfoPanel", "TrackSelect", "Chrome", "SongSettings", "MenuSettings",
+					"Overlay", "Tutorial", "Menu", "Settings", "Dialog", "Gospel", "Credits" };
+				foreach(string mode in new[] { "Create", "Play" })
+				{
+					game.Type("click Home/Canvas/HomeView/" + mode + "\nframes 30\ncell 0 0");
+					var hits = new List<RaycastResult>();
+					EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = Input.mousePosition }, hits);
+					foreach(var hit in hits)
+					{
+						var t = hit.gameObject.transform;
+						while(t.parent != null && t.parent.name != "Canvas") t = t.parent;
+						Assert.DoesNotContain(t.name, ours);
+					}
+					game.Type("key Escape\nclick " + Menu + "/menuBtns/exitBtn\nframes 10");
+					UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Home);
+					game.Type("frames 3");
+				}
+			}
+		}
+
+		[Fact]
+		public void TheTutorialRunsOnTheFirstCampaignLevel()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				var dialog = Main.GetView<DialogPModel>();
+				string shown = game.Type(Play + "\ntext Main/Canvas/Dialog");
+				Assert.Equal(LevelManager.LEVEL_01_MD5, Main.GetManager<LevelManager>().CurrentLevel.md5);
+				Assert.Contains("title: Welcome!", shown);
+				Assert.False(Main.GetManager<DrawManager>().InputActive);
+
+				var tooltips = Main.GetView<TooltipContainer>();
+				game.Type("click Main/Canvas/Dialog/confirmButton\nwait 1");
+				Assert.True(Main.GetManager<DrawManager>().InputActive);
+				Assert.Contains("TooltipOneTapNode/textArea: Tap a node to start.", game.Type("text Main/Canvas/TooltipOneTapNode"));
+
+				// Stopped before the end with no line drawn, the mask shows the drag lesson between two nodes.
+				game.Type("key A\nframes 10");
+				Assert.False(tooltips.oneTapNode.visible.Value);
+				var mask = Main.GetView<MaskController>();
+				Assert.False(mask.maskVisible.Value);
+				string lesson = game.Type("key Space\nwait 3\ntext Main/Main Camera");
+				Assert.True(mask.maskVisible.Value);
+				Assert.Contains("TooltipInGame/textArea: Drag from a node to draw a line.", lesson);
+			}
+		}
+
+		[Fact]
+		public void InPlayTheButtonAndSpaceStartAndStopTheWalkAndTheHudLeadsOn()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				game.Type(Play + "\nclick Main/Canvas/Dialog/confirmButton\nwait 1");
+				var graph = Main.GetManager<GraphManager>();
+				var play = Main.GetView<PlayButtonPModel>();
+				game.Type("click Main/Canvas/PlayButton\nframes 10");
+				Assert.True(graph.Playing);
+				Assert.Equal(PlayButtonPModel.Modes.Pause, play.mode.Value);
+				game.Type("click Main/Canvas/PlayButton\nframes 2");
+				Assert.False(graph.Playing);
+				Assert.Equal(PlayButtonPModel.Modes.Play, play.mode.Value);
+				game.Type("key Space\nframes 10");
+				Assert.True(graph.Playing);
+				game.Type("key Space\nframes 2");
+				Assert.False(graph.Playing);
+
+				// The HUD: its menu button toggles the menu, reset reloads the level, eject goes back to the map.
+				game.Type("click Main/Canvas/Hud/toolbarButton\nframes 2");
+				Assert.True(Main.GetView<MenuPModel>().visible.Value);
+				Assert.Contains("restartBtn/Label: Restart", game.Type("text " + Menu));
+				game.Type("click " + Menu + "/overlay\nframes 2");
+				Assert.False(Main.GetView<MenuPModel>().visible.Value);
+				Assert.Contains("View Mode Play", game.Type("click Main/Canvas/Hud/resetButton\nframes 5"));
+				Assert.Equal("01 First Light", Main.GetManager<LevelManager>().CurrentLevel.name);
+				game.Type("click Main/Canvas/Hud/ejectButton\nframes 10");
+				Assert.Equal(ViewController.Modes.Overworld, ViewController.VIEW_MODE);
+				Assert.False(GameHost.Find("Main/Canvas/Hud").activeSelf);
+			}
+		}
+
+		[Fact]
+		public void PreviewPlayFromTheEditorShowsHintsAndEjectRestoresTheEditedLevel()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				game.Type("click Home/Canvas/HomeView/Create\nwait 1\nclick Main/Canvas/BottomToolbar/Nodes/Switch\n"
+					+ "cell 3 0\npress\nrelease\npress\nrelease\nframes 30");
+				var nodes = Main.GetManager<NodeManager>();
+				int count = nodes.Nodes.Count;
+				game.Type("click Main/Canvas/Toolbar/Top/Preview\nframes 10");
+				Assert.Equal(ViewController.Modes.Play, ViewController.VIEW_MODE);
+				Assert.True(Main.GetView<HudPModel>().previewActive.Value);
+
+				// Help shows one hint per kind on the board (relays and the start are never hinted); again hides them.
+				string hints = game.Type("click Main/Canvas/Hud/helpButton\nframes 5\ntext Main/Dynamic");
+				Assert.Contains("TooltipInGame/textArea: A switch sends the pulse down one line then the next.", hints);
+				Assert.DoesNotContain("textArea", game.Type("click Main/Canvas/Hud/helpButton\nframes 5\ntext Main/Dynamic"));
+
+				game.Type("click Main/Canvas/Hud/ejectButton\nframes 10");
+				Assert.Equal(ViewController.Modes.Edit, ViewController.VIEW_MODE);
+				Assert.False(Main.GetView<HudPModel>().previewActive.Value);
+				Assert.Equal(count, nodes.Nodes.Count);
+				Assert.Contains(nodes.Nodes, n => n.NodeType == Node.Types.Switch);
 			}
 		}
 
