@@ -73,7 +73,10 @@ namespace Host
 				case "cell": Pointer(CellToScreen(Number(parts[1]), Number(parts[2]))); break;
 				case "press": Input.SetKey(KeyCode.Mouse0, true); Engine.Frames(1); break;
 				case "release": Input.SetKey(KeyCode.Mouse0, false); Engine.Frames(1); break;
-				case "click": Click(arg); break;
+				case "click":
+					bool right = arg.EndsWith(" right");
+					Click(right ? arg.Substring(0, arg.Length - 6) : arg, right);
+					break;
 				case "type":
 					int space = arg.IndexOf(' ');
 					Type(space < 0 ? arg : arg.Substring(0, space), space < 0 ? "" : arg.Substring(space + 1));
@@ -124,14 +127,14 @@ namespace Host
 			throw new ArgumentException("nothing at " + path);
 		}
 
-		static void Click(string path)
+		static void Click(string path, bool right)
 		{
 			var go = Find(path);
 			if(!go.activeInHierarchy) throw new ArgumentException(path + " is not active");
 			var data = new PointerEventData(EventSystem.current)
 			{
 				position = CentreOf(go),
-				button = PointerEventData.InputButton.Left,
+				button = right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left,
 				clickCount = 1
 			};
 			data.pressPosition = data.position;

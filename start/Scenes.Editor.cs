@@ -84,8 +84,19 @@ namespace Host
 			Add<GridGrainPModel>(grid.gameObject, "GridGrainPModel").parent = grid;
 			Add<GridRangePModel>(grid.gameObject, "GridRangePModel");
 
-			var links = p.root.AddComponent<EditorSceneLinks>();
-			links.tools = tools;
+			// The screens part's kinds model (the palette's enabled kinds) and info panel models come after this part.
+			p.links.Add(() =>
+			{
+				tools.kindsPModel = p.root.GetComponentInChildren<KindsPModel>(true);
+				var info = p.root.GetComponentInChildren<InfoPanelPModel>(true);
+				if(info != null) info.toolbarPModel = toolbar;
+				var tracks = p.root.GetComponentInChildren<InfoTracksPModel>(true);
+				if(tracks != null) tracks.toolbarPModel = toolbar;
+				// The trigger list lays its buttons out in a grid sized to its content.
+				var triggers = p.root.GetComponentInChildren<InfoTriggerSelectView>(true);
+				if(triggers != null && triggers.GetComponent<GridLayoutGroup>() == null) triggers.gameObject.AddComponent<GridLayoutGroup>();
+				if(triggers != null && triggers.GetComponent<ContentSizeFitter>() == null) triggers.gameObject.AddComponent<ContentSizeFitter>();
+			});
 		}
 
 		/// <summary>The top bar, the tools panel, the draw-mode buttons and the bottom palette, under the canvas.</summary>
@@ -342,21 +353,6 @@ namespace Host
 			line.lineDir = Add<SpriteRenderer>(go, "lineDir");
 			line.lineInstant = Add<SpriteRenderer>(go, "lineInstant");
 			return go;
-		}
-	}
-
-	/// <summary>
-	/// What the scene file would hold as a reference: the tools panel's KindsPModel, which the screens part adds after
-	/// this part. It sits on Main, so it runs before the tools panel view wakes.
-	/// </summary>
-	public class EditorSceneLinks : MonoBehaviour
-	{
-		public ToolsPanelPModel tools;
-
-		void Awake()
-		{
-			var kinds = GetComponentInChildren<KindsPModel>(true);
-			if(kinds != null) tools.kindsPModel = kinds;
 		}
 	}
 }

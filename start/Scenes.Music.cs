@@ -258,6 +258,9 @@ namespace Host
 			closeSound.overClip = Clip("ui_over", AudioManager.SfxKeys.None, 1f).clip;
 			closeSound.clickClip = Clip("ui_click", AudioManager.SfxKeys.None, 1f).clip;
 			mixer.reassignButton = MusicUi<Image>(view, "Reassign", new Vector2(1f, 1f), -50f, 0f, 40f, 40f).gameObject.AddComponent<Button>().gameObject.AddComponent<ButtonTrigger>();
+			// The delete button is wired in the scene, as an inspector would: it calls the model's public DeleteInstrument.
+			var deleteButton = MusicUi<Image>(view, "Delete", new Vector2(1f, 1f), -100f, 0f, 40f, 40f).gameObject.AddComponent<Button>();
+			deleteButton.onClick.AddListener(mixerModel.DeleteInstrument);
 
 			mixer.addNew = MusicUi<RectTransform>(view, "AddNew", new Vector2(0f, 1f), 420f, -50f, 220f, 300f).gameObject;
 			float addY = 0f;

@@ -28,8 +28,8 @@ namespace Host
 			var tutorial = Add<TutorialController>(c, "TutorialController");
 			var hints = Add<NodeHintController>(c, "NodeHintController");
 			var tooltips = Add<TooltipContainer>(c, "TooltipContainer");
-			Add<InfoPanelPModel>(c, "InfoPanelPModel");
-			Add<InfoTracksPModel>(c, "InfoTracksPModel");
+			var infoModel = Add<InfoPanelPModel>(c, "InfoPanelPModel");
+			var tracksModel = Add<InfoTracksPModel>(c, "InfoTracksPModel");
 			Add<InfoTriggerPModel>(c, "InfoTriggerPModel");
 			Add<InfoCountPModel>(c, "InfoCountPModel");
 			Add<InfoShieldPModel>(c, "InfoShieldPModel");
@@ -37,6 +37,7 @@ namespace Host
 			Add<TrackSelectPModel>(c, "TrackSelectPModel");
 			// The editor's toolbar model, which the HUD, chrome and info panel read (the editor part may have made it).
 			if(p.root.GetComponentInChildren<ToolbarPModel>(true) == null) Add<ToolbarPModel>(c, "ToolbarPModel");
+			p.links.Add(() => infoModel.toolbarPModel = tracksModel.toolbarPModel = p.root.GetComponentInChildren<ToolbarPModel>(true));
 
 			// The main-menu level's Menu tiles: the graphic with a world-space canvas over the cell (a hit image and the label).
 			var tileManager = p.root.GetComponentInChildren<TileManager>(true);
@@ -57,7 +58,11 @@ namespace Host
 
 			var canvas = p.canvas.gameObject;
 			// The start-up fade.
-			Stretch(View<OverlayView>(canvas, "Overlay"));
+			var fade = View<OverlayView>(canvas, "Overlay");
+			Stretch(fade);
+			Stretch(fade.image);
+			// Only a veil: clicks in the first moments reach what is under it.
+			fade.image.raycastTarget = false;
 
 			// Play mode: the HUD, the play button and the next-level button.
 			// Widgets sit at the screen's edges, as a HUD and toolbars do, leaving the board free for the pointer.
@@ -73,14 +78,54 @@ namespace Host
 
 			// The editor's info panel and track select bar.
 			var info = Dock(View<InfoPanelView>(canvas, "InfoPanel"), new Vector2(1f, 0.5f), new Vector2(300f, 600f));
-			View<InfoTracksView>(info.gameObject, "Tracks");
-			View<InfoTriggerSelectView>(info.gameObject, "TriggerSelect").prefab = Prefab<InfoTriggerButton>(p, "InfoTriggerButton", true);
-			View<InfoTriggerInputView>(info.gameObject, "TriggerInput");
+			var infoTracks = View<InfoTracksView>(info.gameObject, "Tracks");
+			// One button per track: select (assign the selection's island to it) or, for a track not made yet, add it.
+			p.links.Add(() =>
+			{
+				var trackManager = p.root.GetComponentInChildren<TrackManager>(true);
+				for(int i = 0; i < TrackManager.MAX_TRACKS; i++)
+				{
+					var go = UiChild(infoTracks.gameObject, "Track" + i);
+					var model = go.AddComponent<InfoTrackPModel>();
+					model.trackID = i;
+					var view = go.AddComponent<InfoTrackView>();
+					view.viewModel = model;
+					view.trackDefs = trackManager.trackDefs;
+					Widgets(view);
+				}
+			});
+			var triggerSelect = View<InfoTriggerSelectView>(info.gameObject, "TriggerSelect");
+			triggerSelect.prefab = Prefab<InfoTriggerButton>(p, "InfoTriggerButton", true);
+			Engine.CreateAsset(() => triggerSelect.prefab.gameObject.AddComponent<Views.Common.ButtonSelectable>());
+			triggerSelect.gameObject.AddComponent<GridLayoutGroup>();
+			triggerSelect.gameObject.AddComponent<ContentSizeFitter>();
+			// The letter pad: one button per letter, A to Z in order (a typed key picks too).
+			var triggerInput = View<InfoTriggerInputView>(info.gameObject, "TriggerInput");
+			for(char letter = 'A'; letter <= 'Z'; letter++)
+			{
+				var key = UiChild(triggerInput.gameObject, letter.ToString());
+				key.AddComponent<Image>();
+				key.AddComponent<Button>();
+				key.AddComponent<Views.Common.ButtonSelectable>();
+				Widgets(key.AddComponent<InfoTriggerButton>());
+			}
 			View<InfoCountSelectView>(info.gameObject, "CountSelect").prefab = Prefab<InfoCountButton>(p, "InfoCountButton", true);
 			View<InfoShieldView>(info.gameObject, "Shield");
-			View<InfoNoteView>(info.gameObject, "Note");
-			var trackSelect = Dock(View<TrackSelectView>(canvas, "TrackSelect"), new Vector2(0f, 0f), new Vector2(600f, 100f));
+			var note = View<InfoNoteView>(info.gameObject, "Note");
+			// The note shortcut: one column of the editor's note grid for the selected node. It sits before the note view
+			// so that it is awake (its grid model found) when the note view first hands it a node.
+			p.links.Add(() =>
+			{
+				var grid = p.root.GetComponentInChildren<GridPModel>(true);
+				if(grid == null || grid.gridNodePrefab == null) return;
+				var element = UnityEngine.Object.Instantiate(grid.gridNodePrefab, info.transform, false);
+				element.name = "NoteGrid";
+				element.transform.SetSiblingIndex(note.transform.GetSiblingIndex());
+				note.gridPModel = element.GetComponent<GridElementPModel>();
+			});
+			var trackSelect = Dock(View<TrackSelectView>(canvas, "TrackSelect", false), new Vector2(0f, 0f), new Vector2(600f, 100f));
 			trackSelect.prefabTrackButton = Prefab<CadenceTrackButton>(p, "CadenceTrackButton", true).gameObject;
+			Widgets(trackSelect);
 
 			Dock(View<ChromeView>(canvas, "Chrome"), new Vector2(0.5f, 1f), new Vector2(600f, 80f));
 			// The song settings panel at the top-right (the music part fills it with the key signature).
@@ -187,7 +232,10 @@ namespace Host
 			items.maskController = mask;
 			items.punchoutA = Child(items.gameObject, "PunchoutA").transform;
 			items.punchoutB = Child(items.gameObject, "PunchoutB").transform;
-			items.punchoutTrunk = Add<PunchoutTrunk>(items.gameObject, "Trunk");
+			// The controller moves the two holes onto the lesson's cells; the items view scales them.
+			mask.targetA = items.punchoutA;
+			mask.targetB = items.punchoutB;
+			items.punchoutTrunk = Add<PunchoutTrunk>(items.punchoutB.gameObject, "Trunk");
 			items.arrowController = Add<TutorialArrowLine>(items.gameObject, "Arrows");
 			items.arrowController.anchorA = items.punchoutA;
 			items.arrowController.anchorB = items.punchoutB;
@@ -328,7 +376,9 @@ namespace Host
 
 		static TooltipPModel Tooltip(GameObject canvas, string name, string textID)
 		{
-			var view = AddUi<TooltipView>(canvas, name);
+			// At the top of the screen, under the toolbar, clear of the board.
+			var view = Dock(AddUi<TooltipView>(canvas, name), new Vector2(0.5f, 1f), new Vector2(400f, 80f));
+			((RectTransform)view.transform).anchoredPosition = new Vector2(0f, -100f);
 			view.gameObject.AddComponent<VerticalLayoutGroup>();
 			view.gameObject.AddComponent<CanvasGroup>();
 			var model = view.gameObject.AddComponent<TooltipPModel>();

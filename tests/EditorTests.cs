@@ -84,7 +84,11 @@ namespace Tests
 		{
 			using(var game = Editing())
 			{
-				game.Type("key Period\n" + DragRight);
+				// The first link of a new level, from its Sync tile at the board's centre.
+				game.Type("key Period\ncell 0 0\npress\ncell 1 0\ncell 1 0\nrelease\nwait 0.5");
+				Assert.NotNull(Link(0, 0, 1, 0));
+				Assert.Equal(ActorTypes.Node, At(1, 0).ActorType);
+				game.Type(DragRight);
 
 				// A step onto a link of another type replaces it: up, right, down, then across the 4,0-5,0 link.
 				game.Type("key Slash\ncell 3 0\npress\ncell 3 1\ncell 3 1\ncell 4 1\ncell 4 0\ncell 5 0\nrelease\nframes 2");
@@ -162,6 +166,67 @@ namespace Tests
 				Assert.False(GameHost.Find(Tools + "LineForward/Bg").activeSelf);
 				game.Type("click Main/Canvas/BottomToolbar/Lines/LineForward");
 				Assert.Equal(Edge.Types.Forward, Draw.lineMode.Value);
+
+				// A right click enables the kind on the level (its mark shows) without picking it; another disables it.
+				var level = Main.GetManager<LevelManager>().CurrentLevel;
+				game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/Count right\nclick " + Tools + "LineInstant right");
+				Assert.True(level.HasKind(Tile.Types.Count));
+				Assert.True(level.HasKind(Edge.Types.Instant));
+				Assert.True(GameHost.Find("Main/Canvas/BottomToolbar/Tiles/Row/Count/Enabled").activeSelf);
+				Assert.True(GameHost.Find("Main/Canvas/BottomToolbar/Lines/LineInstant/Enabled").activeSelf);
+				Assert.Equal(Edge.Types.Forward, Draw.lineMode.Value);
+				Assert.NotEqual(Tile.Types.Count, Draw.tileMode.Value);
+				game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/Count right");
+				Assert.False(level.HasKind(Tile.Types.Count));
+				Assert.False(GameHost.Find("Main/Canvas/BottomToolbar/Tiles/Row/Count/Enabled").activeSelf);
+			}
+		}
+
+		[Fact]
+		public void TheInfoPanelCommandsAreUndoneOneByOne()
+		{
+			using(var game = Editing())
+			{
+				const string Info = "Main/Canvas/InfoPanel/";
+				// A click on the new level's Sync tile selects it: the panel offers its trigger letter and shield.
+				game.Type("cell 0 0\npress\nrelease\nwait 0.5");
+				var sync = (INodeBehaviourTrigger)At(0, 0).Hub.Behaviour;
+				Assert.Equal("A", sync.TriggerID.Value);
+				game.Type("click " + Info + "Shield/toggle");
+				Assert.True(sync.Shielded.Value);
+				game.Type("click " + Info + "TriggerSelect/addTriggerButton\nframes 1\nkey D\nframes 1");
+				Assert.Equal("D", sync.TriggerID.Value);
+				Assert.True(GameHost.Find(Info + "TriggerSelect").activeSelf);
+
+				// A Count tile from the palette: its count buttons (1 to 4; the first is 1).
+				game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/Count\ncell 3 1\npress\nrelease\npress\nrelease\nframes 30\ncell 3 1\npress\nrelease\nframes 2");
+				var count = (INodeBehaviourNumeric)At(3, 1).Hub.Behaviour;
+				int before = count.StartCount.Value;
+				Assert.NotEqual(1, before);
+				game.Type("click " + Info + "CountSelect/InfoCountButton");
+				Assert.Equal(1, count.StartCount.Value);
+
+				game.Type(CtrlZ);
+				Assert.Equal(before, count.StartCount.Value);
+				game.Type(CtrlZ);
+				Assert.Null(At(3, 1));
+				game.Type(CtrlZ);
+				Assert.Equal("A", sync.TriggerID.Value);
+				Assert.True(sync.Shielded.Value);
+				game.Type(CtrlZ);
+				Assert.False(sync.Shielded.Value);
+				game.Type(CtrlShiftZ + "\n" + CtrlShiftZ);
+				Assert.True(sync.Shielded.Value);
+				Assert.Equal("D", sync.TriggerID.Value);
+
+				// The track command: a second track added in the mixer, deleted with the mixer's delete button, and brought back.
+				var tracks = Main.GetManager<TrackManager>();
+				game.Type("click " + Top + "Mixer\nclick Main/Canvas/Mixer/Channels/Channel1/Select\nframes 1\nclick Main/Canvas/Mixer/AddNew/CX7\nframes 2");
+				Assert.NotNull(tracks.FindTrackByID(1));
+				game.Type("click Main/Canvas/Mixer/Delete");
+				Assert.Null(tracks.FindTrackByID(1));
+				game.Type(CtrlZ + "\nframes 2");
+				Assert.NotNull(tracks.FindTrackByID(1));
 			}
 		}
 

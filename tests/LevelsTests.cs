@@ -12,7 +12,8 @@ namespace Tests
 	{
 		const string Create = "frames 2";
 		const string Play = "frames 2";
-		const string OpenBrowser = "click Main/Canvas/LevelLabel";
+		// The toolbar's level label, pressed where it sits at the top of the screen.
+		const string OpenBrowser = "mouse 960 1060\npress\nrelease";
 		const string Confirm = "frames 2\nclick Main/Canvas/Dialog/confirmButton\nframes 2";
 		const string OpenSettings = "key Escape\nframes 2\nclick Main/Canvas/Menu/menuBtns/settingsBtn\nframes 2";
 

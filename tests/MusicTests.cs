@@ -214,8 +214,7 @@ namespace Tests
 				Assert.DoesNotContain("Vol_1 = -80", mute);
 
 				// Deleting the selected channel's track frees its channel: the row shows its add button again.
-				Main.GetView<MixerPModel>().DeleteInstrument();
-				game.Type("frames 2");
+				game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select\nclick Main/Canvas/Mixer/Delete\nframes 2");
 				Assert.Null(tracks.FindTrackByID(1));
 				Assert.True(GameHost.Find("Main/Canvas/Mixer/Channels/Channel1/Add").activeInHierarchy);
 				Assert.Equal(EnsembleManager.ModuleTypes.HELM, tracks.FindTrackByID(0).Instrument.ModuleType);

@@ -163,10 +163,13 @@ namespace Tests
 			using(var game = new TestGame(Scenes.Home))
 			{
 				var ours = new[] { "Hud", "PlayButton", "NextButton", "InfoPanel", "TrackSelect", "Chrome", "SongSettings", "MenuSettings",
-					"Overlay", "Tutorial", "Menu", "Settings", "Dialog", "Gospel", "Credits" };
+					"Overlay", "Tutorial", "Menu", "Settings", "Dialog", "Gospel", "Credits", "TooltipOneTapNode", "TooltipNextLevel" };
 				foreach(string mode in new[] { "Create", "Play" })
 				{
-					game.Type("click Home/Canvas/HomeView/" + mode + "\nframes 30\ncell 0 0");
+					game.Type("click Home/Canvas/HomeView/" + mode + "\nframes 30");
+					// In play, level 01's tutorial shows its tap tip.
+					if(mode == "Play") game.Type("click Main/Canvas/Dialog/confirmButton\nwait 1");
+					game.Type("cell 0 0");
 					var hits = new List<RaycastResult>();
 					EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = Input.mousePosition }, hits);
 					foreach(var hit in hits)
@@ -205,7 +208,13 @@ namespace Tests
 				Assert.False(mask.maskVisible.Value);
 				string lesson = game.Type("key Space\nwait 3\ntext Main/Main Camera");
 				Assert.True(mask.maskVisible.Value);
+				Assert.Equal(MaskController.MaskState.Attract, mask.state.Value);
 				Assert.Contains("TooltipInGame/textArea: Drag from a node to draw a line.", lesson);
+				// The holes sit on the two nodes' cells (first and second node), the arrows run between them.
+				var items = Object.FindObjectOfType<MaskItemsView>();
+				Assert.Equal(1f, items.punchoutA.position.x, 2);
+				Assert.Equal(2f, items.punchoutB.position.x, 2);
+				Assert.Same(items.punchoutB, items.arrowController.anchorB);
 			}
 		}
 
@@ -265,6 +274,117 @@ namespace Tests
 				Assert.False(Main.GetView<HudPModel>().previewActive.Value);
 				Assert.Equal(count, nodes.Nodes.Count);
 				Assert.Contains(nodes.Nodes, n => n.NodeType == Node.Types.Switch);
+			}
+		}
+
+		// The typed letter, shield and count are in EditorTests.TheInfoPanelCommandsAreUndoneOneByOne.
+		[Fact]
+		public void TheInfoPanelPicksALetterFromThePadAndOpensTheMixerForANewTrack()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				const string Info = "Main/Canvas/InfoPanel/";
+				game.Type("click Home/Canvas/HomeView/Create\nwait 1\nclick Main/Canvas/BottomToolbar/Tiles/Row/Trigger\ncell 3 1\npress\nrelease\npress\nrelease\nframes 30");
+				var trigger = (INodeBehaviourTrigger)Main.GetManager<DrawManager>().activeSelection.Value.Hub.Behaviour;
+				Assert.Contains(Info + "TriggerSelect/InfoTriggerButton/label: C", game.Type("text " + Info + "TriggerSelect"));
+
+				// Letters already in use are shown off on the pad.
+				game.Type("click " + Info + "TriggerSelect/addTriggerButton\nframes 2");
+				Assert.False(GameHost.Find(Info + "TriggerInput/B").GetComponent<Views.Common.ButtonSelectable>().selected);
+				Assert.True(GameHost.Find(Info + "TriggerInput/F").GetComponent<Views.Common.ButtonSelectable>().selected);
+				game.Type("click " + Info + "TriggerInput/F\nframes 2");
+				Assert.Equal("F", trigger.TriggerID.Value);
+				Assert.False(GameHost.Find(Info + "TriggerInput").activeSelf);
+				Assert.Contains("label: F", game.Type("text " + Info + "TriggerSelect"));
+
+				// Track 0 is made; track 1 is not yet, and its button opens the mixer.
+				Assert.True(GameHost.Find(Info + "Tracks/Track0/selectTrackButton").activeSelf);
+				Assert.False(GameHost.Find(Info + "Tracks/Track1/selectTrackButton").activeSelf);
+				game.Type("click " + Info + "Tracks/Track1/addTrackButton\nframes 2");
+				Assert.Equal(ToolbarPModel.ToolbarStates.Mixer, Main.GetView<ToolbarPModel>().selectedState.Value);
+			}
+		}
+
+		[Fact]
+		public void TheTrackBarShowsWithASecondTrackAndSelectsIt()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				game.Type("click Home/Canvas/HomeView/Create\nwait 1");
+				var tracks = Main.GetManager<TrackManager>();
+				Assert.False(GameHost.Find("Main/Canvas/TrackSelect").activeSelf);
+				tracks.AddTrack(EnsembleManager.ModuleTypes.CX7, 1);
+				game.Type("frames 2");
+				Assert.Equal(2, GameHost.Find("Main/Canvas/TrackSelect").GetComponentsInChildren<CadenceTrackButton>().Length);
+				Assert.Equal(1, tracks.GetSelectedTrack().trackID);
+				game.Type("click Main/Canvas/TrackSelect/CadenceTrackButton\nframes 2");
+				Assert.Equal(0, tracks.GetSelectedTrack().trackID);
+			}
+		}
+
+		[Fact]
+		public void KindsFollowTheLevelInPlayAndAreToggledInTheEditor()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				game.Type(Play);
+				var kinds = Main.GetView<KindsPModel>();
+				// 01 First Light lets the player draw forward lines and nothing else.
+				Assert.True(kinds.GetKindEnabledProp((Kind)Edge.Types.Forward).Value);
+				Assert.False(kinds.GetKindEnabledProp((Kind)Node.Types.Switch).Value);
+
+				UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Home);
+				game.Type("frames 3\nclick Home/Canvas/HomeView/Create\nwait 1");
+				kinds = Main.GetView<KindsPModel>();
+				Assert.False(kinds.hasAnyKinds.Value);
+				Assert.True(kinds.GetKindVisibleProp((Kind)Node.Types.Switch).Value);
+				kinds.ToggleKindEnabled((Kind)Node.Types.Switch);
+				Assert.True(kinds.GetKindEnabledProp((Kind)Node.Types.Switch).Value);
+				Assert.True(kinds.hasAnyKinds.Value);
+				kinds.ToggleKindEnabled((Kind)Node.Types.Switch);
+				Assert.False(kinds.GetKindEnabledProp((Kind)Node.Types.Switch).Value);
+				Assert.False(kinds.hasAnyKinds.Value);
+			}
+		}
+
+		[Fact]
+		public void TheStoryPanelTypesItsPagesAfterASolvedLevelAndLeadsOn()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				game.Type(Play + "\nclick Main/Canvas/Dialog/confirmButton\nwait 1\nkey A\nwait 4");
+				var story = Main.GetView<GospelPModel>();
+				Assert.True(story.renWantsToTalk.Value);
+				// The Out tile's speech bubble asks the view controller for the story.
+				Main.GetView<ViewController>().ShowRenSpeech();
+				Assert.True(story.visible.Value);
+				Assert.False(story.renWantsToTalk.Value);
+				string typing = game.Type("frames 2\ntext Main/Canvas/Gospel");
+				Assert.Contains("textFieldChapter: 1-1", typing);
+				Assert.DoesNotContain("carries a sound.", typing);
+				Assert.Contains("textField: Hello. I am Ren. Every line you draw carries a sound.", game.Type("wait 3\ntext Main/Canvas/Gospel"));
+
+				Assert.Contains("textField: Listen to where the pulse goes next.", game.Type("key Return\nwait 3\ntext Main/Canvas/Gospel"));
+				game.Type("click Main/Canvas/Gospel/btnNextLvl\nframes 10");
+				Assert.Equal("02 Three Steps", Main.GetManager<LevelManager>().CurrentLevel.name);
+				Assert.False(story.visible.Value);
+			}
+		}
+
+		[Fact]
+		public void TheScreenFadesInAtStartUp()
+		{
+			using(var game = new TestGame(Scenes.Game))
+			{
+				var overlay = GameHost.Find("Main/Canvas/Overlay");
+				var image = overlay.GetComponent<OverlayView>().image;
+				Assert.True(overlay.activeSelf);
+				Assert.Equal(Color.black, image.color);
+				game.Type("wait 0.2");
+				float alpha = image.color.a;
+				Assert.InRange(alpha, 0.01f, 0.99f);
+				game.Type("wait 0.5");
+				Assert.False(overlay.activeSelf);
 			}
 		}
 
