@@ -97,6 +97,17 @@ namespace Host
 					go.AddComponent<MeshRenderer>();
 					go.AddComponent<ActorMaterialSwitcher>();
 					var graphic = go.AddComponent(entry.Value);
+					// A Sync or Trigger tile's button and the awake cat of an Out tile are the pieces a player presses: their graphics carry
+					// an interactable hit area, above the tile's own, that asks for the hand cursor on hover (the cat turns it on when it wakes).
+					if(graphic is TileSyncGraphic || graphic is TileTriggerGraphic || graphic is TileOutGraphic)
+					{
+						var button = HitArea(go, "ButtonHitArea", true);
+						button.AddComponent<BoxCollider>().size = new Vector3(0.8f, 0.4f, 0.8f);
+						var locator = button.GetComponent<ActorLocator>();
+						locator.customCursor = CursorIcons.Move;
+						locator.hasCustomCursor = !(graphic is TileOutGraphic);
+						if(graphic is TileOutGraphic) ((TileOutGraphic)graphic).actorLocator = locator;
+					}
 					if(graphic is TileCountGraphic count) CountGraphic(go, count);
 					if(graphic is TileCooldownGraphic cooldown)
 					{
@@ -115,6 +126,7 @@ namespace Host
 						timer.props.images = RingSprites();
 						timer.props.offsets = new float[RingSteps + 1];
 					}
+					if(graphic is TileOutGraphic outGraphic) OutGraphic(go, outGraphic);
 				});
 				tileManager.tileDefs.definitions.Add(def);
 			}
@@ -208,6 +220,36 @@ namespace Host
 			count.props.easePlateDown = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 			count.props.easePlatesUp = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
 			count.props.images = RingSprites();
+		}
+
+		/// <summary>
+		/// The Out tile's cat: its head-look rig with two sources (0: the cursor target, 1: the seek target, as the behaviour's
+		/// SetLookWeight indexes them), and Ren's speech bubble, a world-space canvas lying on the cell above the cat whose
+		/// image a player clicks (hidden until Ren wants to talk).
+		/// </summary>
+		static void OutGraphic(GameObject go, TileOutGraphic cat)
+		{
+			cat.headlook = Child(go, "Headlook").AddComponent<UnityEngine.Animations.Rigging.MultiAimConstraint>();
+			cat.headlookTargetMouse = Child(go, "HeadlookTargetMouse").transform;
+			cat.headlookTargetSeek = Child(go, "HeadlookTargetSeek").transform;
+			var sources = new UnityEngine.Animations.Rigging.WeightedTransformArray(2);
+			sources[0] = new UnityEngine.Animations.Rigging.WeightedTransform(cat.headlookTargetMouse, 1f);
+			sources[1] = new UnityEngine.Animations.Rigging.WeightedTransform(cat.headlookTargetSeek, 0f);
+			cat.headlook.data.sourceObjects = sources;
+
+			// 100 canvas units make one cell; the bubble covers the upper half of the cell, the cat's head end.
+			var canvas = AddUi<Canvas>(go, "SpeechBubble");
+			canvas.renderMode = RenderMode.WorldSpace;
+			var rect = (RectTransform)canvas.transform;
+			rect.sizeDelta = new Vector2(80f, 40f);
+			rect.localScale = Vector3.one * 0.01f;
+			rect.localRotation = Quaternion.Euler(90f, 0f, 0f);
+			rect.localPosition = new Vector3(0f, 0.2f, 0.25f);
+			cat.speechBubble = canvas.gameObject.AddComponent<Cadence.Tiles.TileGraphicOut.CatSpeechBubble>();
+			var bubble = AddUi<UnityEngine.UI.Image>(canvas.gameObject, "Bubble");
+			((RectTransform)bubble.transform).sizeDelta = new Vector2(80f, 40f);
+			bubble.gameObject.SetActive(false);
+			cat.speechBubble.visual = bubble.gameObject;
 		}
 
 		/// <summary>A Switch node's signpost toward one side: an image and the output's number.</summary>

@@ -205,6 +205,8 @@ namespace Host
 			gospel.textField.textField.gameObject.AddComponent<I2.Loc.Localize>();
 			gospel.btnNextLvl.gameObject.AddComponent<CadenceButton>();
 			Typewriter(gospel.btnNextLvl.label);
+			// The last page's button reads "Next level" (the level browser's term for it).
+			gospel.btnNextLvl.label.gameObject.AddComponent<I2.Loc.Localize>().mTerm = "Tooltip/BrowserNext";
 			var credits = View<CreditsView>(canvas, "Credits");
 			credits.crawlSpeed = 0.05f;
 			credits.delay = 1f;

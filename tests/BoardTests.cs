@@ -78,6 +78,8 @@ namespace Tests
 				int stopped = 0;
 				graph.Stopped += () => stopped++;
 
+				// Level 01 ships without its middle line (the tutorial's lesson): the player draws it first.
+				game.Type(ScreensTests.CloseWelcome + "\n" + ScreensTests.DrawFirstLine);
 				string output = game.Type("key A\nwait 4");
 
 				// The Sync tile's Instant edge fires n1 at once; the Forward edge to n2 takes one beat of 960 ticks.
@@ -141,6 +143,7 @@ namespace Tests
 				var nodes = Main.GetManager<NodeManager>();
 				var edges = Main.GetManager<EdgeManager>();
 				var sync = tiles.Tiles.Single(t => t.TileType == Tile.Types.Sync);
+				var goal = tiles.Tiles.Single(t => t.TileType == Tile.Types.Out);
 				var n1 = nodes.FindNodeByUID("l01-node-1");
 				var n2 = nodes.FindNodeByUID("l01-node-2");
 
@@ -148,15 +151,15 @@ namespace Tests
 				var fromSync = edges.AddEdge(sync.Hub, n1.Hub, Edge.Types.Forward);
 				Assert.Equal(Edge.Types.Instant, fromSync.EdgeType);
 				// The level's edges are locked in Play: neither a replacing AddEdge nor DeleteEdge removes them.
-				var levelEdge = n1.Hub.FindEdge(n2.Hub);
+				var levelEdge = n2.Hub.FindEdge(goal.Hub);
 				Assert.True(levelEdge.Locked);
-				edges.DeleteEdge((IActor)n1, n2);
+				edges.DeleteEdge((IActor)n2, goal);
 				Assert.Contains(levelEdge, edges.Edges);
-				// An Instant edge that would close a loop becomes Forward and reports the feedback.
+				// An Instant edge that would close a loop (sync -> n1 -> n2 -> sync) becomes Forward and reports the feedback.
 				int fedback = 0;
 				edges.EdgeFedback += (a, b) => fedback++;
 				edges.AddEdge(n1.Hub, n2.Hub, Edge.Types.Instant);
-				var back = edges.AddEdge(n2.Hub, n1.Hub, Edge.Types.Instant);
+				var back = edges.AddEdge(n2.Hub, sync.Hub, Edge.Types.Instant);
 				Assert.Equal(Edge.Types.Forward, back.EdgeType);
 				Assert.Equal(1, fedback);
 				// Add, then serialize and load back: the new node, its tile and the edges come back.
@@ -403,6 +406,157 @@ namespace Tests
 				new GameObject("TestRunner").AddComponent<Unity3D_TestRunner>();
 				string output = game.Type("frames 2");
 				Assert.Contains("Tests run: 87, passed: 87, failed: 0", output);
+			}
+		}
+
+		[Fact]
+		public void TheKillSequenceTilePassesOnTheExpectedKeysAndKillsTheWalkOnAnyOther()
+		{
+			using(var b = new Board())
+			{
+				// Sync A -> n1 -> Kill-sequence -> n2; n1 also starts the loop n3 -> n4 -> n5 -> n3, which keeps this graph walking,
+				// and a Generator keeps its own node busy until the walk is stopped.
+				var n1 = b.Node(Node.Types.Relay, 1, 0);
+				b.Link(b.Tile(Tile.Types.Sync, 0, 0), n1);
+				var sequenceTile = b.Tile(Tile.Types.KillSequence, 2, 0);
+				var sequence = (Cadence.Tiles.TileKillSequenceBehaviour)sequenceTile.Behaviour;
+				var n2 = b.Node(Node.Types.Relay, 3, 0);
+				b.Link(n1, sequenceTile); b.Link(sequenceTile, n2);
+				var n3 = b.Node(Node.Types.Relay, 1, 1);
+				var n4 = b.Node(Node.Types.Relay, 2, 1);
+				var n5 = b.Node(Node.Types.Relay, 2, 2);
+				b.Link(n1, n3); b.Link(n3, n4); b.Link(n4, n5); b.Link(n5, n3);
+				var busy = b.Node(Node.Types.Relay, 1, 5);
+				b.Link(b.Tile(Tile.Types.Generator, 0, 5), busy);
+				// Its kill edge goes to the graph's kill bus, and a Virtual edge brings it the sync bus.
+				Assert.Contains(sequenceTile.Hub.KillOut, e => e.HubB == b.graph.BusKill.Hub);
+				Assert.Contains(sequenceTile.Hub.EdgesInput, e => e.HubA == b.graph.BusSync.Hub && e.EdgeType == Edge.Types.Virtual);
+
+				// The default sequence "A": the pulse reaches the tile on beat 1, the key A is live, and the pulse goes on to n2.
+				var fires = b.Play(7);
+				Assert.Equal(new[] { 2 }, Beats(fires, n2));
+				Assert.Contains(6, Beats(fires, busy));
+				Assert.Equal(new[] { 1, 4 }, Beats(fires, n3));
+				// "A","A": one beat per entry, so n2 fires a beat later.
+				sequence.SetTriggers(new List<string> { "A", "A" });
+				Assert.Equal(2, sequence.StartCount.Value);
+				Assert.Equal(new[] { 3 }, Beats(b.Play(7), n2));
+				// A sequence over the limit is refused and the last one is kept.
+				sequence.SetTriggers(new List<string> { "A", "A", "A", "A", "A" });
+				Assert.Equal(new List<string> { "A", "A" }, sequence.GetSequence());
+
+				// "B" while A is the key on the bus: the check fails on beat 1, the kill message lands a quarter beat later
+				// and stops the whole walk on the next beat: n2 never fires, the loop and the generator's node stop.
+				sequence.SetTriggers(new List<string> { "B" });
+				int stopped = 0;
+				b.graph.Stopped += () => stopped++;
+				b.fired.Clear();
+				b.graph.SendSyncMesssage("A");
+				b.game.Type("wait 3.5");
+				Assert.False(b.graph.Playing);
+				Assert.Equal(1, stopped);
+				fires = b.fired.ToList();
+				Assert.Empty(Beats(fires, n2));
+				Assert.InRange(Beats(fires, busy).Max(), 1, 3);
+				Assert.InRange(Beats(fires, n3).Count + Beats(fires, n4).Count, 0, 2);
+				Assert.Equal("A", sequence.CurrentGraphId());
+			}
+		}
+
+		[Fact]
+		public void IslandsHaveTheirOwnKillBusAndAnotherSyncKeyKillsTheLatchedIsland()
+		{
+			using(var b = new Board())
+			{
+				var islands = Main.GetManager<IslandManager>();
+				// Island 1: Sync A and the loop n1 -> n2 -> n3 -> n1 on cells next to each other; island 2 the same with Sync B, two rows away.
+				var syncA = b.Tile(Tile.Types.Sync, 0, 0);
+				var n1 = b.Node(Node.Types.Relay, 1, 0);
+				var n2 = b.Node(Node.Types.Relay, 2, 0);
+				var n3 = b.Node(Node.Types.Relay, 2, 1);
+				b.Link(syncA, n1); b.Link(n1, n2); b.Link(n2, n3); b.Link(n3, n1);
+				var syncB = b.Tile(Tile.Types.Sync, 0, 4);
+				((TileSyncBehaviour)syncB.Behaviour).Key = "B";
+				var m1 = b.Node(Node.Types.Relay, 1, 4);
+				var m2 = b.Node(Node.Types.Relay, 2, 4);
+				var m3 = b.Node(Node.Types.Relay, 2, 5);
+				b.Link(syncB, m1); b.Link(m1, m2); b.Link(m2, m3); b.Link(m3, m1);
+
+				// Neighbouring tiles share an island; each island is joined to the graph's kill bus, and each Sync tile to its island's bus.
+				Island islandA = syncA.Island, islandB = syncB.Island;
+				Assert.NotSame(islandA, islandB);
+				Assert.Equal(new[] { islandA.islandID.Value }, new[] { n1, n2, n3 }.Select(n => n.IslandID.Value).Distinct());
+				Assert.Equal(new[] { islandB.islandID.Value }, new[] { m1, m2, m3 }.Select(n => n.IslandID.Value).Distinct());
+				Assert.Equal(2, islands.Islands.Count);
+				Assert.Equal(4, islandA.tiles.Count);
+				Assert.Contains(b.graph.BusKill.Hub.KillOut, e => e.HubB == islandA.killBus.Hub);
+				Assert.Contains(b.graph.BusKill.Hub.KillOut, e => e.HubB == islandB.killBus.Hub);
+				Assert.Equal(new[] { islandA.killBus.Hub }, syncA.Hub.KillOut.Select(e => e.HubB));
+				Assert.Equal(new[] { islandB.killBus.Hub }, syncB.Hub.KillOut.Select(e => e.HubB));
+
+				// A plays island 1, one node a beat. B, sent 1.25 s later, is stamped with the walk's tick (ahead of the fires by the
+				// lookahead) and starts island 2 on beat 2; Sync A, latched, sees another key and kills its own island on that beat, so
+				// n3 stays silent. A again, 2 s later, restarts island 1 on beat 5 and Sync B kills island 2 (m1 is silent on beat 5).
+				b.fired.Clear();
+				b.graph.SendSyncMesssage("A");
+				b.game.Type("wait 1.25");
+				b.graph.SendSyncMesssage("B");
+				b.game.Type("wait 2");
+				b.graph.SendSyncMesssage("A");
+				b.game.Type("wait 1.5");
+				var fires = b.fired.ToList();
+				Assert.True(b.graph.Playing);
+				b.graph.StopWalk();
+				var islandOne = Beats(fires, n1).Concat(Beats(fires, n2)).Concat(Beats(fires, n3)).OrderBy(x => x);
+				var islandTwo = Beats(fires, m1).Concat(Beats(fires, m2)).Concat(Beats(fires, m3)).OrderBy(x => x);
+				Assert.Equal(new[] { 0, 1, 5, 6, 7 }, islandOne);
+				Assert.Equal(new[] { 2, 3, 4 }, islandTwo);
+				Assert.Equal(new[] { 0, 5 }, Beats(fires, n1));
+				Assert.Equal(new[] { 2 }, Beats(fires, m1));
+
+				// Tiles laid between them merge the islands: the emptied island is disposed with its kill edge, and Sync B's kill edge
+				// follows its tile to the merged island.
+				var busA = islandA.killBus.Hub;
+				var busB = islandB.killBus.Hub;
+				for(int z = 1; z < 4; z++) b.Tile(Tile.Types.Blank, 0, z);
+				Assert.Same(syncA.Island, syncB.Island);
+				Assert.Single(islands.Islands);
+				var merged = syncA.Island.killBus.Hub;
+				var gone = merged == busA ? busB : busA;
+				Assert.DoesNotContain(b.graph.BusKill.Hub.KillOut, e => e.HubB == gone);
+				Assert.Contains(b.graph.BusKill.Hub.KillOut, e => e.HubB == merged);
+				Assert.Equal(new[] { merged }, syncB.Hub.KillOut.Select(e => e.HubB));
+				Assert.Equal(new[] { merged }, syncA.Hub.KillOut.Select(e => e.HubB));
+			}
+		}
+
+		[Fact]
+		public void HoveringAPressablePieceAsksForTheHandCursor()
+		{
+			using(var game = new TestGame(Host.Scenes.Home))
+			{
+				// The editor's new level, in Create mode: a Sync tile and a node are added next to each other, right of the screen's centre.
+				game.Type("click Home/Canvas/HomeView/Create\nwait 1");
+				var draw = Main.GetManager<DrawManager>();
+				var tiles = Main.GetManager<TileManager>();
+				var sync = tiles.AddTile(Tile.Types.Sync, CellEntity.TransformCellToWorldFloor(new Vector3(3f, 0f, 0f)));
+				Main.GetManager<NodeManager>().AddNode(Node.Types.Relay, CellEntity.TransformCellToWorldFloor(new Vector3(4f, 0f, 0f)));
+				var cat = (TileOutGraphic)tiles.AddTile(Tile.Types.Out, CellEntity.TransformCellToWorldFloor(new Vector3(5f, 0f, 0f))).instance.GetComponentInChildren(typeof(TileOutGraphic));
+				game.Type("frames 2");
+
+				// The Sync tile's button gives the hand cursor; a node, the sleeping cat and the empty floor give the default.
+				game.Type("cell 3 0\nframes 2");
+				Assert.Equal(CursorIcons.Move, draw.cursor.Value);
+				game.Type("cell 4 0\nframes 2");
+				Assert.Equal(CursorIcons.Select, draw.cursor.Value);
+				game.Type("cell 3 0\nframes 2\ncell 5 0\nframes 2");
+				Assert.False(cat.actorLocator.hasCustomCursor);
+				Assert.Equal(CursorIcons.Select, draw.cursor.Value);
+				game.Type("cell 3 0\nframes 2\ncell 7 0\nframes 2");
+				Assert.Equal(CursorIcons.Select, draw.cursor.Value);
+				// The button's hit area belongs to the tile: it is what a click there selects.
+				game.Type("cell 3 0\npress\nrelease\nwait 0.5");
+				Assert.Same(sync, draw.activeSelection.Value);
 			}
 		}
 	}

@@ -63,7 +63,7 @@ namespace Tests
 			{
 				Assert.Equal("Main Menu", Levels.CurrentLevel.name);
 				Assert.True(Main.GetManager<ProgressManager>().Initialized);
-				Assert.Equal(new[] { "01 First Light", "02 Three Steps", "03 The Fork", "04 Far Shore" },
+				Assert.Equal(new[] { "01 First Light", "02 Three Steps", "03 The Fork", "04 Far Shore", "05 Homecoming" },
 					Levels.LevelsCampaign.levels.ConvertAll(h => h.name));
 				var index = Newtonsoft.Json.JsonConvert.DeserializeObject<List<LevelHash>>(
 					File.ReadAllText(Path.Combine(UnityEngine.Application.streamingAssetsPath, "Data", "Levels", "index.txt")));
@@ -169,7 +169,8 @@ namespace Tests
 			using(var game = Start(ViewController.Modes.Play))
 			{
 				Assert.Contains("LevelLabel/Name/Text: 01 First Light", game.Type(Play + "\ntext Main/Canvas/LevelLabel"));
-				game.Type("key Space\nwait 8");
+				// Level 01 ships without its middle line (the tutorial's lesson): the player draws it first.
+				game.Type(ScreensTests.CloseWelcome + "\n" + ScreensTests.DrawFirstLine + "\nkey Space\nwait 8");
 				var progress = Main.GetManager<ProgressManager>();
 				var first = Levels.LevelsCampaign.levels[0];
 				var second = Levels.LevelsCampaign.levels[1];

@@ -7,7 +7,7 @@ namespace Tests
 {
 	public class MusicTests
 	{
-		// Level 01 "First Light": Sync -> n1 (60) -> n2 (64) -> Out, 90 bpm, C major, one HELM track (slot 0).
+		// Level 01 "First Light": Sync -> n1 (60) -> n2 (64) -> Out (n1 -> n2 is the line the player draws), 90 bpm, C major, one HELM track (slot 0).
 		static TestGame PlayFirstLevel()
 		{
 			var game = new TestGame(Scenes.Home);
@@ -51,6 +51,8 @@ namespace Tests
 			using(var game = PlayFirstLevel())
 			{
 				Assert.True(90f == Main.GetManager<AudioManager>().BPM, game.Output);
+				// Level 01 ships without the line n1 -> n2 (the tutorial's lesson): the player draws it first.
+				game.Type(ScreensTests.CloseWelcome + "\n" + ScreensTests.DrawFirstLine);
 				string first = game.Type("key Space\nwait 0.5");
 				Assert.Contains("[helm] note on slot=0 pitch=60 vel=1", first);
 				Assert.DoesNotContain("pitch=64", first);

@@ -105,9 +105,9 @@ namespace Tests
 				game.Type("frames 30");
 				var overworld = Main.GetView<OverworldController>();
 				Assert.True(overworld.IsReady);
-				Assert.Equal("A L L L", States());
+				Assert.Equal("A L L L L", States());
 
-				// Sections: [01 02 03] and [04]; the buttons step between them and the view keeps them in range.
+				// Sections: [01 02 03] and [04, the special end tile 05]; the buttons step between them and the view keeps them in range.
 				var model = Main.GetView<OverworldPModel>();
 				var orbit = Camera.main.GetComponent<Orbit>();
 				Assert.Equal(0, overworld.currentGraphIndex.Value);
@@ -143,22 +143,27 @@ namespace Tests
 				output = game.Type("click Main/Canvas/NextButton\nframes 10");
 				Assert.Equal(ViewController.Modes.Overworld, ViewController.VIEW_MODE);
 				Assert.True(levels.IsCurrentLevelOverworld);
-				Assert.Equal("C C C A", States());
+				Assert.Equal("C C C A L", States());
 				output += game.Type("wait 6");
 				Assert.Contains("sfx_OverworldCompleted", output);
 				Assert.Contains("sfx_OverworldAvailable", output);
 
-				// The end of the campaign: the last level leads back to the map, and from there (the story panel's
-				// next-level call) on to the credits.
+				// The end of the campaign, typed: the last level (played from the Sync key) leads back to the map, where
+				// the special tile after it opens; its reveal brings the end story (6-1), whose next-level button opens the credits.
 				game.Type("cell 8 0\npress\nrelease\nframes 5");
 				Assert.Equal("04 Far Shore", levels.CurrentLevel.name);
-				levels.CompleteLevel(true);
+				Assert.Contains("Level completed", game.Type("key A\nwait 5"));
 				game.Type("click Main/Canvas/NextButton\nframes 10");
 				Assert.True(levels.IsCurrentLevelOverworld);
-				Assert.Equal("C C C C", States());
-				Assert.False(Main.GetView<Views.Credits.CreditsPModel>().visible.Value);
-				Main.GetView<GospelPModel>().NextLevel();
-				Assert.True(Main.GetView<Views.Credits.CreditsPModel>().visible.Value);
+				Assert.Equal("C C C C A", States());
+				Assert.True(MapTiles()[4].special.Value);
+				var credits = Main.GetView<Views.Credits.CreditsPModel>();
+				Assert.False(credits.visible.Value);
+				Assert.Contains("Gospel/textFieldChapter: 6-1", game.Type("wait 3\ntext Main/Canvas/Gospel"));
+				Assert.True(Main.GetManager<ProgressManager>().GetHasSeenEndGame());
+				game.Type("key Return\nwait 6\nclick Main/Canvas/Gospel/btnNextLvl\nframes 5");
+				Assert.True(credits.visible.Value);
+				Assert.Contains("Credits [CreditsView", game.Type("tree Main/Canvas/Credits"));
 			});
 		}
 
@@ -173,7 +178,7 @@ namespace Tests
 				Solve("03 The Fork");
 				Main.GetView<ViewController>().GoToOverworld();
 				var output = game.Type("frames 10\nwait 6");
-				Assert.Equal("C C C P", States());
+				Assert.Equal("C C C P P", States());
 				Assert.Contains("sfx_Acknowledgement3", output);
 
 				// The paywall ping opens the upsell; a purchase goes to RevenueCat, which answers unpaid.
@@ -187,12 +192,12 @@ namespace Tests
 				Assert.Equal(ViewController.Modes.Overworld, ViewController.VIEW_MODE);
 				Assert.True(upsell.visible.Value);
 				game.Type("click Main/Canvas/AppStoreUpsellView/Exit\nframes 2");
-				Assert.Equal("C C C P", States());
+				Assert.Equal("C C C P P", States());
 
 				// Only this test's own call makes it paid: the overworld reloads with the tile open.
 				RevenueCat.instance.hasTheThing.Value = true;
 				game.Type("frames 10");
-				Assert.Equal("C C C A", States());
+				Assert.Equal("C C C A L", States());
 			}, mobile: true);
 
 			// Desktop: the same progress leaves no paywall.
@@ -204,7 +209,7 @@ namespace Tests
 				Solve("03 The Fork");
 				Main.GetView<ViewController>().GoToOverworld();
 				game.Type("frames 10");
-				Assert.Equal("C C C A", States());
+				Assert.Equal("C C C A L", States());
 				Assert.False(Main.GetView<Views.IAP.AppStoreUpsellPModel>().visible.Value);
 			});
 		}

@@ -112,12 +112,28 @@ namespace Tests
 
 		const string Play = "click Home/Canvas/HomeView/Play\nframes 30";
 
+		/// <summary>Closes level 01's welcome dialog (drawing is blocked while it is up).</summary>
+		public const string CloseWelcome = "click Main/Canvas/Dialog/confirmButton\nwait 1";
+
+		/// <summary>
+		/// Level 01 ships without the line between its two nodes (the tutorial's drag lesson): the player presses on the first node's
+		/// cell, moves to the second's and lets go. Needed before a play can solve it; the welcome dialog must be closed first.
+		/// </summary>
+		public const string DrawFirstLine = "cell 1 0\npress\ncell 2 0\nrelease\nframes 2";
+
+		static TutorialController.States TutorialState()
+		{
+			var fsm = typeof(TutorialController).GetField("fsm", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.GetValue(Main.GetView<TutorialController>());
+			return (TutorialController.States)fsm.GetType().GetProperty("State").GetValue(fsm);
+		}
+
 		[Fact]
 		public void TheNextLevelButtonLeadsOnAfterASolvedLevel()
 		{
 			using(var game = new TestGame(Scenes.Home))
 			{
-				game.Type(Play + "\nclick Main/Canvas/Dialog/confirmButton\nwait 1");
+				game.Type(Play + "\n" + CloseWelcome + "\n" + DrawFirstLine);
 				var next = Main.GetView<NextButtonPModel>();
 				var button = GameHost.Find("Main/Canvas/NextButton").GetComponent<UnityEngine.UI.Button>();
 				Assert.True(next.disabled.Value);
@@ -201,12 +217,16 @@ namespace Tests
 				Assert.True(Main.GetManager<DrawManager>().InputActive);
 				Assert.Contains("TooltipOneTapNode/textArea: Tap a node to start.", game.Type("text Main/Canvas/TooltipOneTapNode"));
 
-				// Stopped before the end with no line drawn, the mask shows the drag lesson between two nodes.
+				// The first play stops by itself, short of the goal: with no line drawn, the mask shows the drag lesson between two nodes.
 				game.Type("key A\nframes 10");
+				Assert.Equal(TutorialController.States.OnePlaying, TutorialState());
 				Assert.False(tooltips.oneTapNode.visible.Value);
 				var mask = Main.GetView<MaskController>();
 				Assert.False(mask.maskVisible.Value);
-				string lesson = game.Type("key Space\nwait 3\ntext Main/Main Camera");
+				string lesson = game.Type("wait 3\ntext Main/Main Camera");
+				Assert.False(Main.GetManager<GraphManager>().Playing);
+				Assert.False(Main.GetManager<LevelManager>().CurrentLevel.Solved);
+				Assert.Equal(TutorialController.States.OneDragNode, TutorialState());
 				Assert.True(mask.maskVisible.Value);
 				Assert.Equal(MaskController.MaskState.Attract, mask.state.Value);
 				Assert.Contains("TooltipInGame/textArea: Drag from a node to draw a line.", lesson);
@@ -215,6 +235,17 @@ namespace Tests
 				Assert.Equal(1f, items.punchoutA.position.x, 2);
 				Assert.Equal(2f, items.punchoutB.position.x, 2);
 				Assert.Same(items.punchoutB, items.arrowController.anchorB);
+
+				// The player draws the line: the lesson ends, and a new play solves the level.
+				string drawn = game.Type(DrawFirstLine + "\ntext Main/Main Camera");
+				Assert.Contains("sfx_TutorialLineDrawn", drawn);
+				Assert.DoesNotContain("textArea", drawn);
+				Assert.Equal(MaskController.MaskState.Fade, mask.state.Value);
+				Assert.Equal(TutorialController.States.OneIdle, TutorialState());
+				Assert.Contains("Level completed", game.Type("key A\nwait 4"));
+				Assert.True(Main.GetManager<LevelManager>().CurrentLevel.Solved);
+				Assert.False(mask.maskVisible.Value);
+				Assert.Equal(TutorialController.States.OneComplete, TutorialState());
 			}
 		}
 
@@ -348,23 +379,34 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheStoryPanelTypesItsPagesAfterASolvedLevelAndLeadsOn()
+		public void TheOutTilesBubbleOpensTheStoryWhosePagesTypeAndLeadOn()
 		{
 			using(var game = new TestGame(Scenes.Home))
 			{
-				game.Type(Play + "\nclick Main/Canvas/Dialog/confirmButton\nwait 1\nkey A\nwait 4");
+				string solved = game.Type(Play + "\n" + CloseWelcome + "\n" + DrawFirstLine + "\nkey A\nwait 4");
+				// The cat's head-look rig has its sources: no weight index error on the solve.
+				Assert.DoesNotContain("out of range of weigths", solved);
 				var story = Main.GetView<GospelPModel>();
+				var bubble = Object.FindObjectOfType<Cadence.Tiles.TileGraphicOut.CatSpeechBubble>();
 				Assert.True(story.renWantsToTalk.Value);
-				// The Out tile's speech bubble asks the view controller for the story.
-				Main.GetView<ViewController>().ShowRenSpeech();
+				Assert.True(bubble.Visible);
+				Assert.True(bubble.visual.activeInHierarchy);
+
+				// The bubble lies on the Out tile's cell (3,0), over the cat's head end.
+				string typing = game.Type("cell 3 0.25\npress\nrelease\ntext Main/Canvas/Gospel");
 				Assert.True(story.visible.Value);
 				Assert.False(story.renWantsToTalk.Value);
-				string typing = game.Type("frames 2\ntext Main/Canvas/Gospel");
+				Assert.False(bubble.visual.activeInHierarchy);
 				Assert.Contains("textFieldChapter: 1-1", typing);
 				Assert.DoesNotContain("carries a sound.", typing);
-				Assert.Contains("textField: Hello. I am Ren. Every line you draw carries a sound.", game.Type("wait 3\ntext Main/Canvas/Gospel"));
+				string first = game.Type("wait 3\ntext Main/Canvas/Gospel");
+				Assert.Contains("textField: Hello. I am Ren. Every line you draw carries a sound.", first);
+				Assert.DoesNotContain("btnNextLvl", first);
 
-				Assert.Contains("textField: Listen to where the pulse goes next.", game.Type("key Return\nwait 3\ntext Main/Canvas/Gospel"));
+				// The last page offers the next level, labelled.
+				string last = game.Type("key Return\nwait 3\ntext Main/Canvas/Gospel");
+				Assert.Contains("textField: Listen to where the pulse goes next.", last);
+				Assert.Contains("btnNextLvl/label: Next level", last);
 				game.Type("click Main/Canvas/Gospel/btnNextLvl\nframes 10");
 				Assert.Equal("02 Three Steps", Main.GetManager<LevelManager>().CurrentLevel.name);
 				Assert.False(story.visible.Value);

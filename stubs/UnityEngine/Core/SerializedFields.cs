@@ -162,6 +162,17 @@ namespace UnityEngine
 			}
 		}
 
+		static readonly Dictionary<Type, bool> holdsReferences = new Dictionary<Type, bool>();
+
+		static bool HoldsReferences(Type t)
+		{
+			if(holdsReferences.TryGetValue(t, out bool holds)) return holds;
+			holdsReferences[t] = false;
+			holds = AllFields(t).Any(f => !f.IsStatic && (!f.FieldType.IsValueType || (!f.FieldType.IsPrimitive && !f.FieldType.IsEnum && HoldsReferences(f.FieldType))));
+			holdsReferences[t] = holds;
+			return holds;
+		}
+
 		static object CopyValue(object value, Dictionary<Object, Object> map, bool engine, int depth)
 		{
 			if(value == null) return null;
@@ -169,7 +180,16 @@ namespace UnityEngine
 			if(value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
 			if(t.IsPrimitive || t.IsEnum || value is string || depth > 8) return value;
 			if(value is Delegate) return null;
-			if(t.IsValueType) return value;
+			if(t.IsValueType)
+			{
+				if(!HoldsReferences(t)) return value;
+				// A struct holding references (weighted targets, say): the boxed copy gets its references remapped.
+				foreach(var f in AllFields(t))
+				{
+					if(!f.IsStatic && !f.IsLiteral) f.SetValue(value, CopyValue(f.GetValue(value), map, engine, depth + 1));
+				}
+				return value;
+			}
 			if(value is Array a)
 			{
 				var copy = Array.CreateInstance(t.GetElementType(), a.Length);
