@@ -105,7 +105,7 @@ namespace Host
 			paneView.viewModel = paneModel;
 			paneView.content = UiChild(pane, "Content").transform;
 			paneView.distractor = UiChild(pane, "Loading");
-			paneView.errorText = GLabel(pane, "Error");
+			paneView.errorText = Label(pane, "Error");
 			paneView.itemPrefab = Engine.CreateAsset(() =>
 			{
 				var item = UiChild(p.prefabs, "GalleryItem");
@@ -116,9 +116,9 @@ namespace Host
 				card.rawImage = image.AddComponent<RawImage>();
 				card.imgBtn = image.AddComponent<Button>();
 				image.AddComponent<GalleryItemButton>().playIcon = AddUi<Image>(image, "PlayIcon");
-				card.title = GFallback(item, "Title");
-				card.subtitle = GFallback(item, "User");
-				card.votes = GLabel(item, "Votes");
+				card.title = FallbackText(item, "Title");
+				card.subtitle = FallbackText(item, "User");
+				card.votes = Label(item, "Votes");
 				SerializedFields.FillPlaceholders(item);
 				return card;
 			});
@@ -135,17 +135,17 @@ namespace Host
 			view.prevBtn = GButton(top, "Prev");
 			view.importBtn = GButton(top, "Import");
 			view.openInSteamBtn = GButton(top, "OpenInSteam");
-			view.title = GFallback(top, "Title");
-			view.userName = GFallback(top, "User");
+			view.title = FallbackText(top, "Title");
+			view.userName = FallbackText(top, "User");
 			view.voteUpBtn = VoteButton(top, "VoteUp");
-			view.voteLabel = GLabel(top, "Votes");
+			view.voteLabel = Label(top, "Votes");
 			view.voteDownBtn = VoteButton(top, "VoteDown");
 			view.flagButton = GTrigger(top, "Flag");
 
 			var bottom = UiChild(canvas, "BrowserBottom");
 			var bottomView = bottom.AddComponent<BrowserBottomToolbarView>();
-			bottomView.usernameField = GLabel(bottom, "User");
-			bottomView.dateField = GLabel(bottom, "Date");
+			bottomView.usernameField = Label(bottom, "User");
+			bottomView.dateField = Label(bottom, "Date");
 			bottomView.reportButton = GButton(bottom, "Report");
 		}
 
@@ -159,14 +159,14 @@ namespace Host
 			var capture = AddUi<UploadFormPage>(go, "Capture");
 			capture.targetState = UploadFormPModel.States.Capture;
 			view.submitButton = GButton(capture.gameObject, "Submit");
-			view.submitLabel = GLabel(view.submitButton.gameObject, "Label");
+			view.submitLabel = Label(view.submitButton.gameObject, "Label");
 			view.closeButton = GButton(capture.gameObject, "Close");
 			var send = AddUi<UploadFormPage>(go, "Send");
 			send.targetState = UploadFormPModel.States.Send;
-			GLabel(send.gameObject, "Sending").text = "Uploading...";
+			Label(send.gameObject, "Sending").text = "Uploading...";
 			var result = AddUi<UploadFormPage>(go, "Result");
 			result.targetState = UploadFormPModel.States.Result;
-			view.resultText = GLabel(result.gameObject, "Text");
+			view.resultText = Label(result.gameObject, "Text");
 			view.acceptButton = GButton(result.gameObject, "Accept");
 		}
 
@@ -190,7 +190,7 @@ namespace Host
 			var go = UiChild(parent, name);
 			go.AddComponent<Button>();
 			var dropdown = go.AddComponent<CadenceDropdown>();
-			dropdown.text = GLabel(go, "Label");
+			dropdown.text = Label(go, "Label");
 			dropdown.icon = AddUi<Image>(go, "Icon");
 			dropdown.panel = UiChild(go, "Panel");
 			return dropdown;
@@ -201,7 +201,7 @@ namespace Host
 			var go = UiChild(dropdown.panel, name);
 			go.AddComponent<Button>();
 			var item = go.AddComponent<CadenceDropdownItem>();
-			item.text = GLabel(go, "Label");
+			item.text = Label(go, "Label");
 			item.text.text = name;
 			item.icon = AddUi<Image>(go, "Icon");
 			return item;
@@ -217,19 +217,6 @@ namespace Host
 		static ButtonTrigger GTrigger(GameObject parent, string name)
 		{
 			return GButton(parent, name).gameObject.AddComponent<ButtonTrigger>();
-		}
-
-		static TextMeshProUGUI GLabel(GameObject parent, string name)
-		{
-			return AddUi<TextMeshProUGUI>(parent, name);
-		}
-
-		static FallbackLabel GFallback(GameObject parent, string name)
-		{
-			var label = AddUi<FallbackLabel>(parent, name);
-			label.primary = GLabel(label.gameObject, "Text");
-			label.fallback = GLabel(label.gameObject, "Fallback");
-			return label;
 		}
 	}
 }
