@@ -14,11 +14,15 @@ namespace Host
 		/// the tween demos and the audio monitor are placed. The tools nothing in the game calls are run by function
 		/// keys (DevKeys), as an inspector would: F1 the graph execution example, F2 the audio stress test,
 		/// F3 the instrument panels, F4 the visualizers. In the editor (GAME_IS_EDITOR=1): the ShowInfo toggle and
-		/// the map tile panel's model are placed, F5 generates a random level and F6 saves every campaign level.
+		/// the map tile panel's model are placed, the tools panel gets the Map draw mode and Map line buttons,
+		/// F5 generates a random level and F6 saves every campaign level.
 		/// </summary>
 		static partial void BuildDevTools(Parts p)
 		{
 			p.main.devMode = Environment.GetEnvironmentVariable("GAME_DEV_MODE") == "1";
+			// The inspector's debug start level (GAME_START_LEVEL, e.g. Overworld): loaded instead of a new level in Edit view.
+			p.main.debugStartLevelName = Environment.GetEnvironmentVariable("GAME_START_LEVEL") ?? "";
+			p.main.debugStartLevel = p.main.debugStartLevelName != "";
 
 			var cameraObject = p.camera.gameObject;
 			cameraObject.AddComponent<VignetteEffect>();
@@ -55,6 +59,10 @@ namespace Host
 			}
 			if(Application.isEditor)
 			{
+				// The editor's Map draw mode and Map line kind, next to the tools panel's modes (Canvas/Toolbar/Tools/Map, LineMap).
+				var toolsPanel = p.canvas.transform.Find("Toolbar/Tools").gameObject;
+				SelectableBg<ToolsDrawModeButton, DrawManager.Modes>(toolsPanel, "Map", 50f, 350f, DrawManager.Modes.Map);
+				SelectableBg<ToolsLineModeButton, Edge.Types>(toolsPanel, "LineMap", 50f, 150f, Edge.Types.Map);
 				var generator = tools.AddComponent<LevelGenerator>();
 				generator.edgeProbabilty = 0.5f;
 				generator.edgeForwardProbability = 0.3f;
@@ -63,14 +71,21 @@ namespace Host
 		}
 
 		// The map tile editor (Canvas/LevelsMap): shown by InfoMapPModel in the editor or a dev build, in Edit view on the
-		// overworld with a map tile selected; its rows are the level list's rows.
+		// overworld with a map tile selected; its rows are the level list's rows, its Header/Campaign|User tabs pick the list.
 		static void BuildLevelsMapList(Parts p)
 		{
 			var panel = UiChild(p.canvas.gameObject, "LevelsMap");
+			// On the right, clear of the board (a press on a map tile there selects another one) and of the draw mode buttons.
+			var rect = (RectTransform)panel.transform;
+			rect.anchorMin = rect.anchorMax = rect.pivot = new Vector2(1f, 0.5f);
+			rect.anchoredPosition = new Vector2(-60f, 0f);
+			rect.sizeDelta = new Vector2(300f, 600f);
 			var list = panel.AddComponent<LevelsMapList>();
 			list.listItemPrefab = p.canvas.GetComponentInChildren<LevelsList>(true).listItemPrefab;
 			list.header = AddUi<TextMeshProUGUI>(panel, "Title");
 			list.headerContainer = UiChild(panel, "Header");
+			DataSourceTab(list.headerContainer, "Campaign", LevelSelectPModel.DataSources.Campaign);
+			DataSourceTab(list.headerContainer, "User", LevelSelectPModel.DataSources.Users);
 			list.toggleDiff = AddUi<Toggle>(panel, "Difficult");
 			list.toggleSpecial = AddUi<Toggle>(panel, "Special");
 			list.inputField = AddUi<InputField>(panel, "LocalisationId");

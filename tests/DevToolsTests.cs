@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -20,6 +21,43 @@ namespace Tests
 			{
 				Environment.SetEnvironmentVariable(flag, null);
 			}
+		}
+
+		// The editor on a copy of the game's data (GAME_ROOT), so that its saves stay out of the checkout; opened from the
+		// home screen's Create button (Edit view), on the inspector's debug start level if one is given.
+		static void InEditorOnACopy(string startLevel, Action<TestGame, string> run)
+		{
+			string root = Path.Combine(Path.GetTempPath(), "game-root-" + Guid.NewGuid().ToString("N"));
+			string data = Path.Combine(root, "Assets", "StreamingAssets", "Data");
+			// The checkout's data, found without asking Application (it keeps the first root it finds).
+			var checkout = new DirectoryInfo(AppContext.BaseDirectory);
+			while(!Directory.Exists(Path.Combine(checkout.FullName, "Assets", "StreamingAssets"))) checkout = checkout.Parent;
+			string source = Path.Combine(checkout.FullName, "Assets", "StreamingAssets", "Data");
+			foreach(var dir in Directory.GetDirectories(source, "*", SearchOption.AllDirectories)) Directory.CreateDirectory(dir.Replace(source, data));
+			foreach(var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories)) File.Copy(file, file.Replace(source, data));
+			Environment.SetEnvironmentVariable("GAME_ROOT", root);
+			Environment.SetEnvironmentVariable("GAME_IS_EDITOR", "1");
+			Environment.SetEnvironmentVariable("GAME_START_LEVEL", startLevel);
+			try
+			{
+				using(var game = new TestGame(Scenes.Home))
+				{
+					game.Type("click Home/Canvas/HomeView/Create\nwait 1");
+					run(game, data);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_ROOT", null);
+				Environment.SetEnvironmentVariable("GAME_IS_EDITOR", null);
+				Environment.SetEnvironmentVariable("GAME_START_LEVEL", null);
+				Directory.Delete(root, true);
+			}
+		}
+
+		static Tile TileAt(int x, int y)
+		{
+			return Main.GetManager<TileManager>().FindTileByCellPos(new Vector3(x, 0, y));
 		}
 
 		[Fact]
@@ -140,6 +178,75 @@ namespace Tests
 			{
 				Assert.False(GameHost.Find("Main/Canvas/ShowInfo").activeSelf);
 			}
+		}
+
+		[Fact]
+		public void MapListEditorEditsTheSelectedMapTileOfTheOverworld()
+		{
+			InEditorOnACopy("Overworld", (game, data) =>
+			{
+				var panel = GameHost.Find("Main/Canvas/LevelsMap");
+				Assert.True(Main.GetManager<LevelManager>().IsCurrentLevelOverworld);
+				Assert.False(panel.activeSelf);
+				game.Type("cell 2 0\npress\nrelease\nframes 5");
+				Assert.True(panel.activeSelf);
+				var tile = (TileMapBehaviour)TileAt(2, 0).Behaviour;
+				Assert.Same(tile, Main.GetView<InfoMapPModel>().selected.Value);
+
+				string rows = game.Type("click Main/Canvas/LevelsMap/Header/Campaign\ntext Main/Canvas/LevelsMap");
+				Assert.Contains("1. 01 First Light", rows);
+				Assert.Contains("5. 05 Homecoming", rows);
+				game.Type("click Main/Canvas/LevelsMap/List/Content/Row\nclick Main/Canvas/LevelsMap/Difficult\nclick Main/Canvas/LevelsMap/Special");
+				game.Type("type Main/Canvas/LevelsMap/LocalisationId LevelTitles/Test\nclick Main/Canvas/Toolbar/Top/Save");
+				Assert.Equal("01 First Light", tile.levelName.Value);
+				Assert.True(tile.isDifficult.Value && tile.special.Value);
+				string saved = File.ReadAllText(Path.Combine(data, "Internal", "Overworld.cdl"));
+				Assert.Contains("LevelTitles/Test", saved);
+				Assert.Equal("LevelTitles/Test", tile.localisationID.Value);
+
+				// Another map tile: the toggles and the field show its own values.
+				game.Type("wait 1\ncell 4 0\npress\nrelease\nframes 5");
+				Assert.Same(TileAt(4, 0).Behaviour, Main.GetView<InfoMapPModel>().selected.Value);
+				Assert.False(GameHost.Find("Main/Canvas/LevelsMap/Difficult").GetComponent<UnityEngine.UI.Toggle>().isOn);
+				Assert.Equal("", GameHost.Find("Main/Canvas/LevelsMap/LocalisationId").GetComponent<UnityEngine.UI.InputField>().text);
+			});
+		}
+
+		[Fact]
+		public void MapDrawModeTogglesMapLinksBetweenMapTiles()
+		{
+			InEditorOnACopy("Overworld", (game, data) =>
+			{
+				// The palette's Map tile (editor only), placed with a double click.
+				game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/Map\ncell 2 2\npress\nrelease\npress\nrelease\nframes 30");
+				Assert.Equal(Tile.Types.Map, TileAt(2, 2).TileType);
+
+				game.Type("click Main/Canvas/Toolbar/Tools/Map\nclick Main/Canvas/Toolbar/Tools/LineMap");
+				Assert.Equal(DrawManager.Modes.Map, Main.GetManager<DrawManager>().mode.Value);
+				Assert.Contains("Map edge created", game.Type("cell 2 0\npress\ncell 2 1\ncell 2 2\nrelease\nframes 5"));
+				var from = TileAt(2, 0).Hub;
+				var to = TileAt(2, 2).Hub;
+				Assert.Equal(Edge.Types.Map, Main.GetManager<EdgeManager>().Edges.Single(e => e.HubA == from && e.HubB == to).EdgeType);
+				// Going over the link again removes it.
+				Assert.Contains("Virtual edge deleted", game.Type("cell 2 0\npress\ncell 2 2\nrelease\nframes 5"));
+				Assert.False(Main.GetManager<EdgeManager>().EdgeExists(from, to));
+			});
+		}
+
+		[Fact]
+		public void SavingACampaignLevelSplicesChangedHashesIntoTheOverworld()
+		{
+			InEditorOnACopy(null, (game, data) =>
+			{
+				// A new hash for 02 in the index, as the editor's hash calculation would write it.
+				string index = Path.Combine(data, "Levels", "index.txt");
+				File.WriteAllText(index, File.ReadAllText(index).Replace("332b51538d3af2ca284ad08082ab780d", "0123456789abcdef0123456789abcdef"));
+				string saved = game.Type("click Main/Canvas/Toolbar/Top/Files\nclick Main/Canvas/Levels/Header/Campaign\nclick Main/Canvas/Levels/List/Content/Row\nwait 1\nclick Main/Canvas/Toolbar/Top/Save\nframes 2");
+				Assert.Contains("Diff:\n02 Three Steps\t 332b51538d3af2ca284ad08082ab780d", saved);
+				string overworld = File.ReadAllText(Path.Combine(data, "Internal", "Overworld.cdl"));
+				Assert.Contains("0123456789abcdef0123456789abcdef", overworld);
+				Assert.DoesNotContain("332b51538d3af2ca284ad08082ab780d", overworld);
+			});
 		}
 	}
 }
