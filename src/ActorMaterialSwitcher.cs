@@ -12,7 +12,6 @@ public class ActorMaterialSwitcher : MonoBehaviour
 
     bool overrideMeta;
 
-    public bool IsMeta => overrideMeta;
 
     void Awake()
     {

@@ -15,10 +15,8 @@ public class CameraCapture : MonoBehaviour
     public event Action<Texture2D> ScreenshotRefreshed;
 
     private Camera cam;
-    private Texture2D lastScreenshot;
     private bool pending;
 
-    public Texture2D LastScreenshot => lastScreenshot;
 
     private void Awake()
     {
@@ -59,7 +57,6 @@ public class CameraCapture : MonoBehaviour
             cam.targetTexture = previousTarget;
         }
 
-        lastScreenshot = texture;
         ScreenshotRefreshed?.Invoke(texture);
     }
 }

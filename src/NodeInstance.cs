@@ -59,10 +59,6 @@ public class NodeInstance : MonoBehaviour, IActorInstance
 
     void Update()
     {
-        // A node destroyed earlier in this frame (an undo reloads the level) has let go of its node;
-        // its object goes at the end of the frame.
-        if (node == null) return;
-
         Redraw();
 
         if (triggeredFromAudioThread)

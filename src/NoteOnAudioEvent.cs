@@ -21,7 +21,7 @@ public class NoteOnAudioEvent : AudioEvent
         this.pitch = pitch;
         this.velocity = velocity;
         this.node = node;
-        // The sample position is stored as the tick used to sort the event.
+        // The tick is used to sort the event.
         this.tick = tick;
     }
 

@@ -18,7 +18,6 @@ public class ParticleSheetAnimator : MonoBehaviour
     int frame = -1;
 
     public bool Playing => playing;
-    public int Frame => frame;
 
     void Awake()
     {

@@ -12,7 +12,6 @@ public class RingEdgeGraphicAdapter : IEdgeGraphicProvider
 
     public TickedProperty<bool> Playing => playing;
 
-    public List<IEdgeGraphicProvider> Providers => providers;
 
     public void Add(IEdgeGraphicProvider provider)
     {

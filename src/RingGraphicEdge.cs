@@ -17,7 +17,6 @@ public class RingGraphicEdge : MonoBehaviour
     bool isPlaying;
 
     public bool IsPlaying => isPlaying;
-    public IEdgeGraphicProvider Provider => provider;
 
     void Awake()
     {

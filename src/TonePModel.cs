@@ -100,7 +100,6 @@ public class TonePModel : MonoBehaviour
 
         if (visible)
         {
-            trackManager.TrackSelected -= Track_Selected;
             trackManager.TrackSelected += Track_Selected;
             drawManager.actorMode.Bind(OnActorModeChanged);
             drawManager.nodeMode.Bind(OnNodeModeChanged);

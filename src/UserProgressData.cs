@@ -17,11 +17,6 @@ public class UserProgressData : ISerializable
 
 	private bool dirty;
 
-	// A new profile starts with every hint kind listed, as a loaded one does (NodeHintController indexes them all).
-	public UserProgressData()
-	{
-		NodeHintController.GetDefaultSeenHints(seenHints);
-	}
 
 	public bool IsDirty { get { return dirty; } }
 

@@ -14,7 +14,6 @@ public class XYPanelThumb : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
 
     bool dragging;
 
-    public bool Dragging => dragging;
 
     public void OnPointerDown(PointerEventData eventData)
     {

@@ -45,11 +45,7 @@ namespace Host
 				return anchor;
 			});
 
-			var ghosts = Add<GhostManager>(p.managers, "GhostManager");
-			ghosts.timeline = Add<GhostTimeline>(ghosts.gameObject, "GhostTimeline");
-			ghosts.timeline.fadeEase = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-			ghosts.timeline.growEase = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-			ghosts.ghostLinePrefab = Engine.CreateAsset(() => new GameObject("GhostLine").AddComponent<GhostLine>().gameObject);
+			Add<GhostManager>(p.managers, "GhostManager");
 
 			// The OS cursor follows DrawManager.cursor.
 			var cursor = Add<CadenceCursor>(p.managers, "CadenceCursor");

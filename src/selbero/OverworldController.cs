@@ -90,7 +90,7 @@ using UnityEngine;
 
         void OnViewModeChanged(ViewController.Modes mode)
         {
-            // Entering Edit or MainMenu flushes pending progress without animating it.
+            // Entering Edit or Intro flushes pending progress without animating it.
             if (mode == ViewController.Modes.Edit ||
                 mode == ViewController.Modes.Intro)
             {

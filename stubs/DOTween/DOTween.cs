@@ -64,15 +64,6 @@ namespace DG.Tweening
 			return To(getter, setter, endValue, duration);
 		}
 
-		internal static Tweener ToColor(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-		{
-			var t = new ValueTweener<Color>(getter, setter, endValue, duration,
-				(a, b, p) => new Color(a.r + (b.r - a.r) * p, a.g + (b.g - a.g) * p, a.b + (b.b - a.b) * p, a.a + (b.a - a.a) * p),
-				(a, b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a));
-			Register(t);
-			return t;
-		}
-
 		static Vector3 LerpVector3(Vector3 a, Vector3 b, float p)
 		{
 			return new Vector3(a.x + (b.x - a.x) * p, a.y + (b.y - a.y) * p, a.z + (b.z - a.z) * p);

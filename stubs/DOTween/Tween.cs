@@ -37,11 +37,6 @@ namespace DG.Tweening
 			return duration * loops;
 		}
 
-		public bool IsActive()
-		{
-			return active;
-		}
-
 		/// <summary>Stops the tween; with complete, it first jumps to its end value.</summary>
 		public void Kill(bool complete = false)
 		{

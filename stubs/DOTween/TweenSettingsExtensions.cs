@@ -46,21 +46,9 @@ namespace DG.Tweening
 			return t;
 		}
 
-		public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-		{
-			t.onUpdate = action;
-			return t;
-		}
-
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
 		{
 			t.onComplete = action;
-			return t;
-		}
-
-		public static T OnKill<T>(this T t, TweenCallback action) where T : Tween
-		{
-			t.onKill = action;
 			return t;
 		}
 	}

@@ -17,7 +17,6 @@ namespace I2.Loc
 	public class TermData
 	{
 		public string Term;
-		public eTermType TermType = eTermType.Text;
 		public string[] Languages = new string[0];
 
 		/// <summary>The translation at a language index, or null when the index is out of range.</summary>

@@ -12,8 +12,6 @@ namespace Steamworks
 		public override bool Equals(object other) { return other is AppId_t o && Equals(o); }
 		public override int GetHashCode() { return m_AppId.GetHashCode(); }
 		public override string ToString() { return m_AppId.ToString(); }
-		public static bool operator ==(AppId_t x, AppId_t y) { return x.m_AppId == y.m_AppId; }
-		public static bool operator !=(AppId_t x, AppId_t y) { return !(x == y); }
 	}
 
 	public struct AccountID_t : IEquatable<AccountID_t>
@@ -38,8 +36,6 @@ namespace Steamworks
 		public override bool Equals(object other) { return other is CSteamID o && Equals(o); }
 		public override int GetHashCode() { return m_SteamID.GetHashCode(); }
 		public override string ToString() { return m_SteamID.ToString(); }
-		public static bool operator ==(CSteamID x, CSteamID y) { return x.m_SteamID == y.m_SteamID; }
-		public static bool operator !=(CSteamID x, CSteamID y) { return !(x == y); }
 	}
 
 	public struct PublishedFileId_t : IEquatable<PublishedFileId_t>
@@ -62,8 +58,6 @@ namespace Steamworks
 		public override bool Equals(object other) { return other is UGCUpdateHandle_t o && Equals(o); }
 		public override int GetHashCode() { return m_UGCUpdateHandle.GetHashCode(); }
 		public override string ToString() { return m_UGCUpdateHandle.ToString(); }
-		public static bool operator ==(UGCUpdateHandle_t x, UGCUpdateHandle_t y) { return x.m_UGCUpdateHandle == y.m_UGCUpdateHandle; }
-		public static bool operator !=(UGCUpdateHandle_t x, UGCUpdateHandle_t y) { return !(x == y); }
 	}
 
 	public struct UGCQueryHandle_t : IEquatable<UGCQueryHandle_t>
@@ -74,8 +68,6 @@ namespace Steamworks
 		public override bool Equals(object other) { return other is UGCQueryHandle_t o && Equals(o); }
 		public override int GetHashCode() { return m_UGCQueryHandle.GetHashCode(); }
 		public override string ToString() { return m_UGCQueryHandle.ToString(); }
-		public static bool operator ==(UGCQueryHandle_t x, UGCQueryHandle_t y) { return x.m_UGCQueryHandle == y.m_UGCQueryHandle; }
-		public static bool operator !=(UGCQueryHandle_t x, UGCQueryHandle_t y) { return !(x == y); }
 	}
 
 	/// <summary>The handle of an asynchronous call, matched to its CallResult when the result arrives.</summary>
@@ -87,8 +79,6 @@ namespace Steamworks
 		public override bool Equals(object other) { return other is SteamAPICall_t o && Equals(o); }
 		public override int GetHashCode() { return m_SteamAPICall.GetHashCode(); }
 		public override string ToString() { return m_SteamAPICall.ToString(); }
-		public static bool operator ==(SteamAPICall_t x, SteamAPICall_t y) { return x.m_SteamAPICall == y.m_SteamAPICall; }
-		public static bool operator !=(SteamAPICall_t x, SteamAPICall_t y) { return !(x == y); }
 	}
 
 	public enum EResult

@@ -18,7 +18,6 @@ namespace TMPro
 		OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 		SubmitEvent m_OnEndEdit = new SubmitEvent();
 
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 
 		/// <summary>Setting a different text raises onValueChanged.</summary>
@@ -33,7 +32,5 @@ namespace TMPro
 				m_OnValueChanged.Invoke(m_Text);
 			}
 		}
-
-		public void SetTextWithoutNotify(string input) { m_Text = input ?? ""; }
 	}
 }

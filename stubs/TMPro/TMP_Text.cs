@@ -1,8 +1,6 @@
 // Stand-in for TextMeshPro's TMP_Text, TextMeshProUGUI and TextMeshPro (TMPro package): the text, its font size and wrapping, and a simple fixed-advance layout that fills textInfo (characters, words, links) and the preferred sizes; no mesh.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,7 +24,6 @@ namespace TMPro
 		float m_FontSizeMax = 72f;
 		bool m_AutoSize;
 		bool m_WordWrapping = true;
-		int m_MaxVisibleCharacters = 99999;
 		bool m_Dirty = true;
 		TMP_TextInfo m_TextInfo;
 
@@ -49,11 +46,8 @@ namespace TMPro
 			set { m_FontSize = value; m_FontSizeBase = value; m_Dirty = true; }
 		}
 
-		public float fontSizeMin { get { return m_FontSizeMin; } set { m_FontSizeMin = value; m_Dirty = true; } }
 		public float fontSizeMax { get { return m_FontSizeMax; } set { m_FontSizeMax = value; m_Dirty = true; } }
-		public bool enableAutoSizing { get { return m_AutoSize; } set { m_AutoSize = value; m_Dirty = true; } }
 		public bool enableWordWrapping { get { return m_WordWrapping; } set { m_WordWrapping = value; m_Dirty = true; } }
-		public int maxVisibleCharacters { get { return m_MaxVisibleCharacters; } set { m_MaxVisibleCharacters = value; } }
 
 		/// <summary>The layout of the current text; rebuilt when the text or its settings changed.</summary>
 		public TMP_TextInfo textInfo
@@ -68,32 +62,6 @@ namespace TMPro
 		// SetText
 
 		public void SetText(string sourceText) { text = sourceText; }
-		public void SetText(string sourceText, bool syncTextInputBox) { text = sourceText; }
-		public void SetText(StringBuilder sourceText) { text = sourceText != null ? sourceText.ToString() : ""; }
-		public void SetText(string sourceText, float arg0) { text = Format(sourceText, arg0, 0f, 0f); }
-		public void SetText(string sourceText, float arg0, float arg1) { text = Format(sourceText, arg0, arg1, 0f); }
-		public void SetText(string sourceText, float arg0, float arg1, float arg2) { text = Format(sourceText, arg0, arg1, arg2); }
-
-		// TextMeshPro's own format: {0} is the argument as is, {0:2} with two decimals.
-		static string Format(string format, float a0, float a1, float a2)
-		{
-			if(format == null) return "";
-			var args = new[] { a0, a1, a2 };
-			return Regex.Replace(format, @"\{([0-2])(?::(\d+))?\}", m =>
-			{
-				float v = args[m.Groups[1].Value[0] - '0'];
-				return m.Groups[2].Success ? v.ToString("F" + m.Groups[2].Value, CultureInfo.InvariantCulture) : v.ToString(CultureInfo.InvariantCulture);
-			});
-		}
-
-		/// <summary>The text without rich-text tags.</summary>
-		public string GetParsedText()
-		{
-			var info = textInfo;
-			var sb = new StringBuilder();
-			for(int i = 0; i < info.characterCount; i++) sb.Append(info.characterInfo[i].character);
-			return sb.ToString();
-		}
 
 		// Layout
 
@@ -115,18 +83,6 @@ namespace TMPro
 		public float minHeight { get { return 0f; } }
 
 		public Vector2 GetPreferredValues() { return new Vector2(preferredWidth, preferredHeight); }
-		public Vector2 GetPreferredValues(string text)
-		{
-			return new Vector2(Measure(text, float.PositiveInfinity, m_FontSize).x, Measure(text, m_WordWrapping ? RectWidth : float.PositiveInfinity, m_FontSize).y);
-		}
-		public Vector2 GetPreferredValues(float width, float height)
-		{
-			return new Vector2(Measure(m_Text, float.PositiveInfinity, m_FontSize).x, Measure(m_Text, m_WordWrapping ? width : float.PositiveInfinity, m_FontSize).y);
-		}
-		public Vector2 GetPreferredValues(string text, float width, float height)
-		{
-			return new Vector2(Measure(text, float.PositiveInfinity, m_FontSize).x, Measure(text, m_WordWrapping ? width : float.PositiveInfinity, m_FontSize).y);
-		}
 
 		Vector2 Measure(string source, float wrapWidth, float size)
 		{

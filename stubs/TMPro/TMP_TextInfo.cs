@@ -40,15 +40,6 @@ namespace TMPro
 		public int firstCharacterIndex;
 		public int lastCharacterIndex;
 		public int characterCount;
-
-		public string GetWord()
-		{
-			if(textComponent == null) return "";
-			var info = textComponent.textInfo.characterInfo;
-			var chars = new char[characterCount];
-			for(int i = 0; i < characterCount && firstCharacterIndex + i < info.Length; i++) chars[i] = info[firstCharacterIndex + i].character;
-			return new string(chars);
-		}
 	}
 
 	public struct TMP_LinkInfo
@@ -60,17 +51,6 @@ namespace TMPro
 		public int linkTextfirstCharacterIndex;
 		public int linkTextLength;
 		internal string linkID;
-
-		public string GetLinkID() { return linkID ?? ""; }
-
-		public string GetLinkText()
-		{
-			if(textComponent == null) return "";
-			var info = textComponent.textInfo.characterInfo;
-			var chars = new char[linkTextLength];
-			for(int i = 0; i < linkTextLength && linkTextfirstCharacterIndex + i < info.Length; i++) chars[i] = info[linkTextfirstCharacterIndex + i].character;
-			return new string(chars);
-		}
 	}
 
 	public static class TMP_TextUtilities

@@ -20,11 +20,6 @@ namespace Unity.Behavior
 		{
 		}
 
-		public BlackboardVariable(DataType value)
-		{
-			m_Value = value;
-		}
-
 		public DataType Value
 		{
 			get { return m_Value; }

@@ -16,14 +16,6 @@ namespace UnityEngine.Audio
 			Debug.Log("[mixer] " + name + " = " + value.ToString("0.###", CultureInfo.InvariantCulture));
 			return true;
 		}
-
-		/// <summary>The value last set; false (and 0) for a parameter never set.</summary>
-		public bool GetFloat(string name, out float value)
-		{
-			if(name != null && parameters.TryGetValue(name, out value)) return true;
-			value = 0f;
-			return false;
-		}
 	}
 
 	public class AudioMixerGroup : Object

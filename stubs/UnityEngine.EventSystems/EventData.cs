@@ -6,8 +6,6 @@ namespace UnityEngine.EventSystems
 	public abstract class AbstractEventData
 	{
 		protected bool m_Used;
-		public virtual bool used { get { return m_Used; } }
-		public virtual void Use() { m_Used = true; }
 		public virtual void Reset() { m_Used = false; }
 	}
 
@@ -17,7 +15,6 @@ namespace UnityEngine.EventSystems
 
 		public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
 
-		public BaseInputModule currentInputModule { get { return eventSystem != null ? eventSystem.currentInputModule : null; } }
 		public GameObject selectedObject
 		{
 			get { return eventSystem != null ? eventSystem.currentSelectedGameObject : null; }
@@ -32,14 +29,6 @@ namespace UnityEngine.EventSystems
 			Left = 0,
 			Right = 1,
 			Middle = 2
-		}
-
-		public enum FramePressState
-		{
-			Pressed,
-			Released,
-			PressedAndReleased,
-			NotChanged
 		}
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
@@ -67,10 +56,7 @@ namespace UnityEngine.EventSystems
 		public RaycastResult pointerPressRaycast { get; set; }
 
 		// The camera of the canvas that was hit: null for screen-space canvases, as in Unity.
-		public Camera enterEventCamera { get { return pointerCurrentRaycast.eventCamera; } }
 		public Camera pressEventCamera { get { return pointerPressRaycast.eventCamera; } }
-
-		public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
 
 		// Sets pointerPress and remembers the previous one as lastPress (used for click counting).
 		internal void SetPress(GameObject press)
@@ -92,15 +78,10 @@ namespace UnityEngine.EventSystems
 		public float distance;
 		public int index;
 		public int depth;
-		public int sortingLayer;
 		public int sortingOrder;
 		public Vector3 worldPosition;
 		public Vector2 screenPosition;
 		internal Camera eventCamera;
-
-		public bool isValid { get { return gameObject != null; } }
-
-		public void Clear() { this = default(RaycastResult); }
 
 		public override string ToString()
 		{

@@ -13,7 +13,6 @@ namespace UnityEngine.EventSystems
 		protected virtual void OnDestroy() { }
 
 		public virtual bool IsActive() { return isActiveAndEnabled; }
-		public bool IsDestroyed() { return this == null; }
 	}
 
 	public class EventSystem : UIBehaviour
@@ -77,8 +76,6 @@ namespace UnityEngine.EventSystems
 		}
 
 		public GameObject currentSelectedGameObject { get { return selected; } }
-		public bool alreadySelecting { get { return selecting; } }
-		public bool isFocused { get { return true; } }
 
 		public void SetSelectedGameObject(GameObject selected) { SetSelectedGameObject(selected, new BaseEventData(this)); }
 

@@ -38,7 +38,6 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<IScrollHandler> scrollHandler { get { return (h, d) => h.OnScroll(Pointer<PointerEventData>(d)); } }
 		public static EventFunction<ISelectHandler> selectHandler { get { return (h, d) => h.OnSelect(d); } }
 		public static EventFunction<IDeselectHandler> deselectHandler { get { return (h, d) => h.OnDeselect(d); } }
-		public static EventFunction<ISubmitHandler> submitHandler { get { return (h, d) => h.OnSubmit(d); } }
 
 		// The components of target that take T; a Behaviour only while it is active and enabled.
 		static List<T> Receivers<T>(GameObject target) where T : IEventSystemHandler

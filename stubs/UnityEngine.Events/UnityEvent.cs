@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Events (engine): UnityAction delegates and UnityEvent with runtime listeners (AddListener, RemoveListener, RemoveAllListeners, Invoke).
+// Stand-in for UnityEngine.Events (engine): UnityAction delegates and UnityEvent with runtime listeners (AddListener, RemoveListener, Invoke).
 using System;
 using System.Collections.Generic;
 
@@ -6,9 +6,7 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	// Listeners are kept in the order they were added; Invoke walks a snapshot, so a listener may add or remove others.
 	[Serializable]
@@ -23,16 +21,12 @@ namespace UnityEngine.Events
 			if(i >= 0) listeners.RemoveAt(i);
 		}
 		protected Delegate[] Snapshot() { return listeners.ToArray(); }
-
-		public void RemoveAllListeners() { listeners.Clear(); }
-		public int GetPersistentEventCount() { return 0; }
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
 		public void Invoke() { foreach(UnityAction a in Snapshot()) a(); }
 	}
 
@@ -40,16 +34,12 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
 		public void Invoke(T0 arg0) { foreach(UnityAction<T0> a in Snapshot()) a(arg0); }
 	}
 
 	[Serializable]
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0, T1> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { RemoveDelegate(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach(UnityAction<T0, T1> a in Snapshot()) a(arg0, arg1); }
 	}
 
 	[Serializable]
@@ -57,14 +47,5 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0, T1, T2> call) { AddDelegate(call); }
 		public void RemoveListener(UnityAction<T0, T1, T2> call) { RemoveDelegate(call); }
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach(UnityAction<T0, T1, T2> a in Snapshot()) a(arg0, arg1, arg2); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2, T3> call) { AddDelegate(call); }
-		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) { RemoveDelegate(call); }
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach(UnityAction<T0, T1, T2, T3> a in Snapshot()) a(arg0, arg1, arg2, arg3); }
 	}
 }

@@ -8,42 +8,21 @@ namespace UnityEngine.UI
 	{
 		protected Color m_Color = Color.white;
 		bool m_RaycastTarget = true;
-		protected Material m_Material;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
 		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
-		public virtual Material material { get { return m_Material; } set { m_Material = value; } }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-
-		/// <summary>The nearest Canvas at or above this object.</summary>
-		public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
-
-		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
-		public virtual void SetLayoutDirty() { }
-		public virtual void SetMaterialDirty() { }
 	}
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		public bool maskable { get; set; } = true;
 	}
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type
-		{
-			Simple = 0,
-			Sliced = 1,
-			Tiled = 2,
-			Filled = 3
-		}
-
 		Sprite m_Sprite;
 		Sprite m_OverrideSprite;
-		Type m_Type = Type.Simple;
 		float m_FillAmount = 1f;
-		bool m_PreserveAspect;
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 
@@ -54,9 +33,7 @@ namespace UnityEngine.UI
 			set { m_OverrideSprite = value; }
 		}
 
-		public Type type { get { return m_Type; } set { m_Type = value; } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-		public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
 	}
 
 	public class RawImage : MaskableGraphic
@@ -72,6 +49,5 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class RectMask2D : UIBehaviour
 	{
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 }

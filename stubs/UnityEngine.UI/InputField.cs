@@ -39,15 +39,6 @@ namespace UnityEngine.UI
 			set { SetText(value, true); }
 		}
 
-		public void SetTextWithoutNotify(string input) { SetText(input, false); }
-
-		/// <summary>0 means no limit; a longer text is cut to the limit.</summary>
-		public int characterLimit
-		{
-			get { return m_CharacterLimit; }
-			set { m_CharacterLimit = Math.Max(0, value); SetText(m_Text, true); }
-		}
-
 		void SetText(string value, bool sendCallback)
 		{
 			value = value ?? "";
@@ -57,14 +48,6 @@ namespace UnityEngine.UI
 			m_AnchorPos = Mathf.Clamp(m_AnchorPos, 0, m_Text.Length);
 			m_FocusPos = Mathf.Clamp(m_FocusPos, 0, m_Text.Length);
 			if(sendCallback) m_OnValueChanged.Invoke(m_Text);
-		}
-
-		public bool isFocused { get { return m_Focused; } }
-
-		public int caretPosition
-		{
-			get { return m_FocusPos; }
-			set { selectionAnchorPosition = value; selectionFocusPosition = value; }
 		}
 
 		/// <summary>Where the selection starts (clamped to the text).</summary>

@@ -29,8 +29,6 @@ namespace UnityEngine.UI
 		public float minHeight { get; set; } = -1f;
 		public float preferredWidth { get; set; } = -1f;
 		public float preferredHeight { get; set; } = -1f;
-		public float flexibleWidth { get; set; } = -1f;
-		public float flexibleHeight { get; set; } = -1f;
 	}
 
 	// The sizes the layout groups read: LayoutElement values first, then a nested group's or a text's own size, else the current size.
@@ -106,8 +104,6 @@ namespace UnityEngine.UI
 		internal abstract float PreferredSize(int axis);
 		protected abstract void Arrange();
 
-		public virtual void CalculateLayoutInputHorizontal() { }
-		public virtual void CalculateLayoutInputVertical() { }
 		public virtual void SetLayoutHorizontal() { Arrange(); }
 		public virtual void SetLayoutVertical() { Arrange(); }
 
@@ -321,7 +317,5 @@ namespace UnityEngine.UI
 				if(child != null) ForceRebuildLayoutImmediate(child);
 			}
 		}
-
-		public static void MarkLayoutForRebuild(RectTransform rect) { }
 	}
 }

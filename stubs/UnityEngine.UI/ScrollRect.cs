@@ -22,7 +22,6 @@ namespace UnityEngine.UI
 		public bool vertical { get; set; } = true;
 		public float scrollSensitivity { get; set; } = 1f;
 		public Vector2 velocity { get; set; }
-		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
 		RectTransform ViewRect { get { return viewport != null ? viewport : transform as RectTransform; } }
 
@@ -79,8 +78,6 @@ namespace UnityEngine.UI
 			get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
 			set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
 		}
-
-		public void StopMovement() { velocity = Vector2.zero; }
 
 		// Moves the content, then keeps it within the view (Unity's clamped movement).
 		void MoveContent(Vector2 anchored)

@@ -42,18 +42,8 @@ namespace UnityEngine.UI
 	[RequireComponent(typeof(RectTransform))]
 	public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
 	{
-		public enum Transition
-		{
-			None,
-			ColorTint,
-			SpriteSwap,
-			Animation
-		}
-
 		bool m_Interactable = true;
 		ColorBlock m_Colors = ColorBlock.defaultColorBlock;
-		Transition m_Transition = Transition.ColorTint;
-		Graphic m_TargetGraphic;
 
 		protected bool isPointerInside { get; set; }
 		protected bool isPointerDown { get; set; }
@@ -61,29 +51,9 @@ namespace UnityEngine.UI
 
 		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 		public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; } }
-		public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
-
-		/// <summary>The graphic the transitions tint; the Graphic on this object unless set.</summary>
-		public Graphic targetGraphic
-		{
-			get { if(m_TargetGraphic == null && gameObject != null) m_TargetGraphic = GetComponent<Graphic>(); return m_TargetGraphic; }
-			set { m_TargetGraphic = value; }
-		}
-
-		public Image image { get { return targetGraphic as Image; } set { targetGraphic = value; } }
 
 		/// <summary>Interactable, and no enclosing CanvasGroup turns interaction off.</summary>
 		public virtual bool IsInteractable() { return m_Interactable && CanvasGroup.AllowsInteraction(gameObject); }
-
-		protected bool IsHighlighted() { return IsActive() && IsInteractable() && isPointerInside && !isPointerDown; }
-		protected bool IsPressed() { return IsActive() && IsInteractable() && isPointerInside && isPointerDown; }
-
-		public virtual void Select()
-		{
-			var es = EventSystem.current;
-			if(es == null || es.alreadySelecting) return;
-			es.SetSelectedGameObject(gameObject);
-		}
 
 		protected override void OnDisable()
 		{
@@ -141,12 +111,6 @@ namespace UnityEngine.UI
 
 	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
 	{
-		public enum ToggleTransition
-		{
-			None,
-			Fade
-		}
-
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool> { }
 
@@ -154,15 +118,7 @@ namespace UnityEngine.UI
 		ToggleGroup m_Group;
 		ToggleEvent m_OnValueChanged = new ToggleEvent();
 
-		public ToggleTransition toggleTransition { get; set; } = ToggleTransition.Fade;
-		public Graphic graphic { get; set; }
 		public ToggleEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-
-		public ToggleGroup group
-		{
-			get { return m_Group; }
-			set { SetToggleGroup(value, true); }
-		}
 
 		public bool isOn
 		{
@@ -250,19 +206,6 @@ namespace UnityEngine.UI
 		}
 
 		public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.FindAll(t => t.isOn); }
-
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool old = allowSwitchOff;
-			allowSwitchOff = true;
-			foreach(var t in m_Toggles.ToArray())
-			{
-				if(sendCallback) t.isOn = false;
-				else t.SetIsOnWithoutNotify(false);
-			}
-			allowSwitchOff = old;
-		}
 	}
 
 	public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
@@ -287,13 +230,10 @@ namespace UnityEngine.UI
 
 		public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 		public RectTransform fillRect { get; set; }
-		public RectTransform handleRect { get; set; }
-		public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
 
 		// Changing the range re-clamps the value, which notifies like Unity's.
 		public float minValue { get { return m_MinValue; } set { if(m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get { return m_MaxValue; } set { if(m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { if(m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
 
 		public virtual float value
 		{

@@ -5,15 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags
-	{
-		Skybox = 1,
-		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
-	}
-
 	public class Camera : Behaviour
 	{
 		float m_Aspect;
@@ -24,11 +15,6 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
-		public float depth;
-		public int cullingMask = -1;
-		public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public DepthTextureMode depthTextureMode = DepthTextureMode.None;
 		public RenderTexture targetTexture;
 
@@ -66,9 +52,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth { get { return (int)Math.Round(pixelRect.width); } }
-		public int pixelHeight { get { return (int)Math.Round(pixelRect.height); } }
-
 		public float aspect
 		{
 			get
@@ -86,29 +69,6 @@ namespace UnityEngine
 
 		// Camera pose without scale: camera space has +Z along transform.forward.
 		Matrix4x4 CameraToWorld() { return Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one); }
-
-		// Unity's view matrix follows OpenGL: camera space looks down -Z.
-		public Matrix4x4 worldToCameraMatrix
-		{
-			get
-			{
-				Matrix4x4 flip = Matrix4x4.Scale(new Vector3(1f, 1f, -1f));
-				return flip * CameraToWorld().inverse;
-			}
-		}
-
-		public Matrix4x4 projectionMatrix
-		{
-			get
-			{
-				if(orthographic)
-				{
-					float hw = orthographicSize * aspect;
-					return Matrix4x4.Ortho(-hw, hw, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
-				}
-				return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-			}
-		}
 
 		// Viewport point (0..1 on x and y) of a camera-space point; z stays the distance along forward.
 		Vector3 CameraSpaceToViewport(Vector3 local)

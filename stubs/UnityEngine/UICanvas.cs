@@ -18,8 +18,6 @@ namespace UnityEngine
 		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
 		public int sortingOrder { get; set; }
 		public Camera worldCamera { get; set; }
-		public bool overrideSorting { get; set; }
-		public float planeDistance { get; set; } = 100f;
 
 		/// <summary>Pixels per canvas unit on a screen-space root canvas (a CanvasScaler sets it).</summary>
 		public float scaleFactor
@@ -57,9 +55,6 @@ namespace UnityEngine
 				return root;
 			}
 		}
-
-		/// <summary>The rect in screen pixels that a screen-space root canvas covers.</summary>
-		public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
 
 		// Screen-space canvases are laid out in screen pixels and take no camera; a world-space one projects through its camera.
 		internal Camera eventCameraForRaycast

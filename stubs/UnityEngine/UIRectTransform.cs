@@ -17,14 +17,6 @@ namespace UnityEngine
 			Vertical = 1
 		}
 
-		public enum Edge
-		{
-			Left = 0,
-			Right = 1,
-			Top = 2,
-			Bottom = 3
-		}
-
 		Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 		Vector2 m_AnchoredPosition = Vector2.zero;
@@ -124,12 +116,6 @@ namespace UnityEngine
 		public Vector2 pivot { get { return m_Pivot; } set { SyncChain(this); m_Pivot = value; Changed(); } }
 		public Vector2 anchoredPosition { get { SyncChain(this); return m_AnchoredPosition; } set { SyncChain(this); m_AnchoredPosition = value; Changed(); } }
 
-		public Vector3 anchoredPosition3D
-		{
-			get { var a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
-			set { anchoredPosition = new Vector2(value.x, value.y); var l = localPosition; localPosition = new Vector3(l.x, l.y, value.z); syncedLocal = localPosition; }
-		}
-
 		public Vector2 sizeDelta
 		{
 			get
@@ -157,31 +143,6 @@ namespace UnityEngine
 					size = new Vector2(p.width * (m_AnchorMax.x - m_AnchorMin.x) + m_SizeDelta.x, p.height * (m_AnchorMax.y - m_AnchorMin.y) + m_SizeDelta.y);
 				}
 				return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
-			}
-		}
-
-		// offsetMin: lower-left corner relative to the lower-left anchor; offsetMax: upper-right corner relative to the upper-right anchor.
-		public Vector2 offsetMin
-		{
-			get { var a = anchoredPosition; return a - Vector2.Scale(m_SizeDelta, m_Pivot); }
-			set
-			{
-				var offset = value - offsetMin;
-				m_SizeDelta -= offset;
-				m_AnchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
-				Changed();
-			}
-		}
-
-		public Vector2 offsetMax
-		{
-			get { var a = anchoredPosition; return a + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
-			set
-			{
-				var offset = value - offsetMax;
-				m_SizeDelta += offset;
-				m_AnchoredPosition += Vector2.Scale(offset, m_Pivot);
-				Changed();
 			}
 		}
 

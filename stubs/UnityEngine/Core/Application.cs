@@ -12,13 +12,7 @@ namespace UnityEngine
 		public static bool isEditor { get { return Flag("GAME_IS_EDITOR"); } }
 		public static bool isPlaying { get { return true; } }
 		public static bool isMobilePlatform { get { return false; } }
-		public static bool isFocused { get { return true; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static string version { get { return "1.0"; } }
-		public static string productName { get { return "Game"; } }
-		public static int targetFrameRate { get; set; } = 60;
-		public static bool runInBackground { get; set; }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 
 		/// <summary>Whether the game asked to quit; the host stops then.</summary>
 		public static bool QuitRequested { get { return quitRequested; } }
@@ -28,7 +22,6 @@ namespace UnityEngine
 			quitRequested = true;
 			Debug.Log("[app] quit");
 		}
-		public static void Quit(int exitCode) { Quit(); }
 
 		public static void OpenURL(string url) { Debug.Log("[url] " + url); }
 
@@ -85,30 +78,12 @@ namespace UnityEngine
 		LinuxEditor = 16
 	}
 
-	public enum SystemLanguage
-	{
-		English = 10,
-		French = 14,
-		German = 15,
-		Japanese = 22,
-		Spanish = 34,
-		Unknown = 42
-	}
-
 	public struct Resolution
 	{
 		public int width { get; set; }
 		public int height { get; set; }
 		public int refreshRate { get; set; }
 		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
-	}
-
-	public enum FullScreenMode
-	{
-		ExclusiveFullScreen = 0,
-		FullScreenWindow = 1,
-		MaximizedWindow = 2,
-		Windowed = 3
 	}
 
 	public static class Screen
@@ -119,7 +94,6 @@ namespace UnityEngine
 		public static int height { get { return h; } }
 		public static float dpi { get { return 96f; } }
 		public static bool fullScreen { get; set; } = true;
-		public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
 		public static Rect safeArea { get { return new Rect(0, 0, w, h); } }
 		public static Resolution currentResolution { get { return new Resolution { width = w, height = h, refreshRate = 60 }; } }
 		public static Resolution[] resolutions
@@ -142,23 +116,18 @@ namespace UnityEngine
 			fullScreen = fullscreen;
 			Debug.Log("[screen] " + width + "x" + height + (fullscreen ? " fullscreen" : " windowed"));
 		}
-		public static void SetResolution(int width, int height, FullScreenMode mode) { SetResolution(width, height, mode != FullScreenMode.Windowed); }
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get { return "PC"; } }
-		public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-		public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
 	}
 
 	public enum CursorMode { Auto = 0, ForceSoftware = 1 }
-	public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
 
 	public static class Cursor
 	{
 		public static bool visible { get; set; } = true;
-		public static CursorLockMode lockState { get; set; }
 		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
 	}
 }

@@ -31,8 +31,6 @@ namespace UnityEngine
 			owner.coroutines.Remove(this);
 		}
 
-		internal bool WaitsForEndOfFrame { get { return waitingFor is WaitForEndOfFrame; } }
-
 		// Whether the current wait is over for this phase of the frame.
 		internal bool Ready(bool endOfFrame)
 		{
@@ -92,24 +90,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float until = -1f;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
-		public override bool keepWaiting
-		{
-			get
-			{
-				if(until < 0f) until = Time.realtimeSinceStartup + waitTime;
-				return Time.realtimeSinceStartup < until - 1e-5f;
-			}
-		}
-	}
-
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -119,30 +100,8 @@ namespace UnityEngine
 		public void Reset() { }
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return !predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public virtual bool isDone { get; protected internal set; }
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
-		protected internal void Complete()
-		{
-			isDone = true;
-			completed?.Invoke(this);
-		}
 	}
 }

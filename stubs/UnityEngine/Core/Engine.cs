@@ -1,5 +1,5 @@
 // Stand-in for the engine's player loop (engine): the scene registry, the message lifecycle, frames of simulated time, the audio-thread call,
-// Destroy at the end of the frame, Invoke, and scene loading. The start program (the host) drives it through the public members.
+// Destroy at the end of the frame and scene loading. The start program (the host) drives it through the public members.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,19 +17,10 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<ScriptableObject> scriptables = new List<ScriptableObject>();
 		static readonly List<(Object obj, float time)> destroyQueue = new List<(Object, float)>();
-		static readonly List<Invocation> invocations = new List<Invocation>();
 		static readonly Dictionary<int, Action> sceneBuilders = new Dictionary<int, Action>();
 		static int? pendingScene;
 		static bool inFrame;
 		internal static int activeScene;
-
-		class Invocation
-		{
-			public MonoBehaviour target;
-			public string method;
-			public float time;
-			public float repeat;
-		}
 
 		// ---- Host API ----
 
@@ -69,7 +60,6 @@ namespace UnityEngine
 			roots.Clear();
 			behaviours.Clear();
 			destroyQueue.Clear();
-			invocations.Clear();
 			pendingScene = null;
 			inFrame = false;
 			Time.Reset();
@@ -239,24 +229,8 @@ namespace UnityEngine
 				Disable(mb);
 				if(mb.awoken) Send(mb, "OnDestroy");
 				behaviours.Remove(mb);
-				CancelInvoke(mb, null);
 			}
 			c.destroyed = true;
-		}
-
-		// ---- Invoke ----
-
-		internal static void ScheduleInvoke(MonoBehaviour target, string method, float time, float repeat)
-		{
-			invocations.Add(new Invocation { target = target, method = method, time = Time.time + time, repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour target, string method)
-		{
-			invocations.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
-		}
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return invocations.Exists(i => i.target == (object)target && (method == null || i.method == method));
 		}
 
 		// ---- Scenes ----
@@ -306,6 +280,8 @@ namespace UnityEngine
 
 		static void Frame()
 		{
+			// What the host's input destroyed between frames goes first: in the engine that input is handled inside a frame, whose end destroys it.
+			DestroyDue();
 			inFrame = true;
 			foreach(var mb in behaviours.ToArray())
 			{
@@ -313,19 +289,11 @@ namespace UnityEngine
 			}
 			Tick("FixedUpdate");
 			Tick("Update");
-			RunInvocations();
 			StepCoroutines(false);
 			Tick("LateUpdate");
 			StepCoroutines(true);
 			AudioThread();
-			foreach(var d in destroyQueue.ToArray())
-			{
-				if(d.time <= Time.time + 1e-5f)
-				{
-					destroyQueue.Remove(d);
-					DestroyNow(d.obj);
-				}
-			}
+			DestroyDue();
 			Input.EndFrame();
 			Time.Advance(FrameTime);
 			inFrame = false;
@@ -337,15 +305,15 @@ namespace UnityEngine
 			}
 		}
 
-		static void RunInvocations()
+		static void DestroyDue()
 		{
-			foreach(var inv in invocations.ToArray())
+			foreach(var d in destroyQueue.ToArray())
 			{
-				if(inv.time > Time.time + 1e-5f || !invocations.Contains(inv)) continue;
-				if(inv.target.destroyed) { invocations.Remove(inv); continue; }
-				if(inv.repeat > 0) inv.time += inv.repeat;
-				else invocations.Remove(inv);
-				if(inv.target.isActiveAndEnabled || inv.repeat <= 0) Messages.Invoke(inv.target, inv.method, null);
+				if(d.time <= Time.time + 1e-5f)
+				{
+					destroyQueue.Remove(d);
+					DestroyNow(d.obj);
+				}
 			}
 		}
 

@@ -22,8 +22,6 @@ namespace UnityEngine
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { return touches[index]; }
-		public static bool mousePresent { get { return true; } }
 
 		// ---- Host side ----
 
@@ -53,10 +51,7 @@ namespace UnityEngine
 	public struct Touch
 	{
 		public int fingerId { get; set; }
-		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public enum TouchPhase

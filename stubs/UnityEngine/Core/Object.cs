@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return instanceID; }
 
@@ -30,7 +29,6 @@ namespace UnityEngine
 			return ReferenceEquals(x, y);
 		}
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
-		public static implicit operator bool(Object o) { return !IsNull(o); }
 
 		// Instantiate
 
@@ -38,10 +36,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false); }
 		public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object { return (T)Cloner.Clone(original, parent, instantiateInWorldSpace); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, false, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, position, rotation); }
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, false, position, rotation); }
 
 		// Destroy
 
@@ -51,8 +45,6 @@ namespace UnityEngine
 			if(IsNull(obj)) return;
 			Engine.QueueDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { if(!IsNull(obj)) Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -63,10 +55,8 @@ namespace UnityEngine
 		// Finds: active scene objects only, as Unity's
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T FindObjectOfType<T>(bool includeInactive) where T : Object { return (T)Engine.Find(typeof(T), includeInactive).FirstOrDefault(); }
 		public static Object FindObjectOfType(Type type) { return Engine.Find(type, false).FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return (T[])Engine.ToTypedArray(Engine.Find(typeof(T), includeInactive), typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type) { return Engine.ToTypedArray(Engine.Find(type, false), type); }
 	}
 }

@@ -10,15 +10,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, List<Object>> registered = new Dictionary<string, List<Object>>();
 
-		/// <summary>Host side: makes an asset loadable under a path (as a file under a Resources folder would be).</summary>
-		public static void Register(string path, Object asset)
-		{
-			if(!registered.TryGetValue(path, out var list)) registered[path] = list = new List<Object>();
-			list.Add(asset);
-		}
-
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type type)
 		{
 			if(registered.TryGetValue(path, out var list))
@@ -43,8 +35,6 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfTypeAll<T>() where T : Object { return (T[])FindObjectsOfTypeAll(typeof(T)); }
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.ToTypedArray(Engine.Find(type, true), type); }
-
-		public static void UnloadUnusedAssets() { }
 	}
 
 	public class TextAsset : Object
@@ -53,7 +43,6 @@ namespace UnityEngine
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { content = text ?? ""; }
 		public string text { get { return content; } }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(content); } }
 		public override string ToString() { return content; }
 	}
 }

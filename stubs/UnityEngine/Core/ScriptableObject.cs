@@ -16,14 +16,5 @@ namespace UnityEngine
 			Messages.Invoke(so, "OnEnable", null);
 			return so;
 		}
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach(var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				var t = asm.GetType(className);
-				if(t != null) return CreateInstance(t);
-			}
-			return null;
-		}
 	}
 }

@@ -87,9 +87,6 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Host side: the same for one object (a component, a config asset).</summary>
-		public static void FillPlaceholders(object obj) { FillPlaceholders(obj, 0); }
-
 		static void FillPlaceholders(object obj, int depth)
 		{
 			if(obj == null || depth > 6) return;

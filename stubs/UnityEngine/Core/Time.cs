@@ -8,14 +8,8 @@ namespace UnityEngine
 
 		public static float time { get { return now; } }
 		public static float unscaledTime { get { return now; } }
-		public static float timeSinceLevelLoad { get { return now; } }
 		public static float realtimeSinceStartup { get { return now; } }
-		public static double timeAsDouble { get { return now; } }
 		public static float deltaTime { get { return Engine.FrameTime * timeScale; } }
-		public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
-		public static float fixedTime { get { return now; } }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get { return frames; } }
 

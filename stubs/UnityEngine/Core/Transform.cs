@@ -42,7 +42,6 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale { get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRot.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
@@ -58,12 +57,6 @@ namespace UnityEngine
 		}
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
-
 		public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
 		{
 			this.localPosition = localPosition;
@@ -77,25 +70,13 @@ namespace UnityEngine
 			var local = localRot * Vector3.Scale(localScl, p) + localPos;
 			return parentTransform == null ? local : parentTransform.TransformPoint(local);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var inParent = parentTransform == null ? p : parentTransform.InverseTransformPoint(p);
 			return Divide(Quaternion.Inverse(localRot) * (inParent - localPos), localScl);
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-		public Vector3 TransformVector(Vector3 v)
-		{
-			var local = localRot * Vector3.Scale(localScl, v);
-			return parentTransform == null ? local : parentTransform.TransformVector(local);
-		}
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			var inParent = parentTransform == null ? v : parentTransform.InverseTransformVector(v);
-			return Divide(Quaternion.Inverse(localRot) * inParent, localScl);
-		}
 
 		static Vector3 Divide(Vector3 v, Vector3 s)
 		{
@@ -104,12 +85,6 @@ namespace UnityEngine
 
 		// Movement
 
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 		public void Rotate(Vector3 eulers, Space relativeTo)
 		{
@@ -125,15 +100,7 @@ namespace UnityEngine
 			var q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
 			rotation = q * rotation;
 		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			var dir = worldPosition - position;
@@ -178,13 +145,6 @@ namespace UnityEngine
 			else if(wasActive && !isActive) Engine.Deactivate(go);
 		}
 
-		public void DetachChildren() { foreach(var c in children.ToArray()) c.SetParent(null); }
-		public bool IsChildOf(Transform p)
-		{
-			for(var t = this; t != null; t = t.parentTransform) if(t == p) return true;
-			return false;
-		}
-
 		public int GetSiblingIndex() { return parentTransform != null ? parentTransform.children.IndexOf(this) : Engine.Roots().IndexOf(gameObject); }
 		public void SetSiblingIndex(int index)
 		{
@@ -193,7 +153,6 @@ namespace UnityEngine
 			list.Remove(this);
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
 		// A '/'-separated path of child names below this transform.
@@ -208,6 +167,5 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string n) { return Find(n); }
 	}
 }

@@ -70,9 +70,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Keys.Count; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
 		void Sort()
 		{
 			// Stable sort by time.
@@ -81,21 +78,6 @@ namespace UnityEngine
 			m_Keys.Clear();
 			m_Keys.AddRange(ordered);
 		}
-
-		// Returns the new key's index, or -1 when a key already sits at that time.
-		public int AddKey(Keyframe key)
-		{
-			for(int i = 0; i < m_Keys.Count; i++)
-			{
-				if(m_Keys[i].time == key.time) return -1;
-			}
-			int index = 0;
-			while(index < m_Keys.Count && m_Keys[index].time < key.time) index++;
-			m_Keys.Insert(index, key);
-			return index;
-		}
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
 
 		public float Evaluate(float time)
 		{

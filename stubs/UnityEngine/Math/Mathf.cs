@@ -6,8 +6,6 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
-		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI * 2f / 360f;
 		public const float Rad2Deg = 1f / Deg2Rad;
 		public static readonly float Epsilon = float.Epsilon;
@@ -24,37 +22,9 @@ namespace UnityEngine
 		public static float Log10(float f) { return (float)Math.Log10(f); }
 
 		public static float Min(float a, float b) { return a < b ? a : b; }
-		public static float Min(params float[] values)
-		{
-			if(values.Length == 0) return 0f;
-			float m = values[0];
-			for(int i = 1; i < values.Length; i++) if(values[i] < m) m = values[i];
-			return m;
-		}
 		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static int Min(params int[] values)
-		{
-			if(values.Length == 0) return 0;
-			int m = values[0];
-			for(int i = 1; i < values.Length; i++) if(values[i] < m) m = values[i];
-			return m;
-		}
 		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static float Max(params float[] values)
-		{
-			if(values.Length == 0) return 0f;
-			float m = values[0];
-			for(int i = 1; i < values.Length; i++) if(values[i] > m) m = values[i];
-			return m;
-		}
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static int Max(params int[] values)
-		{
-			if(values.Length == 0) return 0;
-			int m = values[0];
-			for(int i = 1; i < values.Length; i++) if(values[i] > m) m = values[i];
-			return m;
-		}
 
 		// Unity rounds halves to even (System.Math.Round's default).
 		public static float Round(float f) { return (float)Math.Round(f); }
@@ -63,7 +33,6 @@ namespace UnityEngine
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
 		public static float Clamp(float value, float min, float max)
 		{

@@ -100,33 +100,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Matrix4x4 Scale(Vector3 vector) { return TRS(Vector3.zero, Quaternion.identity, vector); }
-
-		// OpenGL-style projections, as Camera.projectionMatrix gives them.
-		public static Matrix4x4 Perspective(float fov, float aspect, float zNear, float zFar)
-		{
-			float f = 1f / (float)Math.Tan(fov * Mathf.Deg2Rad * 0.5f);
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = f / aspect;
-			m.m11 = f;
-			m.m22 = (zFar + zNear) / (zNear - zFar);
-			m.m23 = 2f * zFar * zNear / (zNear - zFar);
-			m.m32 = -1f;
-			return m;
-		}
-
-		public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-		{
-			Matrix4x4 m = identity;
-			m.m00 = 2f / (right - left);
-			m.m11 = 2f / (top - bottom);
-			m.m22 = -2f / (zFar - zNear);
-			m.m03 = -(right + left) / (right - left);
-			m.m13 = -(top + bottom) / (top - bottom);
-			m.m23 = -(zFar + zNear) / (zFar - zNear);
-			return m;
-		}
-
 		public Matrix4x4 transpose
 		{
 			get
@@ -186,23 +159,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		// Full projective transform of a point (divides by w).
-		public Vector3 MultiplyPoint(Vector3 p)
-		{
-			float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-			float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-			float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-			float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-			if(w != 0f && w != 1f)
-			{
-				w = 1f / w;
-				x *= w;
-				y *= w;
-				z *= w;
-			}
-			return new Vector3(x, y, z);
-		}
-
 		// Affine transform of a point (ignores the bottom row).
 		public Vector3 MultiplyPoint3x4(Vector3 p)
 		{
@@ -233,9 +189,6 @@ namespace UnityEngine
 			}
 			return r;
 		}
-
-		public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) { return lhs.Equals(rhs); }
-		public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) { return !lhs.Equals(rhs); }
 
 		public override bool Equals(object other) { return other is Matrix4x4 m && Equals(m); }
 		public bool Equals(Matrix4x4 other)

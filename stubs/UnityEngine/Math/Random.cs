@@ -23,8 +23,6 @@ namespace UnityEngine
 			return s;
 		}
 
-		public static void InitState(int seed) { current = Seeded(seed); }
-
 		static uint NextUInt()
 		{
 			uint t = current.s0 ^ (current.s0 << 11);
@@ -69,18 +67,6 @@ namespace UnityEngine
 				while(true)
 				{
 					Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					if(p.sqrMagnitude <= 1f) return p;
-				}
-			}
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while(true)
-				{
-					Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
 					if(p.sqrMagnitude <= 1f) return p;
 				}
 			}

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine's small engine enums that Transform and Object name (engine): Space and HideFlags.
-using System;
+// Stand-in for UnityEngine's small engine enums that Transform names (engine): Space.
 
 namespace UnityEngine
 {
@@ -8,20 +7,5 @@ namespace UnityEngine
 	{
 		World = 0,
 		Self = 1
-	}
-
-	/// <summary>Editor/save visibility bits of an object; the stand-in only stores them.</summary>
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
 	}
 }

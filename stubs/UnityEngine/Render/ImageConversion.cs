@@ -8,8 +8,6 @@ namespace UnityEngine
 {
 	public static class ImageConversion
 	{
-		public static byte[] EncodeToJPG(this Texture2D tex) { return EncodeToJPG(tex, 75); }
-
 		/// <summary>quality 1..100, as the usual JPEG quality scale.</summary>
 		public static byte[] EncodeToJPG(this Texture2D tex, int quality)
 		{

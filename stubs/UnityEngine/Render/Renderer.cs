@@ -118,14 +118,6 @@ namespace UnityEngine
 				throw new ArgumentOutOfRangeException(nameof(index), "LineRenderer.SetPosition index " + index + " out of bounds (" + p.Length + " points)");
 			p[index] = position;
 		}
-
-		public Vector3 GetPosition(int index)
-		{
-			var p = Points;
-			if(index < 0 || index >= p.Length)
-				throw new ArgumentOutOfRangeException(nameof(index), "LineRenderer.GetPosition index " + index + " out of bounds (" + p.Length + " points)");
-			return p[index];
-		}
 	}
 
 	public sealed class TrailRenderer : Renderer

@@ -79,20 +79,6 @@ namespace UnityEngine
 			if(source.offsets != null) offsets = new Dictionary<int, Vector2>(source.offsets);
 		}
 
-		/// <summary>The main colour, "_Color".</summary>
-		public Color color { get { return GetColor(ColorId); } set { SetColor(ColorId, value); } }
-
-		/// <summary>The main texture, "_MainTex".</summary>
-		public Texture mainTexture { get { return GetTexture(MainTexId); } set { SetTexture(MainTexId, value); } }
-
-		public bool HasProperty(string name) { return HasProperty(Shader.PropertyToID(name)); }
-		public bool HasProperty(int nameID)
-		{
-			return (colors != null && colors.ContainsKey(nameID)) || (floats != null && floats.ContainsKey(nameID))
-				|| (ints != null && ints.ContainsKey(nameID)) || (textures != null && textures.ContainsKey(nameID))
-				|| (offsets != null && offsets.ContainsKey(nameID));
-		}
-
 		// Colours: an unset colour reads as white, the default the usual shaders declare for their colour properties.
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 		public void SetColor(int nameID, Color value) { (colors ??= new Dictionary<int, Color>())[nameID] = value; }
@@ -103,40 +89,12 @@ namespace UnityEngine
 			return colors != null && colors.TryGetValue(nameID, out value) ? value : Color.white;
 		}
 
-		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
 		public void SetFloat(int nameID, float value) { (floats ??= new Dictionary<int, float>())[nameID] = value; }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
-		public float GetFloat(int nameID)
-		{
-			float value;
-			return floats != null && floats.TryGetValue(nameID, out value) ? value : 0f;
-		}
-
-		public void SetInt(string name, int value) { SetInt(Shader.PropertyToID(name), value); }
-		public void SetInt(int nameID, int value) { (ints ??= new Dictionary<int, int>())[nameID] = value; }
-		public int GetInt(string name) { return GetInt(Shader.PropertyToID(name)); }
-		public int GetInt(int nameID)
-		{
-			int value;
-			return ints != null && ints.TryGetValue(nameID, out value) ? value : 0;
-		}
 
 		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
 		public void SetTexture(int nameID, Texture value) { (textures ??= new Dictionary<int, Texture>())[nameID] = value; }
-		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-		public Texture GetTexture(int nameID)
-		{
-			Texture value;
-			return textures != null && textures.TryGetValue(nameID, out value) ? value : null;
-		}
 
 		public void SetTextureOffset(string name, Vector2 value) { SetTextureOffset(Shader.PropertyToID(name), value); }
 		public void SetTextureOffset(int nameID, Vector2 value) { (offsets ??= new Dictionary<int, Vector2>())[nameID] = value; }
-		public Vector2 GetTextureOffset(string name) { return GetTextureOffset(Shader.PropertyToID(name)); }
-		public Vector2 GetTextureOffset(int nameID)
-		{
-			Vector2 value;
-			return offsets != null && offsets.TryGetValue(nameID, out value) ? value : Vector2.zero;
-		}
 	}
 }

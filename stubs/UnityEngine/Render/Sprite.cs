@@ -10,8 +10,6 @@ namespace UnityEngine
 		/// <summary>Region of the texture, in pixels.</summary>
 		public Rect rect { get; private set; }
 		public float pixelsPerUnit { get; private set; } = 100f;
-		/// <summary>Pivot in pixels from the rect's bottom-left corner.</summary>
-		public Vector2 pivot { get { return new Vector2(pivotNormalized.x * rect.width, pivotNormalized.y * rect.height); } }
 
 		/// <summary>Local bounds in world units around the pivot (a thin box in z, as Unity's).</summary>
 		public Bounds bounds

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public string url { get; private set; }
 		/// <summary>Null when the download worked.</summary>
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
 		public override bool keepWaiting { get { return false; } }
 
 		public WWW(string url)

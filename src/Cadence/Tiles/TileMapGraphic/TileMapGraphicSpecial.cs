@@ -25,8 +25,6 @@ namespace Cadence.Tiles.TileMapGraphic
         bool isRevealing;
         bool revealPending;
 
-        public bool IsOpened => isOpened;
-        public bool IsRevealing => isRevealing;
         public TileMapBehaviour Behaviour => behaviour;
 
         void Awake()
