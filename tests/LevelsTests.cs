@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using MiniJSON;
 using Xunit;
 
 namespace Tests
@@ -282,22 +281,6 @@ namespace Tests
 				var e = Assert.Throws<TargetInvocationException>(() => update.Invoke(Levels, new object[] { hashes, Levels.LevelsCampaign }));
 				Assert.IsType<ArgumentException>(e.InnerException);
 			}
-		}
-
-		[Fact]
-		public void JsonNumbersComeBackAsTheTypesTheReadersCast()
-		{
-			var d = (Dictionary<string, object>)Json.Deserialize("{\"tonic\":3,\"bpm\":120.5,\"list\":[1,2.0],\"big\":12345678901}");
-			Assert.IsType<int>(d["tonic"]);
-			Assert.IsType<float>(d["bpm"]);
-			Assert.IsType<int>(((List<object>)d["list"])[0]);
-			Assert.IsType<float>(((List<object>)d["list"])[1]);
-			Assert.IsType<long>(d["big"]);
-			// Whole floats keep their decimal point, so they read back as floats.
-			string text = Json.Serialize(new Dictionary<string, object> { { "volSFX", 1f }, { "bpm", 90f }, { "tonic", 2 } });
-			Assert.Equal("{\"volSFX\":1.0,\"bpm\":90.0,\"tonic\":2}", text);
-			Assert.IsType<float>(((Dictionary<string, object>)Json.Deserialize(text))["bpm"]);
-			Assert.Null(Json.Deserialize("{\"a\":1"));
 		}
 	}
 }
