@@ -430,7 +430,7 @@ public class GraphManager : MonoBehaviour
 			IAudioEvent evt = evtList.Dequeue(t.tickTime - t.ahead);
 			evt.Dispatch();
 			// Events go back to the pool after dispatch and must not be kept by handlers.
-			evtPool.ReleaseItem((GraphEvent)evt);
+			evtPool.ReleaseItem(evt);
 		}
 	}
 
@@ -553,7 +553,7 @@ public class GraphManager : MonoBehaviour
 		while (evtList.HasNext())
 		{
 			IAudioEvent evt = evtList.Dequeue();
-			evtPool.ReleaseItem((GraphEvent)evt);
+			evtPool.ReleaseItem(evt);
 		}
 
 		if (p) Stopped.Dispatch();

@@ -32,7 +32,7 @@ public class NodeStateGraphic : MonoBehaviour {
         glowTrans = glow.transform;
         graphMananger = Main.GetManager<GraphManager>();
         // Starts in Idle, which subscribes to Started.
-        fsm = StateMachine<States>.Initialize(this, States.Idle);
+        fsm = StateMachine<States, StateDriverRunner>.Initialize(this, States.Idle);
     }
 
     void OnSpawn(NodeInstance nodeInstance) {

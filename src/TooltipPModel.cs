@@ -65,16 +65,6 @@ public class TooltipPModel : MonoBehaviour
         text.Value = newText;
     }
 
-    /// <summary>
-    /// Goes back to the translation of a term.
-    /// </summary>
-    public void SetTextID(string newTextID)
-    {
-        hardcoded = false;
-        textID = newTextID;
-        RefreshText();
-    }
-
     public void SetVisible(bool isVisible)
     {
         visible.Value = isVisible;

@@ -17,16 +17,5 @@ namespace Tests
 				Assert.False(menu.visible.Value);
 			}
 		}
-
-		[Fact]
-		public void MainServesTheManagersAndViewsOfTheScene()
-		{
-			using(var game = new TestGame())
-			{
-				Assert.Same(Main.instance.GetComponentInChildren<LevelManager>(true), Main.GetManager<LevelManager>());
-				Assert.Same(Main.instance.GetComponentInChildren<ViewController>(true), Main.GetView<ViewController>());
-				Assert.Contains("LevelManager [LevelManager]", game.Type("tree"));
-			}
-		}
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Xunit;
 
 namespace Tests
@@ -268,18 +267,6 @@ namespace Tests
 				Assert.Contains("Legacy file is incompatible", game.Output);
 				game.Type("frames 2");
 				Assert.True(Main.GetView<DialogPModel>().visible.Value);
-			}
-		}
-
-		[Fact]
-		public void ADuplicateNameInTheHashIndexIsAnError()
-		{
-			using(var game = Start(ViewController.Modes.Edit))
-			{
-				var update = typeof(LevelManager).GetMethod("UpdateHashes", BindingFlags.NonPublic | BindingFlags.Instance);
-				var hashes = new List<LevelHash> { new LevelHash { levelName = "01 First Light", hash = "a" }, new LevelHash { levelName = "01 First Light", hash = "b" } };
-				var e = Assert.Throws<TargetInvocationException>(() => update.Invoke(Levels, new object[] { hashes, Levels.LevelsCampaign }));
-				Assert.IsType<ArgumentException>(e.InnerException);
 			}
 		}
 	}

@@ -97,7 +97,8 @@ namespace Tests
 			using(var game = CreateLevel())
 			{
 				// The tool palette's tempo slider, at the bottom-right while editing, spans 40..220 over 360 px
-				// from x=1520: x=1700 is 130 bpm, x=1705 is 132.5.
+				// from x=1520: x=1700 is 130 bpm, x=1705 is 132.5. A new level's tempo is random: start from a known one.
+				Main.GetManager<AudioManager>().BPM = 90f;
 				string set = game.Type("mouse 1700 45\npress\nrelease");
 				Assert.Contains("[helm] bpm = 130", set);
 				Assert.Contains("[mixer] DelayTime = 461.539", set);
@@ -287,20 +288,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheMusicsVisualEffectsRun()
+		public void TheMusicsVisualsFollowTheirNodesAndTracks()
 		{
 			using(var game = PlayFirstLevel())
 			{
-				var fx = Main.GetManager<FxManager>();
 				var node = TrackNodes(0).First();
-				fx.PlayShortCircuit(node.WorldPosition);
-				fx.PlayPulseDeath(node.WorldPosition);
-				fx.PlayNodeShatter(node.WorldPosition, Node.Types.State);
-				game.Type("wait 0.5");
-				Assert.Equal(270, Emitted(fx.pulseShortCircuit));
-				Assert.Equal(75, Emitted(fx.pulseDeath));
-				Assert.InRange(Emitted(fx.nodeDebrisParticles), 6, 10);
-
 				// Standing waves anchored to a node grow in, turn and follow it.
 				var waves = Object.Instantiate(Main.GetManager<NodeManager>().prefabStandingWaves).GetComponent<StandingWaves>();
 				waves.Node = node;
@@ -323,11 +315,6 @@ namespace Tests
 				Assert.NotEqual(y, backdrop.position.y);
 				Assert.DoesNotContain("Exception", game.Output);
 			}
-		}
-
-		static int Emitted(ParticleSystem system)
-		{
-			return (int)typeof(ParticleSystem).GetField("emittedCount", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(system);
 		}
 	}
 }

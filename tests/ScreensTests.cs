@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using Host;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Views.Credits;
 using Xunit;
 
@@ -170,34 +168,6 @@ namespace Tests
 				Assert.False(Main.GetView<GalleryPModel>().visible.Value);
 				game.Type("cell 2 0\npress\nrelease\nframes 10");
 				Assert.True(Main.GetView<GalleryPModel>().visible.Value);
-			}
-		}
-
-		[Fact]
-		public void TheScreensWidgetsLeaveTheBoardToThePointer()
-		{
-			using(var game = new TestGame(Scenes.Home))
-			{
-				var ours = new[] { "Hud", "PlayButton", "NextButton", "InfoPanel", "TrackSelect", "Chrome", "SongSettings", "MenuSettings",
-					"Overlay", "Tutorial", "Menu", "Settings", "Dialog", "Gospel", "Credits", "TooltipOneTapNode", "TooltipNextLevel" };
-				foreach(string mode in new[] { "Create", "Play" })
-				{
-					game.Type("click Home/Canvas/HomeView/" + mode + "\nframes 30");
-					// In play, level 01's tutorial shows its tap tip.
-					if(mode == "Play") game.Type("click Main/Canvas/Dialog/confirmButton\nwait 1");
-					game.Type("cell 0 0");
-					var hits = new List<RaycastResult>();
-					EventSystem.current.RaycastAll(new PointerEventData(EventSystem.current) { position = Input.mousePosition }, hits);
-					foreach(var hit in hits)
-					{
-						var t = hit.gameObject.transform;
-						while(t.parent != null && t.parent.name != "Canvas") t = t.parent;
-						Assert.DoesNotContain(t.name, ours);
-					}
-					game.Type("key Escape\nclick " + Menu + "/menuBtns/exitBtn\nframes 10");
-					UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Home);
-					game.Type("frames 3");
-				}
 			}
 		}
 

@@ -70,14 +70,16 @@ namespace MonsterLove.Collections
 		}
 
 		/// <summary>
-		/// An item the pool did not hand out is reported and ignored.
+		/// Takes the item under any type it is held as (an event pool gets its events back as the
+		/// interface they were dispatched through). An item the pool did not hand out is reported
+		/// and ignored.
 		/// </summary>
-		public void ReleaseItem(T item)
+		public void ReleaseItem(object item)
 		{
-			if (item != null && lookup.TryGetValue(item, out var container))
+			if (item is T pooled && lookup.TryGetValue(pooled, out var container))
 			{
 				container.Release();
-				lookup.Remove(item);
+				lookup.Remove(pooled);
 			}
 			else
 			{

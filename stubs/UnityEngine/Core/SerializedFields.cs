@@ -78,12 +78,18 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Host side: every unset object reference in the serialized fields of the objects under root gets a blank placeholder of the field's type.</summary>
+		/// <summary>
+		/// Host side: every unset object reference in the serialized fields of the game's own scripts under root gets a blank
+		/// placeholder of the field's type; the engine's components keep their own defaults.
+		/// </summary>
 		public static void FillPlaceholders(GameObject root)
 		{
 			foreach(var go in root.Walk(true).ToArray())
 			{
-				foreach(var c in go.components.ToArray()) FillPlaceholders(c, 0);
+				foreach(var c in go.components.ToArray())
+				{
+					if(!IsEngineType(c.GetType())) FillPlaceholders(c, 0);
+				}
 			}
 		}
 

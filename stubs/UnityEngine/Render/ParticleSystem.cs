@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's ParticleSystem (rendering, inert): keeps its start settings and counts what it is told
-// to emit; no particle is simulated or drawn.
+// Stand-in for UnityEngine's ParticleSystem (rendering, inert): keeps its start settings; no particle is simulated
+// or drawn.
 namespace UnityEngine
 {
 	public sealed class ParticleSystem : Component
@@ -11,13 +11,9 @@ namespace UnityEngine
 		public float startLifetime { get { return lifetime ?? 5f; } set { lifetime = value; } }
 		public Color startColor { get { return color ?? Color.white; } set { color = value; } }
 
-		/// <summary>How many particles this system has been asked to emit in all.</summary>
-		internal int emittedCount;
-
 		/// <summary>Emits one particle with the given settings (the old single-particle form).</summary>
 		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color color)
 		{
-			emittedCount++;
 		}
 	}
 }

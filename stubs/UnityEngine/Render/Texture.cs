@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's Texture, Texture2D, RenderTexture and TextureFormat (rendering): nothing is drawn, but a
-// Texture2D keeps its pixels in an array (blank, as nothing draws into it) that GetPixels returns.
+// Stand-in for UnityEngine's Texture, Texture2D, RenderTexture and TextureFormat (rendering): nothing is drawn; a
+// texture keeps its size and format.
 using System;
 
 namespace UnityEngine
@@ -23,8 +23,6 @@ namespace UnityEngine
 
 	public class Texture2D : Texture
 	{
-		Color[] pixels;
-
 		public TextureFormat format { get; private set; } = TextureFormat.RGBA32;
 
 		// A blank 0x0 texture, for placeholders made by the engine stand-in.
@@ -39,30 +37,13 @@ namespace UnityEngine
 			Resize(width, height);
 		}
 
-		Color[] Pixels
-		{
-			get
-			{
-				int count = texWidth * texHeight;
-				if(pixels == null || pixels.Length != count) pixels = new Color[count];
-				return pixels;
-			}
-		}
-
 		internal void Resize(int width, int height)
 		{
 			texWidth = width;
 			texHeight = height;
-			pixels = new Color[width * height];
 		}
 
-		/// <summary>All pixels, row by row from the bottom row up.</summary>
-		public Color[] GetPixels()
-		{
-			return (Color[])Pixels.Clone();
-		}
-
-		/// <summary>Would upload to the GPU; the pixel array already is the texture here.</summary>
+		/// <summary>Would upload to the GPU; nothing is drawn here.</summary>
 		public void Apply() { }
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace UnityEngine
 			return url.Length > 0 ? url : null;
 		}
 
-		/// <summary>The downloaded image as a texture (its size read from the PNG/JPEG data); a blank 8x8 one when it isn't an image.</summary>
+		/// <summary>The downloaded image as a texture (its size read from the JPEG data); a blank 8x8 one when it isn't an image.</summary>
 		public Texture2D texture
 		{
 			get
