@@ -55,8 +55,8 @@ namespace Host
 			demoView.discordButton = GButton(demo, "Discord");
 			demoView.exitButton = GButton(demo, "Exit");
 			demoView.overlay = AddUi<PointerTrigger>(demo, "Overlay");
-			demoView.linkSteam = "https://store.steampowered.com/app/362800/";
-			demoView.linkDiscord = "https://discord.gg/cadence";
+			demoView.linkSteam = "https://store.example.com/app/1/";
+			demoView.linkDiscord = "https://chat.example.com/invite";
 			var thanks = UiChild(canvas, "DemoThanks");
 			var thanksView = thanks.AddComponent<DemoThanksView>();
 			thanksView.wishlistButton = GButton(thanks, "Wishlist");

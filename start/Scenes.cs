@@ -70,6 +70,11 @@ namespace Host
 			p.root = new GameObject("Main");
 			p.root.SetActive(false);
 			p.main = p.root.AddComponent<Main>();
+			// The build flags and the modes the scene's inspector sets, from the settings (README): a mobile build on a
+			// mobile platform (GAME_MOBILE), a demo build (GAME_DEMO_MODE), an exhibit build (GAME_EXHIBIT_MODE).
+			Main.isMobile = Application.isMobilePlatform;
+			p.main.demoMode = System.Environment.GetEnvironmentVariable("GAME_DEMO_MODE") == "1";
+			Main.exhibitMode = p.main.enableExhibitMode = System.Environment.GetEnvironmentVariable("GAME_EXHIBIT_MODE") == "1";
 			p.managers = Child(p.root, "Managers");
 			p.controllers = Child(p.root, "Controllers");
 			p.scene = Child(p.root, "Scene");

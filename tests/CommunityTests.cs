@@ -134,13 +134,13 @@ namespace Tests
 				Main.instance.demoMode = true;
 				game.Type("click Main/Canvas/ShareMenuButton\nclick Main/Canvas/ShareTo/Steam");
 				Assert.False(GameHost.Find(Form).activeSelf);
-				Assert.Contains("[steam overlay] https://store.steampowered.com/app/362800/", game.Type("click Main/Canvas/DemoCommunity/Wishlist"));
-				Assert.Contains("[url] https://discord.gg/", game.Type("click Main/Canvas/DemoCommunity/Discord"));
+				Assert.Contains("[steam overlay] https://store.example.com/app/1/", game.Type("click Main/Canvas/DemoCommunity/Wishlist"));
+				Assert.Contains("[url] https://chat.example.com/invite", game.Type("click Main/Canvas/DemoCommunity/Discord"));
 				game.Type("click Main/Canvas/DemoCommunity/Exit");
 				Assert.False(GameHost.Find("Main/Canvas/DemoCommunity").activeSelf);
 				Main.GetView<ViewController>().OpenEndGame();
 				game.Type("frames 1");
-				Assert.Contains("[steam overlay] https://store.steampowered.com/app/362800/", game.Type("click Main/Canvas/DemoThanks/Wishlist"));
+				Assert.Contains("[steam overlay] https://store.example.com/app/1/", game.Type("click Main/Canvas/DemoThanks/Wishlist"));
 				game.Type("click Main/Canvas/DemoThanks/Overlay");
 				Assert.False(GameHost.Find("Main/Canvas/DemoThanks").activeSelf);
 

@@ -14,15 +14,23 @@ namespace Tests
 		readonly ITestOutputHelper log;
 		public OverworldTests(ITestOutputHelper log) { this.log = log; }
 
-		// Starts the game scene in the given view mode (and build flags); TestGame puts the static flags back afterwards.
+		// Starts the game scene in the given view mode, as a mobile or exhibit build when asked (the start's settings).
 		static void WithGame(ViewController.Modes mode, Action<TestGame> body, bool mobile = false, bool exhibit = false)
 		{
 			ViewController.VIEW_MODE = mode;
-			Main.isMobile = mobile;
-			Main.exhibitMode = exhibit;
-			using(var game = new TestGame(Scenes.Game))
+			Environment.SetEnvironmentVariable("GAME_MOBILE", mobile ? "1" : null);
+			Environment.SetEnvironmentVariable("GAME_EXHIBIT_MODE", exhibit ? "1" : null);
+			try
 			{
-				body(game);
+				using(var game = new TestGame(Scenes.Game))
+				{
+					body(game);
+				}
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_MOBILE", null);
+				Environment.SetEnvironmentVariable("GAME_EXHIBIT_MODE", null);
 			}
 		}
 

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Application, Screen, SystemInfo and Cursor (engine). Paths: streamingAssetsPath is Assets/StreamingAssets of the
-// checkout; persistentDataPath is GAME_DATA_PATH, by default ~/.local/share/music-puzzle; isEditor is GAME_IS_EDITOR (false by default).
+// checkout; persistentDataPath is GAME_DATA_PATH, by default ~/.local/share/music-puzzle; isEditor is GAME_IS_EDITOR and isMobilePlatform
+// GAME_MOBILE (both false by default).
 using System;
 using System.IO;
 
@@ -11,7 +12,7 @@ namespace UnityEngine
 
 		public static bool isEditor { get { return Flag("GAME_IS_EDITOR"); } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
+		public static bool isMobilePlatform { get { return Flag("GAME_MOBILE"); } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
 		/// <summary>Whether the game asked to quit; the host stops then.</summary>
