@@ -159,6 +159,7 @@ public class Main : MonoBehaviour
 	public void OverrideScaleFactor(int scale)
 	{
 		scaleFactor.Value = scale;
+		GetComponentInChildren<UnityEngine.UI.CanvasScaler>().scaleFactor = scale;
 	}
 
 	/// <summary>

@@ -53,6 +53,7 @@ public class NodeHintController : MonoBehaviour
     private void Start()
     {
         levelManager.LevelLoaded += OnLevelHasLoaded;
+        levelManager.LevelCompleted += RecordSolvedHints;
         userManager.currentUser.Bind(OnUserChanged);
     }
 

@@ -22,7 +22,7 @@ namespace Host
 			Add<UserManager>(p.managers, "UserManager");
 			var levels = Add<LevelManager>(p.managers, "LevelManager");
 			levels.startLevel = 0;
-			levels.alertLoadFailed = new DialogRequest { textID = "DialogLoadFailed" };
+			levels.alertLoadFailed = new DialogRequest { textID = "DialogLoadFailed", confirmLabelID = "DialogOk" };
 			Add<ProgressManager>(p.managers, "ProgressManager");
 			var version = Add<VersionManager>(p.managers, "VersionManager");
 			version.major = 1;

@@ -67,8 +67,15 @@ namespace Host
 			// Play mode: the HUD, the play button and the next-level button.
 			// Widgets sit at the screen's edges, as a HUD and toolbars do, leaving the board free for the pointer.
 			var hud = Dock(View<HudView>(canvas, "Hud"), new Vector2(0f, 1f), new Vector2(400f, 100f));
-			hud.ejectButton.gameObject.AddComponent<TooltipTrigger>();
-			hud.toolbarButton.gameObject.AddComponent<TooltipTrigger>();
+			// Its buttons in a row; hovering the eject and menu buttons shows their tooltip (eject's text follows the preview mode).
+			hud.gameObject.AddComponent<HorizontalLayoutGroup>();
+			var hover = Tooltip(canvas, "TooltipHud", null);
+			hud.ejectTooltipPlayMode = "Tooltip/HudEject";
+			hud.ejectTooltipPreviewMode = "Tooltip/ToolbarPreviewExit";
+			hud.ejectButton.gameObject.AddComponent<TooltipTrigger>().tooltip = hover;
+			var menuTip = hud.toolbarButton.gameObject.AddComponent<TooltipTrigger>();
+			menuTip.tooltip = hover;
+			menuTip.textID = "Tooltip/ToolbarMenu";
 			Dock(View<PlayButtonView>(canvas, "PlayButton"), new Vector2(0.5f, 0f), new Vector2(100f, 100f)).gameObject.AddComponent<Button>();
 			var next = Dock(View<NextButtonView>(canvas, "NextButton"), new Vector2(1f, 0f), new Vector2(100f, 100f));
 			// The pulse hint hides its own object in Awake: it sits on a child with its image.
@@ -143,7 +150,8 @@ namespace Host
 			Label(menu.exitBtn, "TopLevel/MainMenu");
 			Label(menu.quitBtn, "TopLevel/QuitToDesktop");
 
-			var settings = View<SettingsView>(canvas, "Settings", false);
+			// Settings: a row of tabs over one row per section, the chrome on the right, room under the graphics row for the resolution list.
+			var settings = Dock(View<SettingsView>(canvas, "Settings", false), new Vector2(0.5f, 0.5f), new Vector2(1200f, 800f));
 			settings.linkDiscord = "https://discord.gg/";
 			settings.resolutionDropdownTemplate = Engine.CreateAsset(() =>
 			{
@@ -158,10 +166,32 @@ namespace Host
 				if(f == SettingsPModel.SettingsFilter.Nil) continue;
 				var tab = Widget<SettingsMenuBtn>(settings.gameObject, "Tab" + f);
 				tab.data = f;
+				Place(tab, 200f * ((int)f - 1), 0f, 200f, 100f);
 				Label(tab, "Settings/SettingsHeader" + (f == SettingsPModel.SettingsFilter.Graphics ? "Visuals" : f.ToString()));
-				UiChild(settings.gameObject, "Section" + f).AddComponent<SettingsSection>().data = f;
+				var section = UiChild(settings.gameObject, "Section" + f).AddComponent<SettingsSection>();
+				section.data = f;
+				// Graphics (desktop) and Purchases (mobile) never show together: they share the last row.
+				Place(section, 0f, 100f * new[] { 0, 1, 2, 4, 3, 4 }[(int)f], 1000f, 100f);
+				section.gameObject.AddComponent<HorizontalLayoutGroup>();
 			}
 			Widgets(settings);
+			Place(settings.backButton, 1000f, 0f, 100f, 100f);
+			Place(settings.closeButton, 1100f, 0f, 100f, 100f);
+			Place(settings.creditsBtn, 1000f, 100f, 200f, 100f);
+			Place(settings.discordButton, 1000f, 200f, 200f, 100f);
+			Place(settings.rateGameButton, 1000f, 300f, 200f, 100f);
+			// The resolution list drops below its dropdown, one item a row. Its items are clones of one template: once the list
+			// is filled (the dropdown then selects its first item), each is named after its resolution, so that click tells them apart.
+			var list = (RectTransform)settings.resolutionDropdown.panel.transform;
+			list.anchorMin = Vector2.zero;
+			list.anchorMax = new Vector2(1f, 0f);
+			list.pivot = new Vector2(0.5f, 1f);
+			list.sizeDelta = new Vector2(0f, 300f);
+			list.gameObject.AddComponent<VerticalLayoutGroup>();
+			settings.resolutionDropdown.Triggered += item =>
+			{
+				foreach(var r in list.GetComponentsInChildren<SettingsResolutionData>(true)) r.name = "Resolution" + r.resolution.width + "x" + r.resolution.height;
+			};
 			var audio = settings.transform.Find("SectionAudio").gameObject;
 			Under(audio, settings.sliderSfx, settings.sliderMusic);
 			var progress = settings.transform.Find("SectionProgress").gameObject;
@@ -241,6 +271,19 @@ namespace Host
 			items.arrowController = Add<TutorialArrowLine>(items.gameObject, "Arrows");
 			items.arrowController.anchorA = items.punchoutA;
 			items.arrowController.anchorB = items.punchoutB;
+			// Four arrows along the line, each pulsing its sprite in turn.
+			for(int i = 0; i < 4; i++)
+			{
+				var arrow = Add<TutorialArrow>(items.arrowController.gameObject, "Arrow" + i);
+				arrow.sprite = Add<SpriteRenderer>(arrow.gameObject, "Sprite");
+				arrow.trans = arrow.sprite.transform;
+				arrow.duration = 0.5f;
+				arrow.loopDelay = 1f;
+				arrow.startColor = new Color(1f, 1f, 1f, 0.5f);
+				arrow.attractColor = Color.white;
+				arrow.attractScale = 1.5f;
+				arrow.attractEase = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+			}
 			tutorial.tooltipInGamePrefab = Engine.CreateAsset(() =>
 			{
 				var tip = UiChild(p.prefabs, "TooltipInGame");
@@ -292,6 +335,12 @@ namespace Host
 			rect.anchoredPosition = Vector2.zero;
 			rect.sizeDelta = size;
 			return view;
+		}
+
+		/// <summary>Places a widget in its parent's rect: its top-left corner x, y in from the parent's, with a size.</summary>
+		static void Place(Component widget, float x, float y, float width, float height)
+		{
+			((RectTransform)Dock(widget, new Vector2(0f, 1f), new Vector2(width, height)).transform).anchoredPosition = new Vector2(x, -y);
 		}
 
 		static void Stretch(Component view)

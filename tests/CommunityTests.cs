@@ -85,7 +85,8 @@ namespace Tests
 				Assert.True(GameHost.Find("Main/Canvas/BrowserTop/VoteUp").GetComponent<SelectableButton>().Selected);
 
 				// Report asks first; only a confirm opens the item's page.
-				Assert.DoesNotContain("[steam overlay]", game.Type("click Main/Canvas/BrowserTop/Flag\nframes 2\nclick Main/Canvas/Dialog/cancelButton\nframes 2"));
+				Assert.Contains("textArea: Report this level?", game.Type("click Main/Canvas/BrowserTop/Flag\nframes 2\ntext Main/Canvas/Dialog"));
+				Assert.DoesNotContain("[steam overlay]", game.Type("click Main/Canvas/Dialog/cancelButton\nframes 2"));
 				Assert.Contains("[steam overlay] steam://url/CommunityFilePage/2000000001", game.Type("click Main/Canvas/BrowserTop/Flag\nframes 2\nclick Main/Canvas/Dialog/confirmButton"));
 
 				game.Type("click Main/Canvas/BrowserTop/Import\nframes 3");

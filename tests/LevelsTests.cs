@@ -266,8 +266,10 @@ namespace Tests
 				Assert.False(Levels.Load(User.levelsRoot, path));
 				Assert.Same(current, Levels.CurrentLevel);
 				Assert.Contains("Legacy file is incompatible", game.Output);
-				game.Type("frames 2");
+				string alert = game.Type("frames 2\ntext Main/Canvas/Dialog");
 				Assert.True(Main.GetView<DialogPModel>().visible.Value);
+				Assert.Contains("textArea: The level could not be loaded.", alert);
+				Assert.Contains("confirmLabel: OK", alert);
 			}
 		}
 

@@ -72,6 +72,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SettingsControlsTakeThePointerAndTheUiScaleMovesThePlayButton()
+		{
+			using(var game = new TestGame(Scenes.Home))
+			{
+				game.Type(Play + "\n" + CloseWelcome + "\nkey Escape\nclick " + Menu + "/menuBtns/settingsBtn\nframes 2");
+				// The panel (1200 x 800) sits in the middle of the screen: tabs on top, then a row per section, graphics last.
+				game.Type("mouse 485 790\npress\nrelease");
+				Assert.Equal(0.25f, Main.GetView<SettingsPModel>().volumeSfx.Value, 2);
+				// The resolution list drops under its dropdown, newest first; its items are named after their resolutions.
+				Assert.Contains("Setting Resolution to 1280 x 720", game.Type("mouse 735 490\npress\nrelease\nmouse 735 190\npress\nrelease"));
+				const string Dropdown = "click " + Settings + "/SectionGraphics/resolutionDropdown\nclick " + Settings + "/SectionGraphics/resolutionDropdown/panel/";
+				Assert.Contains("Setting Resolution to 1600 x 900", game.Type(Dropdown + "Resolution1600x900"));
+				Assert.Contains("Setting Resolution to 1920 x 1080", game.Type(Dropdown + "Resolution1920x1080"));
+
+				// At 2x the play button, 100 px from the bottom at 1x, takes a press 150 px up.
+				game.Type("mouse 1235 490\npress\nrelease\nclick " + Settings + "/closeButton\nmouse 960 150\npress\nrelease\nframes 5");
+				Assert.Equal(2f, Main.scaleFactor.Value);
+				Assert.True(Main.GetManager<GraphManager>().Playing);
+			}
+		}
+
+		[Fact]
 		public void UnlockAllAsksFirstAndIsAnsweredBothWays()
 		{
 			using(var game = new TestGame(Scenes.Game))
@@ -234,7 +256,10 @@ namespace Tests
 				var items = Object.FindObjectOfType<MaskItemsView>();
 				Assert.Equal(1f, items.punchoutA.position.x, 2);
 				Assert.Equal(2f, items.punchoutB.position.x, 2);
-				Assert.Same(items.punchoutB, items.arrowController.anchorB);
+				var arrows = items.arrowController.GetComponentsInChildren<TutorialArrow>();
+				Assert.Equal(4, arrows.Length);
+				Assert.All(arrows, a => Assert.InRange(a.transform.position.x, 1f, 2f));
+				Assert.Contains(arrows, a => a.sprite.color.a > 0f);
 
 				// The player draws the line: the lesson ends, and a new play solves the level.
 				string drawn = game.Type(DrawFirstLine + "\ntext Main/Main Camera");
@@ -268,6 +293,10 @@ namespace Tests
 				game.Type("key Space\nframes 2");
 				Assert.False(graph.Playing);
 
+				// Hovering the HUD's eject button shows its tooltip; leaving it hides it.
+				Assert.Contains("TooltipHud/textArea: Back to the map", game.Type("mouse 150 1030\ntext Main/Canvas/TooltipHud"));
+				Assert.DoesNotContain("textArea", game.Type("mouse 960 540\ntext Main/Canvas/TooltipHud"));
+
 				// The HUD: its menu button toggles the menu, reset reloads the level, eject goes back to the map.
 				game.Type("click Main/Canvas/Hud/toolbarButton\nframes 2");
 				Assert.True(Main.GetView<MenuPModel>().visible.Value);
@@ -298,6 +327,9 @@ namespace Tests
 				// Help shows one hint per kind on the board (relays and the start are never hinted); again hides them.
 				string hints = game.Type("click Main/Canvas/Hud/helpButton\nframes 5\ntext Main/Dynamic");
 				Assert.Contains("TooltipInGame/textArea: A switch sends the pulse down one line then the next.", hints);
+				// A solve (GraphManager's call) records the hinted kinds as seen in the profile.
+				Main.GetManager<LevelManager>().CompleteLevel(true);
+				Assert.True(Main.GetManager<UserManager>().CurrentUser.progress.seenHints[(Kind)Node.Types.Switch]);
 				Assert.DoesNotContain("textArea", game.Type("click Main/Canvas/Hud/helpButton\nframes 5\ntext Main/Dynamic"));
 
 				game.Type("click Main/Canvas/Hud/ejectButton\nframes 10");
