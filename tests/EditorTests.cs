@@ -134,6 +134,8 @@ namespace Tests
 				Assert.True(At(3, 0).Kind == Node.Types.Switch);
 				game.Type(CtrlZ);
 				Assert.True(At(3, 0).Kind == Node.Types.Relay);
+				// The replaced node's instance, under the tile instance that the pool hands out again, gets no Update once reset.
+				Assert.DoesNotContain("NullReferenceException", game.Output);
 			}
 		}
 

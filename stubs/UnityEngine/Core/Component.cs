@@ -51,6 +51,8 @@ namespace UnityEngine
 	{
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal bool awoken, started, enableCalled;
+		// The update pass during which OnEnable last ran: a behaviour enabled in a pass joins the engine's lists for the next one.
+		internal int enabledPass;
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{

@@ -20,6 +20,7 @@ namespace UnityEngine
 		static readonly Dictionary<int, Action> sceneBuilders = new Dictionary<int, Action>();
 		static int? pendingScene;
 		static bool inFrame;
+		static int pass;
 		internal static int activeScene;
 
 		// ---- Host API ----
@@ -125,6 +126,7 @@ namespace UnityEngine
 			if(mb.enabled && !mb.enableCalled && mb.gameObject.activeInHierarchy && !mb.destroyed)
 			{
 				mb.enableCalled = true;
+				mb.enabledPass = pass;
 				Send(mb, "OnEnable");
 			}
 		}
@@ -258,11 +260,13 @@ namespace UnityEngine
 
 		// ---- The frame ----
 
+		// Like the engine's update lists: a behaviour enabled during this pass (new, or disabled and enabled again) waits for the next pass.
 		static void Tick(string message)
 		{
+			pass++;
 			foreach(var mb in behaviours.ToArray())
 			{
-				if(mb.destroyed || !mb.isActiveAndEnabled) continue;
+				if(mb.destroyed || !mb.isActiveAndEnabled || mb.enabledPass == pass) continue;
 				if(!mb.started) StartBehaviour(mb);
 				if(mb.destroyed || !mb.isActiveAndEnabled) continue;
 				var m = Messages.FindNoArgs(mb.GetType(), message);
