@@ -205,7 +205,7 @@ public class ViewController : MonoBehaviour {
 
         // Unsubscribed before the snapshot loads, so that load is not recorded as a preview level.
         levelManager.LevelLoaded -= Preview_OnLevelLoaded;
-        levelManager.LoadLevelSnapshot(previewLevelSnapshot, LevelManager.LevelLoadKind.LoadLevel);
+        levelManager.LoadLevelSnapshot(previewLevelSnapshot, LevelManager.LevelLoadKind.PreviewLevelExit);
 
         previewLevelSnapshot = null;
         previewLevelName = null;

@@ -305,6 +305,9 @@ namespace Tests
 				Assert.False(Main.GetView<HudPModel>().previewActive.Value);
 				Assert.Equal(count, nodes.Nodes.Count);
 				Assert.Contains(nodes.Nodes, n => n.NodeType == Node.Types.Switch);
+				// The edits made before the preview are still undone.
+				game.Type("down LeftControl\nkey Z\nup LeftControl");
+				Assert.DoesNotContain(nodes.Nodes, n => n.NodeType == Node.Types.Switch);
 			}
 		}
 
