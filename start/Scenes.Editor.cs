@@ -172,7 +172,8 @@ namespace Host
 			bottomView.tileModeOffsetPanel = (RectTransform)tileRows.transform;
 			var tileRow = EditorUi(tileRows, "Row", 0f, 50f, 1200f, 50f);
 			x = 0f;
-			foreach(Tile.Types type in Enum.GetValues(typeof(Tile.Types)))
+			// The kinds the game maps to a behaviour (those with a definition).
+			foreach(Tile.Types type in tileGraphics.Keys)
 			{
 				SelectableBg<TileTypeButton, Tile.Types>(tileRow, type.ToString(), x, 0f, type);
 				x += 50f;

@@ -134,6 +134,13 @@ namespace Tests
 				Assert.True(At(3, 0).Kind == Node.Types.Switch);
 				game.Type(CtrlZ);
 				Assert.True(At(3, 0).Kind == Node.Types.Relay);
+				// The palette offers the tile kinds the game maps to a behaviour; each goes on a cell, replacing the one before.
+				foreach(var kind in GameHost.Find("Main/Canvas/BottomToolbar/Tiles/Row").GetComponentsInChildren<TileTypeButton>().Where(b => b.data != Tile.Types.Map))
+				{
+					game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/" + kind.name + "\ncell 3 1\npress\nrelease\npress\nrelease\nframes 30");
+					Assert.True(At(3, 1).Kind == kind.data);
+				}
+				Assert.DoesNotContain("No Tile Behaviour mapped", game.Output);
 				// The replaced node's instance, under the tile instance that the pool hands out again, gets no Update once reset.
 				Assert.DoesNotContain("NullReferenceException", game.Output);
 			}
