@@ -2,7 +2,7 @@ using MonsterLove.Data;
 using UnityEngine;
 
 /// <summary>
-/// Shows note details whenever the selection is a Node.
+/// Shows note details whenever the selection is a Node (the selection holds the tile under it).
 /// </summary>
 public class InfoNotePModel : MonoBehaviour
 {
@@ -20,7 +20,7 @@ public class InfoNotePModel : MonoBehaviour
 
 	private void OnSelectionChanged(IActor actor)
 	{
-		Node node = actor as Node;
+		Node node = actor.ResolveNodeFromTile() as Node;
 		this.selected.Value = node;
 
 		this.visible.Value = node != null;

@@ -350,6 +350,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheInfoPanelShowsTheSelectedNodesNotesAndEditsWhatPlays()
+		{
+			using(var game = Editing())
+			{
+				// A node linked from the new level's Sync tile, then selected: the info panel's note grid holds it, with the
+				// rows of the note grid (which has been open once).
+				game.Type("key Period\ncell 0 0\npress\ncell 1 0\ncell 1 0\nrelease\nwait 0.5\nclick " + Top + "Grid\nclick Main/Canvas/Grid/Close\ncell 1 0\npress\nrelease\nframes 2");
+				var node = (Node)At(1, 0);
+				var element = GameHost.Find("Main/Canvas/InfoPanel/NoteGrid").GetComponent<GridElementPModel>();
+				Assert.Equal(new[] { node }, element.nodes.Value);
+				Assert.Equal(node.notes.Count, element.noteList.Value.Count);
+
+				// Play fires its note; a tap on the note in the panel deletes it, and the next walk fires nothing.
+				int midi = node.notes[0].midi;
+				Assert.Contains("[helm] note on slot=0 pitch=" + midi + " ", game.Type("key Space\nwait 2"));
+				var corners = new Vector3[4];
+				((RectTransform)GameHost.Find("Main/Canvas/InfoPanel/NoteGrid/Grid/GridNote").transform).GetWorldCorners(corners);
+				game.Type($"mouse {corners[0].x + 2} {corners[1].y - 2}\npress\nrelease\nframes 2");
+				Assert.Empty(element.noteList.Value);
+				Assert.DoesNotContain("note on", game.Type("key Space\nwait 2"));
+			}
+		}
+
+		[Fact]
 		public void TheGridRangeKeepsAnOctaveAndIsCachedPerTrack()
 		{
 			using(var game = Editing())
