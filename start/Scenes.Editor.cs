@@ -290,13 +290,22 @@ namespace Host
 			view.gridNotePrefab = NotePrefab();
 			view.gridNoteOutOfBoundsPrefab = EditorUiAsset<Image>("GridNoteOutOfBounds").gameObject;
 
+			// The node indicators: one 20 px button per node, side by side in the 20 px band above the note surface.
 			var indicators = UiChild(element, "Indicators");
+			var indicatorsRect = (RectTransform)indicators.transform;
+			indicatorsRect.anchorMin = indicatorsRect.pivot = new Vector2(0f, 1f);
+			indicatorsRect.anchorMax = Vector2.one;
+			indicatorsRect.anchoredPosition = Vector2.zero;
+			indicatorsRect.sizeDelta = new Vector2(0f, 20f);
+			var indicatorLayout = indicators.AddComponent<HorizontalLayoutGroup>();
+			indicatorLayout.childControlWidth = indicatorLayout.childControlHeight = false;
 			var indicatorView = indicators.AddComponent<GridNodeIndicatorView>();
 			indicatorView.viewModel = model;
 			var indicatorBtn = EditorUiAsset<Image>("GridNodeIndicatorBtn").gameObject;
+			((RectTransform)indicatorBtn.transform).sizeDelta = new Vector2(20f, 20f);
 			indicatorBtn.AddComponent<Button>();
 			var ib = indicatorBtn.AddComponent<GridNodeIndicatorBtn>();
-			ib.icon = EditorUi(indicatorBtn, "Icon", 0f, 0f, 16f, 16f).AddComponent<Image>();
+			ib.icon = EditorUi(indicatorBtn, "Icon", 2f, 2f, 16f, 16f).AddComponent<Image>();
 			indicatorView.gridBtnPrefab = indicatorBtn;
 			SerializedFields.FillPlaceholders(element);
 			return element;

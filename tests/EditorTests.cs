@@ -342,6 +342,16 @@ namespace Tests
 				Assert.True(grid.noteRange.Value.Count > rows);
 				Assert.Equal(Enumerable.Range(grid.noteRangeMin.Value, grid.noteRangeMax.Value - grid.noteRangeMin.Value + 1), grid.noteRange.Value);
 
+				// Every free row takes a press across the column, its middle too: the node indicators sit above the rows.
+				view.grid.GetWorldCorners(corners);
+				var range = element.noteRange.Value;
+				float rowHeight = (corners[1].y - corners[0].y) / range.Count;
+				foreach(int midi in range.Where(m => element.noteList.Value.All(n => n.midi != m)).ToList())
+				{
+					game.Type($"mouse {(corners[0].x + corners[2].x) / 2} {corners[1].y - rowHeight * (range.Count - 0.5f - range.IndexOf(midi))}\npress\nrelease\nframes 2");
+					Assert.Contains(element.noteList.Value, n => n.midi == midi);
+				}
+
 				// Meter and grain pickers change the track.
 				Main.GetView<GridMeterPModel>().SetExpanded(true);
 				game.Type("frames 1\nclick Main/Canvas/Grid/Meter/Meter2");
