@@ -195,7 +195,7 @@ namespace Host
 			bottomView.twirlButton = twirlButton;
 		}
 
-		/// <summary>The note grid: track tabs, piano (expert) button, close button, meter and grain pickers, and the scroll area the grid elements go into.</summary>
+		/// <summary>The note grid: track tabs, piano (expert) button, close button, meter picker, and the scroll area the grid elements go into.</summary>
 		static void BuildEditorGrid(Parts p)
 		{
 			var view = EditorUi(p.canvas.gameObject, "Grid", 0f, 0f, 1920f, 360f);
@@ -246,9 +246,14 @@ namespace Host
 				btn.addBtn = addIcon;
 			}
 
-			// Meter and grain pickers: each dropdown lists its values as buttons.
+			// The meter picker: the linked button shows the meter and opens the dropdown under it, which lists the values as
+			// buttons. The dropdown and the button both ask for the one GridTimePModel (the meter's), so a grain dropdown
+			// would only set the meter.
+			var meter = EditorUi(view, "MeterButton", 1720f, 150f, 90f, 40f);
+			meter.AddComponent<Button>();
+			EditorUi(meter, "Label", 0f, 0f, 90f, 40f).AddComponent<TMPro.TextMeshProUGUI>();
+			meter.AddComponent<GridLinkedTimeButton>();
 			TimeDropDown(view, "Meter", 1720f, 0f, new[] { 1f, 2f, 4f });
-			TimeDropDown(view, "Grain", 1820f, 0f, new[] { 4f, 8f, 16f });
 		}
 
 		static void TimeDropDown(GameObject parent, string name, float x, float y, float[] values)

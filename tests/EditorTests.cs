@@ -352,10 +352,16 @@ namespace Tests
 					Assert.Contains(element.noteList.Value, n => n.midi == midi);
 				}
 
-				// Meter and grain pickers change the track.
-				Main.GetView<GridMeterPModel>().SetExpanded(true);
-				game.Type("frames 1\nclick Main/Canvas/Grid/Meter/Meter2");
-				Assert.Equal(2f, grid.meter.Value);
+				// The meter button opens the meter picker; a pick sets the track's meter, the button's label and the lengths of
+				// the notes that play (4 to 2 doubles them).
+				var lengths = element.noteList.Value.Select(n => n.length).ToList();
+				game.Type("click Main/Canvas/Grid/MeterButton");
+				Assert.True(GameHost.Find("Main/Canvas/Grid/Meter").activeSelf);
+				game.Type("click Main/Canvas/Grid/Meter/Meter2");
+				Assert.Equal(2f, Main.GetManager<TrackManager>().GetSelectedTrack().meter.Value);
+				Assert.False(GameHost.Find("Main/Canvas/Grid/Meter").activeSelf);
+				Assert.Contains("MeterButton/Label: 1/2x", game.Type("text Main/Canvas/Grid"));
+				Assert.Equal(lengths.Select(l => l * 2), element.noteList.Value.Select(n => n.length));
 			}
 		}
 
