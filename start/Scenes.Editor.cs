@@ -246,6 +246,32 @@ namespace Host
 				btn.addBtn = addIcon;
 			}
 
+			// The range strip: one item per note on offer, highest at the top, and the min and max handles beside it on its
+			// top-left anchor (a handle's place is read against the strip's anchored top and height).
+			var range = EditorUi(view, "Range", 1700f, 10f, 20f, 300f);
+			var items = UiChild(range, "Items");
+			var itemsRect = (RectTransform)items.transform;
+			itemsRect.anchorMin = itemsRect.anchorMax = itemsRect.pivot = new Vector2(0f, 1f);
+			itemsRect.sizeDelta = new Vector2(12f, 300f);
+			var itemsLayout = items.AddComponent<VerticalLayoutGroup>();
+			var rangeView = items.AddComponent<GridRangeView>();
+			// An Image without a sprite has no size of its own: the items share the strip's height.
+			rangeView.rangeItemPrefab = Engine.CreateAsset(() =>
+			{
+				var item = new GameObject("GridRangeItem", typeof(RectTransform));
+				item.AddComponent<Image>();
+				var size = item.AddComponent<LayoutElement>();
+				size.preferredWidth = size.preferredHeight = 0f;
+				return item;
+			});
+			rangeView.gridColorConfig = ScriptableObject.CreateInstance<GridColorConfig>();
+			rangeView.gridColorConfig.colorScale = OctaveColors(Color.cyan);
+			rangeView.gridColorConfig.tonicColor = Color.white;
+			rangeView.gridColorConfig.defaultColor = Color.cyan;
+			rangeView.colorScaleDisabled = OctaveColors(Color.gray);
+			rangeView.minHandle = RangeHandle(range, "MinHandle", itemsLayout, true);
+			rangeView.maxHandle = RangeHandle(range, "MaxHandle", itemsLayout, false);
+
 			// The meter picker: the linked button shows the meter and opens the dropdown under it, which lists the values as
 			// buttons. The dropdown and the button both ask for the one GridTimePModel (the meter's), so a grain dropdown
 			// would only set the meter.
@@ -254,6 +280,29 @@ namespace Host
 			EditorUi(meter, "Label", 0f, 0f, 90f, 40f).AddComponent<TMPro.TextMeshProUGUI>();
 			meter.AddComponent<GridLinkedTimeButton>();
 			TimeDropDown(view, "Meter", 1720f, 0f, new[] { 1f, 2f, 4f });
+		}
+
+		// One colour per octave (the expert mode's eight steps), darker downwards.
+		static ColorBrewerScale OctaveColors(Color color)
+		{
+			var scale = ScriptableObject.CreateInstance<ColorBrewerScale>();
+			scale.steps8 = new System.Collections.Generic.List<Color>();
+			for(int i = 0; i < 8; i++) scale.steps8.Add(color * (1f - i / 10f));
+			return scale;
+		}
+
+		static GridRangeLollipop RangeHandle(GameObject parent, string name, VerticalLayoutGroup strip, bool useOffset)
+		{
+			var go = UiChild(parent, name);
+			var rect = (RectTransform)go.transform;
+			rect.anchorMin = rect.anchorMax = new Vector2(0f, 1f);
+			rect.pivot = new Vector2(0f, 0.5f);
+			rect.sizeDelta = new Vector2(20f, 10f);
+			go.AddComponent<Image>();
+			var handle = go.AddComponent<GridRangeLollipop>();
+			handle.scrollArea = strip;
+			handle.useOffset = useOffset;
+			return handle;
 		}
 
 		static void TimeDropDown(GameObject parent, string name, float x, float y, float[] values)

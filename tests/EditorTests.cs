@@ -402,6 +402,17 @@ namespace Tests
 				grid.SetRangeMin(mid);
 				Assert.Equal(mid, grid.noteRangeMin.Value);
 				Assert.True(grid.noteRangeMax.Value - grid.noteRangeMin.Value >= 12);
+
+				// A drag of the min handle down the range strip takes in lower notes: more rows are shown.
+				int rows = grid.noteRange.Value.Count;
+				var corners = new Vector3[4];
+				game.Type("frames 2");
+				((RectTransform)GameHost.Find("Main/Canvas/Grid/Range/MinHandle").transform).GetWorldCorners(corners);
+				float x = corners[0].x + 10, y = (corners[0].y + corners[1].y) / 2;
+				game.Type($"mouse {x} {y}\npress\nmouse {x} {y - 20}\nmouse {x} {y - 40}\nrelease\nframes 2");
+				Assert.True(grid.noteRangeMin.Value < mid);
+				Assert.True(grid.noteRange.Value.Count > rows);
+
 				grid.SetRangeMax(mid);
 				Assert.True(grid.noteRangeMax.Value - grid.noteRangeMin.Value >= 12);
 				Assert.Equal(grid.noteRangeMin.Value, Main.GetManager<TrackManager>().GetSelectedTrack().gridCache.rangeMin);
