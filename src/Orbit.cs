@@ -5,9 +5,10 @@ using UnityEngine;
 /// Camera rig on the main camera. The camera looks at a pivot from distance units away; each
 /// frame the pivot moves toward the target position and the orthographic size toward the target
 /// size, each covering a damped fraction of the gap. validateOrtho and validateMove, when set,
-/// may change the requested size and position first (CameraManager limits zoom and pan with
-/// them). Input: a drag started with InitiateDrag pans while the left button is held; DoOrbit
-/// turns the camera about the pivot with the pointer's horizontal movement.
+/// may change a zoomed size and the requested position first (CameraManager limits zoom and pan
+/// with them; a size set by framing stands until the player zooms). Input: the scroll wheel zooms;
+/// a drag started with InitiateDrag pans while the left button is held; DoOrbit turns the camera
+/// about the pivot with the pointer's horizontal movement.
 /// </summary>
 public class Orbit : MonoBehaviour
 {
@@ -34,6 +35,8 @@ public class Orbit : MonoBehaviour
     public float orthoMinStartSizeOverworld = 10f;
     public float orthoMinSize = 2f;
     public float orthoMaxSize = 40f;
+    [Tooltip("Size change per scroll notch, as a fraction of the size")]
+    public float zoomStep = 0.1f;
     [Range(0f, 1f)] public float orthoZoomDamping = 0.15f;
     [Range(0f, 1f)] public float orthoZoomDampingOverworld = 0.05f;
     [HideInInspector] public float orthoZoomDampingCurrent = 0.15f;
@@ -206,6 +209,14 @@ public class Orbit : MonoBehaviour
             }
         }
 
+        // A notch forward (up) zooms in, a notch back zooms out.
+        float scroll = Input.mouseScrollDelta.y;
+        if (scroll != 0f)
+        {
+            orthoTargetSize *= Mathf.Pow(1f + zoomStep, -scroll);
+            activeFlags |= ActiveFlags.Zoom;
+        }
+
         if (doOrbit)
         {
             float dx = mousePos.x - lastMousePos.x;
@@ -230,7 +241,7 @@ public class Orbit : MonoBehaviour
         if (validateOrtho != null)
         {
             orthoOffset = validateOrtho(orthoTargetSize);
-            orthoTargetSize = orthoOffset.orthoSize;
+            if (GetInputFlags(ActiveFlags.Zoom)) orthoTargetSize = orthoOffset.orthoSize;
         }
         else
         {

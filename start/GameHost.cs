@@ -73,6 +73,7 @@ namespace Host
 				case "cell": Pointer(CellToScreen(Number(parts[1]), Number(parts[2]))); break;
 				case "press": Input.SetKey(KeyCode.Mouse0, true); Engine.Frames(1); break;
 				case "release": Input.SetKey(KeyCode.Mouse0, false); Engine.Frames(1); break;
+				case "scroll": Input.SetMouseScrollDelta(new Vector2(0, Number(parts[1]))); Engine.Frames(1); break;
 				case "click":
 					bool right = arg.EndsWith(" right");
 					Click(right ? arg.Substring(0, arg.Length - 6) : arg, right);

@@ -228,12 +228,13 @@ namespace Tests
 				Assert.InRange(framed, orbit.orthoMinSize, orbit.orthoMaxSize);
 				Assert.True(Mathf.Abs(Pivot(cam, orbit).x - centre.x) < 1.5f);
 
-				// Zoom out stops where the pieces fill the minimum proportion; zoom in stops at the minimum size.
-				orbit.SetOrthoTargetSize(1000f);
-				game.Type("wait 3");
-				Assert.InRange(cam.orthographicSize, framed * 0.5f, framed * 2.5f);
-				orbit.SetOrthoTargetSize(0.01f);
-				game.Type("wait 3");
+				// The wheel's zoom out stops where the pieces fill the minimum proportion; its zoom in stops at the minimum size.
+				game.Type("scroll -30\nwait 3");
+				float widest = cam.orthographicSize;
+				Assert.InRange(widest, framed * 0.5f, framed * 2.5f);
+				game.Type("scroll -5\nwait 1");
+				Assert.Equal(widest, cam.orthographicSize, 2);
+				game.Type("scroll 30\nwait 3");
 				Assert.InRange(cam.orthographicSize, orbit.orthoMinSize - 0.01f, orbit.orthoMinSize + 0.3f);
 
 				// A pan far away is pulled back until the pieces are within the view's safe area again.
@@ -249,10 +250,16 @@ namespace Tests
 				Assert.True(Main.GetView<OverworldController>().IsReady);
 				float overworldSize = cam.orthographicSize;
 				Assert.True(overworldSize >= orbit.orthoMinStartSizeOverworld - 0.01f);
-				orbit.SetOrthoTargetSize(1f);
-				game.Type("wait 2");
+				game.Type("scroll 10\nwait 2");
 				Assert.Equal(overworldSize, cam.orthographicSize, 1);
 			});
+
+			// A new editor level is framed at the editor's start size, above the zoom limit: it stands until the player zooms.
+			using(var game = new TestGame(Scenes.Home))
+			{
+				game.Type("click Home/Canvas/HomeView/Create\nwait 3");
+				Assert.Equal(Camera.main.GetComponent<Orbit>().orthoMinStartSizeEditor, Camera.main.orthographicSize, 2);
+			}
 
 			// The home camera's helpers: the rig tilts with the pointer, a held left button turns the camera.
 			using(var game = new TestGame(Scenes.Home))

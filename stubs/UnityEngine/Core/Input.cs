@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input (engine): key and mouse state set by the host, with Unity's per-frame GetKeyDown/GetKeyUp semantics. No touches.
+// Stand-in for UnityEngine.Input (engine): key, mouse and scroll state set by the host, with Unity's per-frame GetKeyDown/GetKeyUp semantics and scroll delta. No touches.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +9,7 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
 		static Vector3 mouse;
+		static Vector2 scroll;
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
@@ -19,7 +20,7 @@ namespace UnityEngine
 		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool anyKeyDown { get { return pressed.Count > 0; } }
 		public static Vector3 mousePosition { get { return mouse; } }
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
+		public static Vector2 mouseScrollDelta { get { return scroll; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }
 
@@ -34,10 +35,14 @@ namespace UnityEngine
 
 		public static void SetMousePosition(Vector3 position) { mouse = position; }
 
+		/// <summary>The scroll wheel's movement in this frame (notches; y positive forward).</summary>
+		public static void SetMouseScrollDelta(Vector2 delta) { scroll = delta; }
+
 		internal static void EndFrame()
 		{
 			pressed.Clear();
 			released.Clear();
+			scroll = Vector2.zero;
 		}
 
 		internal static void Reset()
