@@ -172,7 +172,8 @@ namespace Host
 			bottomView.tileModeOffsetPanel = (RectTransform)tileRows.transform;
 			var tileRow = EditorUi(tileRows, "Row", 0f, 50f, 1200f, 50f);
 			x = 0f;
-			foreach(Tile.Types type in Enum.GetValues(typeof(Tile.Types)))
+			// The kinds the game maps to a behaviour (those with a definition).
+			foreach(Tile.Types type in tileGraphics.Keys)
 			{
 				SelectableBg<TileTypeButton, Tile.Types>(tileRow, type.ToString(), x, 0f, type);
 				x += 50f;
@@ -194,7 +195,7 @@ namespace Host
 			bottomView.twirlButton = twirlButton;
 		}
 
-		/// <summary>The note grid: track tabs, piano (expert) button, close button, meter and grain pickers, and the scroll area the grid elements go into.</summary>
+		/// <summary>The note grid: track tabs, piano (expert) button, close button, meter picker, and the scroll area the grid elements go into.</summary>
 		static void BuildEditorGrid(Parts p)
 		{
 			var view = EditorUi(p.canvas.gameObject, "Grid", 0f, 0f, 1920f, 360f);
@@ -245,9 +246,63 @@ namespace Host
 				btn.addBtn = addIcon;
 			}
 
-			// Meter and grain pickers: each dropdown lists its values as buttons.
+			// The range strip: one item per note on offer, highest at the top, and the min and max handles beside it on its
+			// top-left anchor (a handle's place is read against the strip's anchored top and height).
+			var range = EditorUi(view, "Range", 1700f, 10f, 20f, 300f);
+			var items = UiChild(range, "Items");
+			var itemsRect = (RectTransform)items.transform;
+			itemsRect.anchorMin = itemsRect.anchorMax = itemsRect.pivot = new Vector2(0f, 1f);
+			itemsRect.sizeDelta = new Vector2(12f, 300f);
+			var itemsLayout = items.AddComponent<VerticalLayoutGroup>();
+			var rangeView = items.AddComponent<GridRangeView>();
+			// An Image without a sprite has no size of its own: the items share the strip's height.
+			rangeView.rangeItemPrefab = Engine.CreateAsset(() =>
+			{
+				var item = new GameObject("GridRangeItem", typeof(RectTransform));
+				item.AddComponent<Image>();
+				var size = item.AddComponent<LayoutElement>();
+				size.preferredWidth = size.preferredHeight = 0f;
+				return item;
+			});
+			rangeView.gridColorConfig = ScriptableObject.CreateInstance<GridColorConfig>();
+			rangeView.gridColorConfig.colorScale = OctaveColors(Color.cyan);
+			rangeView.gridColorConfig.tonicColor = Color.white;
+			rangeView.gridColorConfig.defaultColor = Color.cyan;
+			rangeView.colorScaleDisabled = OctaveColors(Color.gray);
+			rangeView.minHandle = RangeHandle(range, "MinHandle", itemsLayout, true);
+			rangeView.maxHandle = RangeHandle(range, "MaxHandle", itemsLayout, false);
+
+			// The meter picker: the linked button shows the meter and opens the dropdown under it, which lists the values as
+			// buttons. The dropdown and the button both ask for the one GridTimePModel (the meter's), so a grain dropdown
+			// would only set the meter.
+			var meter = EditorUi(view, "MeterButton", 1720f, 150f, 90f, 40f);
+			meter.AddComponent<Button>();
+			EditorUi(meter, "Label", 0f, 0f, 90f, 40f).AddComponent<TMPro.TextMeshProUGUI>();
+			meter.AddComponent<GridLinkedTimeButton>();
 			TimeDropDown(view, "Meter", 1720f, 0f, new[] { 1f, 2f, 4f });
-			TimeDropDown(view, "Grain", 1820f, 0f, new[] { 4f, 8f, 16f });
+		}
+
+		// One colour per octave (the expert mode's eight steps), darker downwards.
+		static ColorBrewerScale OctaveColors(Color color)
+		{
+			var scale = ScriptableObject.CreateInstance<ColorBrewerScale>();
+			scale.steps8 = new System.Collections.Generic.List<Color>();
+			for(int i = 0; i < 8; i++) scale.steps8.Add(color * (1f - i / 10f));
+			return scale;
+		}
+
+		static GridRangeLollipop RangeHandle(GameObject parent, string name, VerticalLayoutGroup strip, bool useOffset)
+		{
+			var go = UiChild(parent, name);
+			var rect = (RectTransform)go.transform;
+			rect.anchorMin = rect.anchorMax = new Vector2(0f, 1f);
+			rect.pivot = new Vector2(0f, 0.5f);
+			rect.sizeDelta = new Vector2(20f, 10f);
+			go.AddComponent<Image>();
+			var handle = go.AddComponent<GridRangeLollipop>();
+			handle.scrollArea = strip;
+			handle.useOffset = useOffset;
+			return handle;
 		}
 
 		static void TimeDropDown(GameObject parent, string name, float x, float y, float[] values)
@@ -289,13 +344,22 @@ namespace Host
 			view.gridNotePrefab = NotePrefab();
 			view.gridNoteOutOfBoundsPrefab = EditorUiAsset<Image>("GridNoteOutOfBounds").gameObject;
 
+			// The node indicators: one 20 px button per node, side by side in the 20 px band above the note surface.
 			var indicators = UiChild(element, "Indicators");
+			var indicatorsRect = (RectTransform)indicators.transform;
+			indicatorsRect.anchorMin = indicatorsRect.pivot = new Vector2(0f, 1f);
+			indicatorsRect.anchorMax = Vector2.one;
+			indicatorsRect.anchoredPosition = Vector2.zero;
+			indicatorsRect.sizeDelta = new Vector2(0f, 20f);
+			var indicatorLayout = indicators.AddComponent<HorizontalLayoutGroup>();
+			indicatorLayout.childControlWidth = indicatorLayout.childControlHeight = false;
 			var indicatorView = indicators.AddComponent<GridNodeIndicatorView>();
 			indicatorView.viewModel = model;
 			var indicatorBtn = EditorUiAsset<Image>("GridNodeIndicatorBtn").gameObject;
+			((RectTransform)indicatorBtn.transform).sizeDelta = new Vector2(20f, 20f);
 			indicatorBtn.AddComponent<Button>();
 			var ib = indicatorBtn.AddComponent<GridNodeIndicatorBtn>();
-			ib.icon = EditorUi(indicatorBtn, "Icon", 0f, 0f, 16f, 16f).AddComponent<Image>();
+			ib.icon = EditorUi(indicatorBtn, "Icon", 2f, 2f, 16f, 16f).AddComponent<Image>();
 			indicatorView.gridBtnPrefab = indicatorBtn;
 			SerializedFields.FillPlaceholders(element);
 			return element;

@@ -134,6 +134,15 @@ namespace Tests
 				Assert.True(At(3, 0).Kind == Node.Types.Switch);
 				game.Type(CtrlZ);
 				Assert.True(At(3, 0).Kind == Node.Types.Relay);
+				// The palette offers the tile kinds the game maps to a behaviour; each goes on a cell, replacing the one before.
+				foreach(var kind in GameHost.Find("Main/Canvas/BottomToolbar/Tiles/Row").GetComponentsInChildren<TileTypeButton>().Where(b => b.data != Tile.Types.Map))
+				{
+					game.Type("click Main/Canvas/BottomToolbar/Tiles/Row/" + kind.name + "\ncell 3 1\npress\nrelease\npress\nrelease\nframes 30");
+					Assert.True(At(3, 1).Kind == kind.data);
+				}
+				Assert.DoesNotContain("No Tile Behaviour mapped", game.Output);
+				// The replaced node's instance, under the tile instance that the pool hands out again, gets no Update once reset.
+				Assert.DoesNotContain("NullReferenceException", game.Output);
 			}
 		}
 
@@ -333,10 +342,50 @@ namespace Tests
 				Assert.True(grid.noteRange.Value.Count > rows);
 				Assert.Equal(Enumerable.Range(grid.noteRangeMin.Value, grid.noteRangeMax.Value - grid.noteRangeMin.Value + 1), grid.noteRange.Value);
 
-				// Meter and grain pickers change the track.
-				Main.GetView<GridMeterPModel>().SetExpanded(true);
-				game.Type("frames 1\nclick Main/Canvas/Grid/Meter/Meter2");
-				Assert.Equal(2f, grid.meter.Value);
+				// Every free row takes a press across the column, its middle too: the node indicators sit above the rows.
+				view.grid.GetWorldCorners(corners);
+				var range = element.noteRange.Value;
+				float rowHeight = (corners[1].y - corners[0].y) / range.Count;
+				foreach(int midi in range.Where(m => element.noteList.Value.All(n => n.midi != m)).ToList())
+				{
+					game.Type($"mouse {(corners[0].x + corners[2].x) / 2} {corners[1].y - rowHeight * (range.Count - 0.5f - range.IndexOf(midi))}\npress\nrelease\nframes 2");
+					Assert.Contains(element.noteList.Value, n => n.midi == midi);
+				}
+
+				// The meter button opens the meter picker; a pick sets the track's meter, the button's label and the lengths of
+				// the notes that play (4 to 2 doubles them).
+				var lengths = element.noteList.Value.Select(n => n.length).ToList();
+				game.Type("click Main/Canvas/Grid/MeterButton");
+				Assert.True(GameHost.Find("Main/Canvas/Grid/Meter").activeSelf);
+				game.Type("click Main/Canvas/Grid/Meter/Meter2");
+				Assert.Equal(2f, Main.GetManager<TrackManager>().GetSelectedTrack().meter.Value);
+				Assert.False(GameHost.Find("Main/Canvas/Grid/Meter").activeSelf);
+				Assert.Contains("MeterButton/Label: 1/2x", game.Type("text Main/Canvas/Grid"));
+				Assert.Equal(lengths.Select(l => l * 2), element.noteList.Value.Select(n => n.length));
+			}
+		}
+
+		[Fact]
+		public void TheInfoPanelShowsTheSelectedNodesNotesAndEditsWhatPlays()
+		{
+			using(var game = Editing())
+			{
+				// A node linked from the new level's Sync tile, then selected: the info panel's note grid holds it, with the
+				// rows of the note grid (which has been open once).
+				game.Type("key Period\ncell 0 0\npress\ncell 1 0\ncell 1 0\nrelease\nwait 0.5\nclick " + Top + "Grid\nclick Main/Canvas/Grid/Close\ncell 1 0\npress\nrelease\nframes 2");
+				var node = (Node)At(1, 0);
+				var element = GameHost.Find("Main/Canvas/InfoPanel/NoteGrid").GetComponent<GridElementPModel>();
+				Assert.Equal(new[] { node }, element.nodes.Value);
+				Assert.Equal(node.notes.Count, element.noteList.Value.Count);
+
+				// Play fires its note; a tap on the note in the panel deletes it, and the next walk fires nothing.
+				int midi = node.notes[0].midi;
+				Assert.Contains("[helm] note on slot=0 pitch=" + midi + " ", game.Type("key Space\nwait 2"));
+				var corners = new Vector3[4];
+				((RectTransform)GameHost.Find("Main/Canvas/InfoPanel/NoteGrid/Grid/GridNote").transform).GetWorldCorners(corners);
+				game.Type($"mouse {corners[0].x + 2} {corners[1].y - 2}\npress\nrelease\nframes 2");
+				Assert.Empty(element.noteList.Value);
+				Assert.DoesNotContain("note on", game.Type("key Space\nwait 2"));
 			}
 		}
 
@@ -353,6 +402,17 @@ namespace Tests
 				grid.SetRangeMin(mid);
 				Assert.Equal(mid, grid.noteRangeMin.Value);
 				Assert.True(grid.noteRangeMax.Value - grid.noteRangeMin.Value >= 12);
+
+				// A drag of the min handle down the range strip takes in lower notes: more rows are shown.
+				int rows = grid.noteRange.Value.Count;
+				var corners = new Vector3[4];
+				game.Type("frames 2");
+				((RectTransform)GameHost.Find("Main/Canvas/Grid/Range/MinHandle").transform).GetWorldCorners(corners);
+				float x = corners[0].x + 10, y = (corners[0].y + corners[1].y) / 2;
+				game.Type($"mouse {x} {y}\npress\nmouse {x} {y - 20}\nmouse {x} {y - 40}\nrelease\nframes 2");
+				Assert.True(grid.noteRangeMin.Value < mid);
+				Assert.True(grid.noteRange.Value.Count > rows);
+
 				grid.SetRangeMax(mid);
 				Assert.True(grid.noteRangeMax.Value - grid.noteRangeMin.Value >= 12);
 				Assert.Equal(grid.noteRangeMin.Value, Main.GetManager<TrackManager>().GetSelectedTrack().gridCache.rangeMin);
