@@ -360,7 +360,7 @@ public class
 			if(RayTest(out RayResult result, InputManager.mousePosition) && result.actor != null)
 			{
 				doubleClickFirstResult = result;
-				behaviour.ClickNode(new DrawEvent { actorFrom = result.actor });
+				behaviour.ClickNode(new DrawEvent { actorFrom = result.actor, actorTo = result.actor });
 				fsm.ChangeState(States.DetectDraw);
 			}
 			else

@@ -24,6 +24,8 @@ namespace Tests
 			Directory.CreateDirectory(dataPath);
 			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 			Debug.output = line => output.WriteLine(line);
+			// What the game draws at random (a new level's tempo, a new node's note...) is the same on every run.
+			UnityEngine.Random.InitState(1);
 			Host = new GameHost(output);
 			Host.Start(scene);
 		}

@@ -23,6 +23,9 @@ namespace UnityEngine
 			return s;
 		}
 
+		/// <summary>Starts the sequence again from a seed, so that what follows repeats.</summary>
+		public static void InitState(int seed) { current = Seeded(seed); }
+
 		static uint NextUInt()
 		{
 			uint t = current.s0 ^ (current.s0 << 11);
