@@ -94,24 +94,46 @@ namespace Host
 			list.listTransform = (RectTransform)scroll.transform;
 		}
 
-		// Device, dpi, scale and resolution labels with the three scale buttons (Canvas/CanvasDebugPanel/Scale1..3).
+		// Device, dpi, scale and resolution labels with the three scale buttons (Canvas/CanvasDebugPanel/Scale1..3). In the
+		// top left corner under the HUD and the top toolbar, right of the tools column and left of the settings panel, so it
+		// takes no press meant for the board: x 60..340, y 710..970 on the 1920x1080 screen at scale 1. The buttons lie at its
+		// top, near the corner the canvas scales from, so that they stay on the screen at every scale.
 		static void BuildCanvasDebugPanel(Parts p)
 		{
 			var panelObject = UiChild(p.canvas.gameObject, "CanvasDebugPanel");
 			var rect = (RectTransform)panelObject.transform;
-			rect.sizeDelta = new Vector2(400, 300);
+			rect.anchorMin = rect.anchorMax = rect.pivot = new Vector2(0f, 1f);
+			rect.anchoredPosition = new Vector2(60f, -110f);
+			rect.sizeDelta = new Vector2(280f, 260f);
 			panelObject.AddComponent<Image>();
 			var panel = panelObject.AddComponent<Utils.CanvasDebugPanel>();
-			panel.lblDevice = AddUi<TextMeshProUGUI>(panelObject, "Device");
-			panel.lblDpi = AddUi<TextMeshProUGUI>(panelObject, "Dpi");
-			panel.lblScale = AddUi<TextMeshProUGUI>(panelObject, "Scale");
-			panel.lblAppliedScale = AddUi<TextMeshProUGUI>(panelObject, "AppliedScale");
-			panel.lblRes = AddUi<TextMeshProUGUI>(panelObject, "Resolution");
-			panel.lblScreenResolution = AddUi<TextMeshProUGUI>(panelObject, "ScreenResolution");
-			panel.btn1 = AddUi<Button>(panelObject, "Scale1");
-			panel.btn2 = AddUi<Button>(panelObject, "Scale2");
-			panel.btn3 = AddUi<Button>(panelObject, "Scale3");
+			panel.lblDevice = DebugPanelLabel(panelObject, "Device", 0);
+			panel.lblDpi = DebugPanelLabel(panelObject, "Dpi", 1);
+			panel.lblScale = DebugPanelLabel(panelObject, "Scale", 2);
+			panel.lblAppliedScale = DebugPanelLabel(panelObject, "AppliedScale", 3);
+			panel.lblRes = DebugPanelLabel(panelObject, "Resolution", 4);
+			panel.lblScreenResolution = DebugPanelLabel(panelObject, "ScreenResolution", 5);
+			panel.btn1 = DebugPanelButton(panelObject, "Scale1", 0);
+			panel.btn2 = DebugPanelButton(panelObject, "Scale2", 1);
+			panel.btn3 = DebugPanelButton(panelObject, "Scale3", 2);
 			panel.canvasScaler = p.canvas.GetComponent<CanvasScaler>();
+		}
+
+		// A row of the debug panel's labels, 30 px high, under its buttons.
+		static TextMeshProUGUI DebugPanelLabel(GameObject panel, string name, int row)
+		{
+			var label = AddUi<TextMeshProUGUI>(panel, name);
+			Place(label, 10f, 70f + row * 30f, 260f, 30f);
+			return label;
+		}
+
+		// One of the three scale buttons along the panel's top, with an image that takes the pointer's rays.
+		static Button DebugPanelButton(GameObject panel, string name, int column)
+		{
+			var button = AddUi<Button>(panel, name);
+			button.gameObject.AddComponent<Image>();
+			Place(button, 10f + column * 90f, 10f, 80f, 50f);
+			return button;
 		}
 
 		// The spectrum visualizers, inactive until F4: a ring of particles and a line, both on an audio source.

@@ -10,12 +10,12 @@ namespace Tests
 	public class DevToolsTests
 	{
 		// A game started with an environment flag set (dev build, editor), the flag cleared afterwards.
-		static void WithFlag(string flag, Action<TestGame> run)
+		static void WithFlag(string flag, Action<TestGame> run, int scene = Scenes.Game)
 		{
 			Environment.SetEnvironmentVariable(flag, "1");
 			try
 			{
-				using(var game = new TestGame()) run(game);
+				using(var game = new TestGame(scene)) run(game);
 			}
 			finally
 			{
@@ -135,15 +135,6 @@ namespace Tests
 		{
 			WithFlag("GAME_DEV_MODE", game =>
 			{
-				game.Type("click Main/Canvas/CanvasDebugPanel/Scale3");
-				Assert.Equal(3f, Main.scaleFactor.Value);
-				Assert.Equal(3f, Main.instance.GetComponentInChildren<UnityEngine.UI.CanvasScaler>().scaleFactor);
-				Assert.Contains("ScaleFactor 3", game.Type("text Main/Canvas/CanvasDebugPanel"));
-
-				string clicked = game.Type("mouse 960 540\npress\nrelease");
-				Assert.Contains("Raycast hit", clicked);
-				Assert.Contains("- CanvasDebugPanel", clicked);
-
 				var cubeA = GameHost.Find("Main/DevTools/TweenBasics/CubeA").transform;
 				var target = GameHost.Find("Main/DevTools/TweenSequences/Target").transform;
 				game.Type("wait 0.5");
@@ -155,6 +146,25 @@ namespace Tests
 				Assert.Contains("Instrument panels drawn", game.Type("key F3"));
 				Assert.Contains("63 0", game.Type("key F4"));
 			});
+		}
+
+		[Fact]
+		public void TheCanvasDebugPanelLeavesTheBoardToThePointerAndSetsTheScale()
+		{
+			WithFlag("GAME_DEV_MODE", game =>
+			{
+				// On a new level, a double click at 3,0 and a drag on to 6,0 draw four pieces beside the level's Sync.
+				game.Type("click Home/Canvas/HomeView/Create\nwait 1");
+				game.Type("cell 3 0\npress\nrelease\npress\nrelease\nframes 30\ncell 3 0\npress\ncell 4 0\ncell 5 0\ncell 6 0\nrelease\nframes 2");
+				Assert.Contains("Total nodes: 5", game.Type("key F1"));
+
+				// The panel's Scale3 button, pressed by pointer in the screen's top left corner.
+				string pressed = game.Type("mouse 290 935\npress\nrelease");
+				Assert.Contains("- Scale3", pressed);
+				Assert.Equal(3f, Main.scaleFactor.Value);
+				Assert.Equal(3f, Main.instance.GetComponentInChildren<UnityEngine.UI.CanvasScaler>().scaleFactor);
+				Assert.Contains("ScaleFactor 3", game.Type("text Main/Canvas/CanvasDebugPanel/Scale"));
+			}, Scenes.Home);
 		}
 
 		[Fact]
