@@ -148,7 +148,10 @@ public class AudioEventList
                 // Each write may walk at most about 100 nodes from the cursor; events further away
                 // than that throw instead of being inserted.
                 if (endSanity++ > 100)
+                {
+                    isWriting = false;
                     throw new Exception("Overflow on find after");
+                }
 
                 if (lastModified.Next == null)
                     break;
@@ -181,7 +184,10 @@ public class AudioEventList
                 while (evt.Tick < lastModified.Value.Tick)
                 {
                     if (sanity++ > 100)
+                    {
+                        isWriting = false;
                         throw new Exception("Overflow on find before");
+                    }
 
                     if (lastModified.Previous == null)
                         break;
@@ -207,6 +213,8 @@ public class AudioEventList
             }
             else if (evt.Tick == lastModified.Value.Tick)
             {
+                while (lastModified.Next != null && lastModified.Next.Value.Tick == evt.Tick)
+                    lastModified = lastModified.Next;
                 lastModified = list.AddAfter(lastModified, evt);
             }
         }
