@@ -154,6 +154,14 @@ public class CX7Map : MonoBehaviour, IModuleMapping, ISerializable
         this.pdInstrumentID = instrumentID;
         this.pdMidiChannel = channel;
 
+        // Values were named in Awake before the instrument ID was known, so key them again now.
+        valuesLookup.Clear();
+        for (int i = 0; i < valuesList.Count; i++)
+        {
+            valuesList[i].name = ResolveName(valuesList[i].mapping.name, valuesList[i].waveID);
+            valuesLookup.Add(valuesList[i].name, valuesList[i]);
+        }
+
         // The data receiver is built from the wave current at Setup; TearDown must resolve the
         // same name to unsubscribe it.
         pdPatchDataSend = ResolveDestination("{0}-data", wave);
