@@ -12,6 +12,9 @@ public class CameraShake : MonoBehaviour
 
 		public AnimationCurve shakeEase;
 
+		private Coroutine shakeRoutine;
+		private Quaternion shakeBaseRotation;
+
 		void Start()
 		{
 		}
@@ -19,7 +22,12 @@ public class CameraShake : MonoBehaviour
 		public void Shake()
 		{
 				Debug.Log("BY THE HEAVENS! SHAKE!");
-				StartCoroutine(Animate());
+				if (shakeRoutine != null)
+				{
+					StopCoroutine(shakeRoutine);
+					transform.rotation = shakeBaseRotation;
+				}
+				shakeRoutine = StartCoroutine(Animate());
 		}
 
 		/// <summary>
@@ -32,6 +40,7 @@ public class CameraShake : MonoBehaviour
 			float ampli = 0f;
 
 			Quaternion startRotation = transform.rotation;
+			shakeBaseRotation = startRotation;
 			while (t < 1f)
 			{
 				// t runs 0 to 1 over duration seconds; e.g. duration 0.5 at 60 fps is about 30
@@ -47,6 +56,7 @@ public class CameraShake : MonoBehaviour
 			}
 			// Restores the exact start rotation so no offset remains.
 			transform.rotation = startRotation;
+			shakeRoutine = null;
 		}
 
 }
