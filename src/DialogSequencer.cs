@@ -38,11 +38,12 @@ public class DialogSequencer : MonoBehaviour {
 
             // An empty list completes immediately without showing anything.
             if (current.cursor >= current.sequence.Count) {
-                if (current.onComplete != null) {
-                    current.onComplete();
+                var onComplete = current.onComplete;
+                current = null;
+                if (onComplete != null) {
+                    onComplete();
                 }
 
-                current = null;
                 return;
             }
 
