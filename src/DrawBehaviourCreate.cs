@@ -264,7 +264,8 @@ internal class DrawBehaviourCreate : IDrawBehaviour
         }
         
         // The result is discarded; only its lookups run here.
-        GetDrawResult(evt, currentHistory);
+        if (currentHistory.Count == 0 || currentHistory[currentHistory.Count - 1].edgeTo != null)
+            GetDrawResult(evt, currentHistory);
         
         manager.ClearLockedEdgesTelegraphing();
 

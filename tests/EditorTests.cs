@@ -112,6 +112,11 @@ namespace Tests
 				Assert.Same(link, Link(3, 0, 4, 0));
 				Assert.Equal(Edge.Types.Default, link.EdgeType);
 				Assert.DoesNotContain(Object.FindObjectsOfType<LockIcon>(), i => i.gameObject.activeInHierarchy);
+
+				// An erase that runs on into an empty cell ends there, and the next drag draws again.
+				string erased = game.Type("cell 4 0\npress\ncell 5 0\ncell 5 0\ncell 6 0\ncell 6 0\nrelease\nframes 2");
+				Assert.Null(Link(4, 0, 5, 0));
+				Assert.DoesNotContain("Exception", erased);
 			}
 		}
 
