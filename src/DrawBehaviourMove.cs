@@ -59,7 +59,7 @@ internal class DrawBehaviourMove : IDrawBehaviour
         var actorTo = evt.actorFrom;
         var actorKind = actorTo.Kind;
         var tile = FindUtils.ResolveTileFromNode(actorTo).GetActorAs<Tile>();
-        tileManager.UpdateTilePos(tile, evt.position);
+        tileManager.UpdateTilePos(tile, CellEntity.QuantizeWorldPos(startPosActor + (evt.position - startPosDraw)));
         var node = FindUtils.ResolveNodeFromTile(actorTo);
         edgeManager.UpdateEdgesAfterMove(node);
         manager.SetSelected(actorTo);
