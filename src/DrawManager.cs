@@ -623,6 +623,7 @@ public class
 			if(previewItem != null)
 			{
 				PoolManager.ReleaseObject(previewItem);
+				previewItem = null;
 			}
 
 			previewKind = kind;
