@@ -554,6 +554,9 @@ public class GameplayTrailerTool : MonoBehaviour
 
 	void StartEdgePlayback()
 	{
+		if (edgePlaybackRoutine != null)
+			StopCoroutine(edgePlaybackRoutine);
+
 		// remove everything that was created
 		for (int i = 0; i < edgeBuffer.Count; i++)
 		{
