@@ -225,7 +225,7 @@ public class GospelView : MonoBehaviour
 			textField3.transform.position = textFieldAnchor.position;
 			var p0 = textField3.RectTransform.anchoredPosition;
 			p0 += Vector2.up * config.GetOffset() * 2;
-			textField3.transform.position = p0;
+			textField3.RectTransform.anchoredPosition = p0;
 			textField3.transform.localScale = Vector3.one * (1 - (1 - config.scale) * 2);
 			textField3.color = config.endEndColor;
 			textField3.SetTextSilently(currentEntry.GetText(index - 2));
