@@ -150,9 +150,9 @@ public class Graph {
 
     public void AddHub(Hub hub) {
         if (!hubs.Contains(hub)) {
-            // beatIncrement starts at 0 and is only lowered here, so it stays 0 unless a hub has a
-            // negative Length.
-            beatIncrement = Mathf.Min(hub.Length, beatIncrement);
+            // beatIncrement starts at 0, takes the first non-zero hub Length, and is then only
+            // lowered here.
+            beatIncrement = beatIncrement == 0 ? hub.Length : Mathf.Min(hub.Length, beatIncrement);
 
             hubs.Add(hub);
             for (int j = 0; j < hub.EdgesAll.Count; j++) {
@@ -314,11 +314,13 @@ public class Graph {
 
             int protectInfiniteTest = 0;
             while (existed && protectInfiniteTest++ < LOOP_LIMIT) {
-                mu--;
                 if (mu - 1 < 0) {
                     break;
                 }
                 existed = results[mu - 1] == results[mu - 1 + lamda];
+                if (existed) {
+                    mu--;
+                }
             }
         }
 
