@@ -137,7 +137,8 @@ public class GridElementPModel : MonoBehaviour
         {
             // The current selection is kept if it is still in the list. Otherwise the first node
             // is selected, or null when the list is empty.
-            SetSelectedNode(nodes.Count > 0 ? nodes[0] : null, true);
+            if (nodes.Count > 0) { SetSelectedNode(nodes[0], true); }
+            else { selectedNode.Value = null; }
         }
 
         focused.Value = newNodeFocus;
