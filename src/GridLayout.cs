@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 
 /// <summary>
-/// Lays out every descendant in a grid of itemsPerLine columns, anchored against the screen edges.
+/// Lays out every direct child in a grid of itemsPerLine columns, anchored against the screen edges.
 /// </summary>
 public class GridLayout : MonoBehaviour {
 
@@ -37,10 +37,11 @@ public class GridLayout : MonoBehaviour {
     }
 
     void CollectChildren() {
-        // GetComponentsInChildren includes this transform and all nested descendants, not only
-        // direct children.
-        children = new List<Transform>(GetComponentsInChildren<Transform>());
-        children.Remove(transform);
+        // Only direct children become cells; nested descendants move with their parent.
+        children = new List<Transform>();
+        foreach (Transform child in transform) {
+            children.Add(child);
+        }
     }
 
     void Layout() {
