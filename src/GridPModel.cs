@@ -173,6 +173,8 @@ public class GridPModel : MonoBehaviour
 		else
 		{
 			this.trackId.Value = -1;
+
+			UpdateTimeline();
 		}
     }
 
