@@ -31,10 +31,10 @@ public class InfoCountPModel : MonoBehaviour
 
 	private void OnSelectedChanged(IActor actor)
 	{
-		// The unbind here targets Count while the bind below targets StartCount.
+		// The unbind here targets StartCount, matching the bind below.
 		if(this.selected != null)
 		{
-			this.selected.Count.Unbind(OnCountChanged);
+			this.selected.StartCount.Unbind(OnCountChanged);
 		}
 
 		this.selectedActor = null;
