@@ -29,7 +29,7 @@ public class InstrGUI_CX7 : MonoBehaviour
 
 				string lastValue = string.Empty;
 
-				int newColumn = -1;
+				int newColumn = 0;
 				int maxEntries = 18;
 				for (int i = 0; i < mapping.ValuesList.Count; i++)
 				{
