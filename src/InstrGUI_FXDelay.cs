@@ -76,8 +76,8 @@ class InstrGUI_FXDelay : MonoBehaviour
 				// Feedback
 				for (int i = 0; i < mapping.ValueList.Count; i++)
 				{
-						mapping.ValueList[0].Value = GUILayout.HorizontalSlider(
-								mapping.ValueList[0].Value, 0f, mapping.ValueList[i].mapping.range);
+						mapping.ValueList[i].Value = GUILayout.HorizontalSlider(
+								mapping.ValueList[i].Value, 0f, mapping.ValueList[i].mapping.range);
 				}
 
 				// Dispatches only in frames where some control changed.
