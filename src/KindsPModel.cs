@@ -174,6 +174,8 @@ public class KindsPModel : MonoBehaviour
             GetKindEnabledProp(kind).Value = true;
         }
 
+        OnViewModeChanaged(viewController.mode.Value);
+
         KindOnLevelReady.Dispatch();
     }
 

@@ -368,6 +368,9 @@ namespace Tests
 				// 01 First Light lets the player draw forward lines and nothing else.
 				Assert.True(kinds.GetKindEnabledProp((Kind)Edge.Types.Forward).Value);
 				Assert.False(kinds.GetKindEnabledProp((Kind)Node.Types.Switch).Value);
+				// The level is loaded while the view is already in Play, so its kinds are the ones shown.
+				Assert.True(kinds.GetKindVisibleProp((Kind)Edge.Types.Forward).Value);
+				Assert.False(kinds.GetKindVisibleProp((Kind)Node.Types.Switch).Value);
 
 				UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.Home);
 				game.Type("frames 3\nclick Home/Canvas/HomeView/Create\nwait 1");
