@@ -77,8 +77,8 @@ public class LevelGenerator : MonoBehaviour
         for (int i = 0; i < nodes.Count; i++)
         {
             var n1 = nodes[i];
-            // The count is read again on every pass while edges are deleted from this list.
-            for (int j = 0; j < n1.Hub.EdgesAll.Count; j++)
+            // Walks the list from the end, since edges are deleted from it on each pass.
+            for (int j = n1.Hub.EdgesAll.Count - 1; j >= 0; j = Mathf.Min(j - 1, n1.Hub.EdgesAll.Count - 1))
             {
                 var edge = n1.Hub.EdgesAll[j];
                 edgeManager.DeleteEdge(edge.HubA.Actor, edge.HubB.Actor);
