@@ -41,10 +41,11 @@ public static class LibPdWrapper
     public static int SendFloat(string recv, float x)
     {
         int channel;
-        // On a parse failure it logs and still continues, with channel left at 0.
+        // On a parse failure it logs and returns 0.
         if (!TryParseChannel(recv, out channel))
         {
             Debug.LogErrorFormat("Couldn't parse first character of recv '{0}' into valid channel number", recv);
+            return 0;
         }
 
         LibPdInstance instance;
