@@ -217,11 +217,10 @@ public class MaskController : MonoBehaviour
         float  maxScale = 1.0f;
         for (int i = 0; i < 4; i++)
         {
-            // Gives corners (0,0), (0,1), (1,0), (1,1) in pixels; only the bottom-left pixel area,
-            // not the full screen size.
+            // Gives viewport corners (0,0), (0,1), (1,0), (1,1), covering the full camera view.
             float x = Mathf.Floor(i/2);
             float y = (i %2);
-            Ray ray = cam.ScreenPointToRay(new Vector3(x, y));
+            Ray ray = cam.ViewportPointToRay(new Vector3(x, y));
             // Hit result is ignored; a ray parallel to or away from the y=0 plane yields enter 0
             // and the camera origin.
             p.Raycast(ray, out float enter);
