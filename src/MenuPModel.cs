@@ -42,8 +42,8 @@ public class MenuPModel : MonoBehaviour
 		drawManager = Main.GetManager<DrawManager>();
 		viewController = Main.GetView<ViewController>();
 		viewController.mode.Bind(OnEditModeChanged);
-		// Set once at start; Default, Overworld, Edit and Browse reset quit by platform alone,
-		// dropping the exhibit-mode check.
+		// Set once at start; Default, Overworld, Edit and Browse reset quit the same way,
+		// by platform and exhibit mode.
 		quitEnabled.Value = GetQuitEnabled();
 	}
 
@@ -92,7 +92,7 @@ public class MenuPModel : MonoBehaviour
 		else
 		{
 			openCommunityEnabled.Value = true;
-			quitEnabled.Value = true;
+			quitEnabled.Value = GetQuitEnabled();
 		}
 	}
 
@@ -143,7 +143,7 @@ public class MenuPModel : MonoBehaviour
 		else
 		{
 			openCommunityEnabled.Value = true;
-			quitEnabled.Value = true;
+			quitEnabled.Value = GetQuitEnabled();
 		}
 	}
 
@@ -163,7 +163,7 @@ public class MenuPModel : MonoBehaviour
 		else
 		{
 			openCommunityEnabled.Value = true;
-			quitEnabled.Value = true;
+			quitEnabled.Value = GetQuitEnabled();
 		}
 	}
 
@@ -183,7 +183,7 @@ public class MenuPModel : MonoBehaviour
 		}
 		else
 		{
-			quitEnabled.Value = true;
+			quitEnabled.Value = GetQuitEnabled();
 			openCommunityEnabled.Value = true;
 		}
 	}
