@@ -37,6 +37,7 @@ IPointerClickHandler
 
 	StateMachine<States, Driver> fsm;
 	private bool hasPointer;
+	private Coroutine selectedAnim;
 
 	private void Awake()
 	{
@@ -69,6 +70,10 @@ IPointerClickHandler
 		if (track != null)
 		{
 			fsm.Driver.OnTrackAssigned.Invoke();
+		}
+		else
+		{
+			fsm.Driver.OnTrackUnassigned.Invoke();
 		}
 	}
 
@@ -287,7 +292,7 @@ IPointerClickHandler
 	{
 		if (gameObject.activeInHierarchy)
 		{
-			StartCoroutine(Selected_Anim());
+			selectedAnim = StartCoroutine(Selected_Anim());
 		}
 		else
 		{
@@ -350,7 +355,11 @@ IPointerClickHandler
 	{
 		cornerTL.gameObject.SetActive(false);
 		cornerBL.gameObject.SetActive(false);
-		StopCoroutine(Selected_Anim());
+		if (selectedAnim != null)
+		{
+			StopCoroutine(selectedAnim);
+			selectedAnim = null;
+		}
 	}
 	#endregion
 }

@@ -204,6 +204,10 @@ namespace Tests
 				Assert.Contains("[audio] play sfx_ItemOver", game.Type("click Main/Canvas/Mixer/Channels/Channel2/Select\nframes 2\n" + PointAt("Main/Canvas/Mixer/AddNew/CX7") + "\nframes 2"));
 				Assert.Contains("[audio] play ui_over", game.Type(PointAt("Main/Canvas/Mixer/Close") + "\nframes 2"));
 				game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select");
+				// Another channel picked before the selection's tween ends: the first one's corners stay hidden.
+				game.Type("click Main/Canvas/Mixer/Channels/Channel0/Select\nwait 0.5");
+				Assert.False(GameHost.Find("Main/Canvas/Mixer/Channels/Channel1/Select/CornerTL").activeSelf);
+				game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select");
 
 				// Solo mutes the others through the mixer; again, it lets them back.
 				string solo = game.Type("click Main/Canvas/Mixer/Channels/Channel1/Active/Solo");
