@@ -40,6 +40,7 @@ namespace MonsterLove.Data
 			this.length = length;
 			_fsm = new FSM<States, Driver>(this);
 			val = startValue;
+			startVal = startValue;
 			valPerc = new TickedProperty<float>(startValue);
 			_fsm.ChangeState( States.Reset );
 		}
@@ -84,7 +85,7 @@ namespace MonsterLove.Data
 		{
 			var tick = _currentTick;
 			startTick = tick.tickTime;
-			valPerc.SetValue( 1, tick );
+			valPerc.SetValue( val + 1, tick );
 		}
 
 		void Active_OnUpdate( Tick tick )
@@ -107,11 +108,12 @@ namespace MonsterLove.Data
 		{
 			_currentTick = tick;
 			// Repeating the same value restarts the window, so p is 1 here.
-			if(value == val) {
-				startTick = tick.tickTime;
-				var p = GetPerc(tick, startTick, length);
-				valPerc.SetValue( p, tick );
+			if(value != val) {
+				val = value;
 			}
+			startTick = tick.tickTime;
+			var p = GetPerc(tick, startTick, length);
+			valPerc.SetValue( val + p, tick );
 		}
 		
 		void Active_OnReset( int val )
