@@ -104,7 +104,7 @@ namespace MonsterLove
 					Play( reverse );
 				} else {
 					//this is weird.. resume during the PLAY state
-					puased = true;
+					puased = !running;
 					Play( reverse );
 				}
 			}
