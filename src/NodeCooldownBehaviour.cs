@@ -61,7 +61,7 @@ public class NodeCooldownBehaviour : INodeBehaviour, INodeBehaviourTimeline
             {
                 if (Node.EdgesInput[i].CheckPulse(this.Node))
                 {
-                    Marked = false;
+                    Marked = true;
                     BitOn = true;
                     timeline.SetValue(true, data.tick);
                     break;
