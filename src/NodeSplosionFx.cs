@@ -25,6 +25,8 @@ public class NodeSplosionFx : MonoBehaviour
 
 		bool run = false;
 		GraphScoreData scoreData;
+		// Score whose excluded nodes are feinted until Reactivate or CleanUp restores them.
+		GraphScoreData feintedScore;
 		float t = 0f;
 		float overheatBeats;
 
@@ -106,6 +108,7 @@ public class NodeSplosionFx : MonoBehaviour
 								// Clearing run stops Update here, so detonation happens once per
 								// run.
 								run = false;
+								feintedScore = scoreData;
 								nodeManager.NotifyFeign(true);
 
 								StartCoroutine(reactivateRoutine);
@@ -122,12 +125,13 @@ public class NodeSplosionFx : MonoBehaviour
 
 				yield return new WaitForSeconds(cooldownTime);
 
-				for(int i = 0; i < scoreData.excludedNodes.Count; i++)
+				for(int i = 0; i < feintedScore.excludedNodes.Count; i++)
 				{
-					scoreData.excludedNodes[i].Feint(false);
+					feintedScore.excludedNodes[i].Feint(false);
 				}
 
 				nodeManager.NotifyFeign(false);
+				feintedScore = null;
 
 				// Reset
 				CleanUp();
@@ -168,6 +172,7 @@ public class NodeSplosionFx : MonoBehaviour
 		{
 				// Cancels a pending Reactivate.
 				StopCoroutine(reactivateRoutine);
+				EndFeint();
 
 				run = false;
 				scoreData = null;
@@ -183,6 +188,21 @@ public class NodeSplosionFx : MonoBehaviour
 				{
 						tweeners[i].Reset();
 				}
+		}
+
+		void EndFeint()
+		{
+				if(feintedScore == null) return;
+
+				for(int i = 0; i < feintedScore.excludedNodes.Count; i++)
+				{
+						feintedScore.excludedNodes[i].Feint(false);
+				}
+				feintedScore = null;
+				nodeManager.NotifyFeign(false);
+
+				graphManager.Stopped -= HandleGraphStopped;
+				graphManager.Stopped += HandleGraphStopped;
 		}
 
 		// Pool
