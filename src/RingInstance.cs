@@ -120,6 +120,7 @@ public class RingInstance : MonoBehaviour
         // Map tiles never show rings; comparing against dataNil removes whatever was drawn before.
         if (hub.Actor.Kind == (Kind)Tile.Types.Map)
         {
+            Array.Copy(dataNil, data, data.Length);
             Redraw(dataNil, dataBuffer);
             return;
         }
