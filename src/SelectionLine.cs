@@ -60,8 +60,8 @@ public class SelectionLine : MonoBehaviour
         debugY = lineRenderer.transform.up;
         var angle = Vector3.Angle(lineRenderer.transform.forward, proj);
         // The angle from Vector3.Angle is always 0 to 180, so the roll is always applied in the
-        // same sense around world X.
-        lineRenderer.transform.Rotate(Vector3.right, angle, Space.World);
+        // same sense around the sprite's own length (its local X).
+        lineRenderer.transform.Rotate(Vector3.right, angle, Space.Self);
 
         var lenDir = lineDir.magnitude;
         var size = lineRenderer.size;
