@@ -39,6 +39,9 @@ public class TextureManager : MonoBehaviour {
 	/// Resovles the children sprites for the a single parent
 	/// </summary>
 	public void ResovleChildrenSprites(GameObject parent) {
+		if(!useHighRes) {
+			return;
+		}
 		SpriteRenderer[] sprites = parent.GetComponentsInChildren<SpriteRenderer>();
 		ResolveAllSprites(sprites);
 	}
@@ -82,7 +85,12 @@ public class TextureManager : MonoBehaviour {
 		if(!textureDefLookup.ContainsKey(sprite.texture)) {
 			return sprite;
 		}
-		return textureDefLookup[sprite.texture].GetSpriteByName(sprite.name);
+		TextureDefinition textureDef = textureDefLookup[sprite.texture];
+		if(!textureDef.HasLoaded) {
+			textureDef.hdSprites = Resources.LoadAll<Sprite>("Textures/"+textureDef.hdTexture.name);
+			textureDef.HasLoaded = true;
+		}
+		return textureDef.GetSpriteByName(sprite.name);
 	}
 }
 
