@@ -44,9 +44,9 @@ internal class TileGeneratorBehaviour : INodeBehaviourTimed, ITileBehaviour
 
     public bool StartWalk(GraphData data)
     {
-        for (var i = 0; i < Node.EdgesOutput.Count; i++)
+        for (var i = 0; i < Tile.Hub.EdgesOutput.Count; i++)
         {
-            var currentOut = Node.EdgesOutput[i];
+            var currentOut = Tile.Hub.EdgesOutput[i];
             currentOut.Marked = true;
         }
 
