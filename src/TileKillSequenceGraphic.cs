@@ -209,8 +209,10 @@ public class TileKillSequenceGraphic : MonoBehaviour, ITileGraphic, IEdgeAnchorP
 
         // segment fail anim
         int count = behaviour.count.ValueReal;
-        // count comes straight from the behaviour and is not range-checked here.
-        segments[ count ].AnimExplode();
+        // count comes straight from the behaviour; out-of-range values skip the segment anim only.
+        if( count >= 0 && count < segments.Count ) {
+            segments[ count ].AnimExplode();
+        }
 
         // trigger a pulse change in the main audio bus
         Main.GetManager<AudioManager>().PlayError();
