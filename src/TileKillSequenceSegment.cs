@@ -123,6 +123,8 @@ public class TileKillSequenceSegment : MonoBehaviour
     public void AnimExplodeReset() {
         // Velocities are zeroed before deactivating, so a later explode starts from rest at the
         // stored pose.
+        // Only the exploded segment's panels come back in their default open pose.
+        isOpen |= isExploded;
         isExploded = false;
 
         var rb = panelExploded1.GetComponent<Rigidbody>();
