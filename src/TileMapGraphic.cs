@@ -51,6 +51,7 @@ public class TileMapGraphic : MonoBehaviour, ITileGraphic, IPointerDownHandler
     Vector3 linePosition = new Vector3(0, 0.01f, 0);
     List<LineInstance> lineInstances = new List<LineInstance>();
     List<LineInstance> lineInstancesLocked = new List<LineInstance>();
+    bool linesPinged;
 
     struct LineInstance
     {
@@ -517,6 +518,7 @@ public class TileMapGraphic : MonoBehaviour, ITileGraphic, IPointerDownHandler
             instance.line.End = instance.posA;
         }
 
+        linesPinged = false;
         tweenSolved.Play();
         audioManager.PlaySFX(AudioManager.SfxKeys.OverworldCompleted);
 
@@ -639,13 +641,16 @@ public class TileMapGraphic : MonoBehaviour, ITileGraphic, IPointerDownHandler
                 solvedBgImage.transform.localScale = Vector3.one;
                 solved.transform.localScale = Vector3.one * t;
             }
-            // Every update past 0.8 calls PingDrawLines again, which plays the line tween again
-            // each time.
+            // The first update past 0.8 calls PingDrawLines, which plays the line tween once.
             if (t > 0.8f)
             {
                 textUnsolved.gameObject.SetActive(false);
                 textSolved.gameObject.SetActive(true);
-                PingDrawLines();
+                if (!linesPinged)
+                {
+                    linesPinged = true;
+                    PingDrawLines();
+                }
             }
         };
 
