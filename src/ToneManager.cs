@@ -267,10 +267,9 @@ public class ToneManager : MonoBehaviour
 
     public static Notes CovertMidiToNote(int midi)
     {
-        midi = Mathf.Clamp(midi, RANGE_MIN, RANGE_MAX);
-        // Clamping first means notes outside 36..96 are mapped to C or C rather than to their own
-        // pitch class.
-        return (Notes)(midi % 12);
+        midi = ((midi % 12) + 12) % 12;
+        // Notes outside 36..96 keep their own pitch class, and negative values wrap into 0..11.
+        return (Notes)midi;
     }
     
     public Scales GetRandomScale()
