@@ -154,10 +154,15 @@ public class ToolbarPModel : MonoBehaviour
         filterPanel.Thumb.DragStarted += XY_DragStarted;
         filterPanel.Thumb.DragStopped += XY_DragStopped;
 
-        // Looks a preset up by its display name; if none matches, Find returns null and that null
-        // is passed to LoadPreset.
-        var preset = ensembleManager.FindBank(EnsembleManager.ModuleTypes.CX7).presets.Find((p) => p.name == "Gentle Giant");
-        ensembleManager.LoadPreset(preset);
+        // Looks a preset up by its display name; if none matches, Find returns null and nothing
+        // is loaded.
+        if (xyFirstTime && moduleType == EnsembleManager.ModuleTypes.CX7)
+        {
+            xyFirstTime = false;
+            var preset = ensembleManager.FindBank(EnsembleManager.ModuleTypes.CX7).presets.Find((p) => p.name == "Gentle Giant");
+            if (preset != null)
+                ensembleManager.LoadPreset(preset);
+        }
     }
 
     void XY_DragStarted()

@@ -251,6 +251,14 @@ namespace Tests
 				Assert.Contains("[pd] 1001-cutoff = 1", dragged);
 				Assert.Contains("[pd] 1001-resonance = 1", dragged);
 				Assert.Equal(new Vector2(1f, 1f), panel.Value);
+
+				// Only the first visit loads the pad's preset: a sound chosen after it stays when the pad opens again.
+				var ensemble = Main.GetManager<EnsembleManager>();
+				ensemble.LoadPreset(ensemble.FindBank(EnsembleManager.ModuleTypes.CX7).presets.Find(p => p.name == "Bright Pluck"));
+				Main.GetView<ToolbarPModel>().SetSelection(ToolbarPModel.ToolbarStates.Mixer);
+				Main.GetView<ToolbarPModel>().SetSelection(ToolbarPModel.ToolbarStates.XY);
+				game.Type("frames 2");
+				Assert.Equal("Bright Pluck.txt", Main.GetManager<TrackManager>().FindTrackByID(1).Instrument.SelectedItem.uid);
 			}
 		}
 
