@@ -91,6 +91,7 @@ public class VignetteEffect : MonoBehaviour
 			
 
 			// Apply vignette effect
+			UpdateMaterialProperties();
 			Graphics.Blit(source, destination, vignetteMaterial);
 		}
 		
