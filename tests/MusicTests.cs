@@ -204,6 +204,10 @@ namespace Tests
 				Assert.Contains("[audio] play sfx_ItemOver", game.Type("click Main/Canvas/Mixer/Channels/Channel2/Select\nframes 2\n" + PointAt("Main/Canvas/Mixer/AddNew/CX7") + "\nframes 2"));
 				Assert.Contains("[audio] play ui_over", game.Type(PointAt("Main/Canvas/Mixer/Close") + "\nframes 2"));
 				game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select");
+				// Another channel picked before the selection's tween ends: the first one's corners stay hidden.
+				game.Type("click Main/Canvas/Mixer/Channels/Channel0/Select\nwait 0.5");
+				Assert.False(GameHost.Find("Main/Canvas/Mixer/Channels/Channel1/Select/CornerTL").activeSelf);
+				game.Type("click Main/Canvas/Mixer/Channels/Channel1/Select");
 
 				// Solo mutes the others through the mixer; again, it lets them back.
 				string solo = game.Type("click Main/Canvas/Mixer/Channels/Channel1/Active/Solo");
@@ -247,6 +251,14 @@ namespace Tests
 				Assert.Contains("[pd] 1001-cutoff = 1", dragged);
 				Assert.Contains("[pd] 1001-resonance = 1", dragged);
 				Assert.Equal(new Vector2(1f, 1f), panel.Value);
+
+				// Only the first visit loads the pad's preset: a sound chosen after it stays when the pad opens again.
+				var ensemble = Main.GetManager<EnsembleManager>();
+				ensemble.LoadPreset(ensemble.FindBank(EnsembleManager.ModuleTypes.CX7).presets.Find(p => p.name == "Bright Pluck"));
+				Main.GetView<ToolbarPModel>().SetSelection(ToolbarPModel.ToolbarStates.Mixer);
+				Main.GetView<ToolbarPModel>().SetSelection(ToolbarPModel.ToolbarStates.XY);
+				game.Type("frames 2");
+				Assert.Equal("Bright Pluck.txt", Main.GetManager<TrackManager>().FindTrackByID(1).Instrument.SelectedItem.uid);
 			}
 		}
 
