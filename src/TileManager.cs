@@ -324,8 +324,8 @@ public class TileManager : MonoBehaviour, ISerializable
     }
 
     /// <summary>
-    /// Returns actors at all four sides, like FindTileNeighbours, but each variable holds a
-    /// different side from the one its name says, so the order in the list differs.
+    /// Returns actors at all four sides, like FindTileNeighbours, in the order north, east, south,
+    /// west.
     /// </summary>
     public bool FindActorNeighbours(IActor actor, ref List<IActor> neighbours)
     {
@@ -333,15 +333,10 @@ public class TileManager : MonoBehaviour, ISerializable
 
         var rootCellPos = actor.Cell.CellPosition;
 
-        var actorW = FindActorByCellPos(actor.Cell.North);
-        var actorN = FindActorByCellPos(actor.Cell.East);
-        var actorE = FindActorByCellPos(actor.Cell.South);
-        var actorS = FindActorByCellPos(actor.Cell.West);
-
-        if (actorW != null)
-        {
-            neighbours.Add(actorW);
-        }
+        var actorN = FindActorByCellPos(actor.Cell.North);
+        var actorE = FindActorByCellPos(actor.Cell.East);
+        var actorS = FindActorByCellPos(actor.Cell.South);
+        var actorW = FindActorByCellPos(actor.Cell.West);
 
         if (actorN != null)
         {
@@ -356,6 +351,11 @@ public class TileManager : MonoBehaviour, ISerializable
         if (actorS != null)
         {
             neighbours.Add(actorS);
+        }
+
+        if (actorW != null)
+        {
+            neighbours.Add(actorW);
         }
 
 
