@@ -541,8 +541,8 @@ public class Node : IComparable<Node>, IActor, IFindable, IHubOwner
         replaceNoteCache.Clear();
         for (int i = 0; i < notes.Count; i++)
         {
-            var track = notes[i];
-            replaceNoteCache.Add(new NoteCacheData(track.midi, track.start, track.length));
+            var note = notes[i];
+            replaceNoteCache.Add(new NoteCacheData(note.midi, note.start, note.length));
         }
     }
     public void RestoreCachedNotes(List<NoteCacheData> replaceNodeCache)
