@@ -47,9 +47,9 @@ public class CameraShake : MonoBehaviour
 				// frames.
 				t += Time.deltaTime / duration;
 				ampli = shakeEase.Evaluate(t) * shakeDist;
-				Quaternion even =   Quaternion.Euler(RandomUtils.GaussianRandom() * ampli, RandomUtils.GaussianRandom() * ampli, RandomUtils.GaussianRandom() * ampli);
+				Quaternion jitter = Quaternion.Euler(RandomUtils.GaussianRandom() * ampli, RandomUtils.GaussianRandom() * ampli, RandomUtils.GaussianRandom() * ampli);
 				// The jitter is applied about world axes on top of the start rotation.
-				Quaternion target = even * startRotation;
+				Quaternion target = jitter * startRotation;
 
 				transform.rotation = target;
 				yield return null;
