@@ -51,14 +51,14 @@ public class TileAndGraphic : MonoBehaviour, ITileGraphic
     void OnFirstInputChanged(float t)
     {
         // Evaluates at 1 - t, so the rotation runs in reverse of the input progress.
-        float dt = openEase.Evaluate(1 - t) * 100;
-        hood1.rotation = Quaternion.Euler(0, 45, dt);
+        float angle = openEase.Evaluate(1 - t) * 100;
+        hood1.rotation = Quaternion.Euler(0, 45, angle);
     }
 
     void OnSecondInputChanged(float t)
     {
-        float dt = openEase.Evaluate(1 - t) * 100;
-        hood2.rotation = Quaternion.Euler(0, 45, -dt);
+        float angle = openEase.Evaluate(1 - t) * 100;
+        hood2.rotation = Quaternion.Euler(0, 45, -angle);
     }
 
 }
