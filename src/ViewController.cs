@@ -56,9 +56,9 @@ public class ViewController : MonoBehaviour {
 
     bool timeoutEnabled;
     /// <summary>
-    /// Holds the Time.time of the last input, not the time elapsed since it.
+    /// Holds the Time.time of the last input.
     /// </summary>
-    float timeSinceInteraction = 0.0f;
+    float lastInteractionTime = 0.0f;
 
     LevelData previewLevelSnapshot;
     string previewLevelName;
@@ -104,7 +104,7 @@ public class ViewController : MonoBehaviour {
         {
             lastMousePos.x = Input.mousePosition.x;
             lastMousePos.y = Input.mousePosition.y;
-            timeSinceInteraction = Time.time;
+            lastInteractionTime = Time.time;
         }
 
         if(InputManager.GetKeyDown(KeyCode.Escape))
