@@ -189,8 +189,8 @@ public class ToneManager : MonoBehaviour
             return percNotes.Value[UnityEngine.Random.Range(0, percNotes.Value.Count)];
         }
         
-        int avgValue = 0;
-        int note2Count = 0;
+        int noteSum = 0;
+        int trackNodeCount = 0;
 
         Node node;
         for (int i = 0; i < nodeManager.Nodes.Count; i++)
@@ -198,13 +198,13 @@ public class ToneManager : MonoBehaviour
             node = nodeManager.Nodes[i];
             if(node.Track == track)
             {
-                note2Count++;
-                avgValue += node.GetNote();
+                trackNodeCount++;
+                noteSum += node.GetNote();
             }
         }
 
         // The average pitch of the track's nodes, or C3 when the track has no nodes.
-        int avg = note2Count>0 ? Mathf.RoundToInt(avgValue / (float)note2Count) : C3;
+        int avg = trackNodeCount>0 ? Mathf.RoundToInt(noteSum / (float)trackNodeCount) : C3;
         
         
         int baseTonic = C7 + (int) tonic.Value;
@@ -243,15 +243,15 @@ public class ToneManager : MonoBehaviour
         // unclamped.
         if (scaleMidi.Value.Count > 0)
         {
-            int bottomOctave = scaleMidi.Value[0];
-            int topOctave = scaleMidi.Value[scaleMidi.Value.Count - 1];
+            int lowestNote = scaleMidi.Value[0];
+            int highestNote = scaleMidi.Value[scaleMidi.Value.Count - 1];
         
-            while (noteNum < bottomOctave)
+            while (noteNum < lowestNote)
             {
                 noteNum += 12;
             }
         
-            while (noteNum > topOctave)
+            while (noteNum > highestNote)
             {
                 noteNum -= 12;
             }    
