@@ -550,7 +550,7 @@ public class LevelManager : MonoBehaviour {
 			level.name = newName;
 			// The new file is written before the old one is removed; both names use the same root.
 			Save(level);
-			if( wasOnDisk ) {
+			if( wasOnDisk && prevLevelPath != GetPath(level) ) {
 				Delete(root, prevLevelPath, false );
 			}
 			SetCurrentLevel(level);

@@ -121,6 +121,9 @@ namespace Tests
 				Assert.Equal("Blue Meadow", Levels.CurrentLevel.name);
 				Assert.True(File.Exists(Path.Combine(folder, "Blue Meadow.cdl")));
 				Assert.False(File.Exists(Path.Combine(folder, first + ".cdl")));
+				// The prompt comes filled with the name: confirming it unchanged keeps the file.
+				game.Type(OpenBrowser + "\nclick Main/Canvas/Levels/Buttons/Edit\nframes 2\nclick Main/Canvas/Dialog/confirmButton\nframes 2");
+				Assert.True(File.Exists(Path.Combine(folder, "Blue Meadow.cdl")));
 
 				game.Type(OpenBrowser + "\nclick Main/Canvas/Levels/Buttons/SaveAs\nframes 2");
 				string copy = Levels.CurrentLevel.name;
