@@ -444,6 +444,13 @@ namespace Tests
 				// A sequence over the limit is refused and the last one is kept.
 				sequence.SetTriggers(new List<string> { "A", "A", "A", "A", "A" });
 				Assert.Equal(new List<string> { "A", "A" }, sequence.GetSequence());
+				// A snapshot (as the undo of a replace keeps) holds its sequence through edits of the tile it restores.
+				var snapshot = sequence.Serialize();
+				sequence.SetCount(3);
+				sequence.Deserialize(snapshot);
+				sequence.SetCount(1);
+				sequence.Deserialize(snapshot);
+				Assert.Equal(new List<string> { "A", "A" }, sequence.GetSequence());
 
 				// "B" while A is the key on the bus: the check fails on beat 1, the kill message lands a quarter beat later
 				// and stops the whole walk on the next beat: n2 never fires, the loop and the generator's node stop.

@@ -367,7 +367,7 @@ namespace Cadence.Tiles
         public object Serialize()
         {
             var data = new Dictionary<string, object>();
-            data.Add("sequence", sequence);
+            data.Add("sequence", new List<string>(sequence));
 
             return data;
         }
@@ -393,9 +393,7 @@ namespace Cadence.Tiles
                 }
                 else if (seqData is List<string> listStr)
                 {
-                    // The incoming list is used directly, so later edits here change the caller's
-                    // list too.
-                    this.sequence = listStr;
+                    this.sequence.AddRange(listStr);
                 }
             }
             
