@@ -39,12 +39,12 @@ public class Node : IComparable<Node>, IActor, IFindable, IHubOwner
     public bool dotted = false;
     public Node() : this(null)
     {
-        identity = new Identity(this, "Node" + count++);
-        hub = new Hub(this);
     }
 
     public Node(Cadence.Track track)
     {
+        identity = new Identity(this, "Node" + count++);
+        hub = new Hub(this);
         origin = default(Vector3);
         triggeredPulses = new List<Pulse>(8);
         Track = track;
