@@ -113,6 +113,8 @@ public class SteamGalleryManager : MonoBehaviour
             .Catch(exception =>
             {
                 Debug.LogError(exception.Message);
+                // A failed request holds no results, so the same request may run again.
+                lastRequest = null;
                 loadingLevels.Value = false;
             })
             .Done(result =>
