@@ -222,7 +222,7 @@ public class EnsembleManager : MonoBehaviour, ISerializable
     {
         var bank = FindBank(presetMetaData.moduleType);
         bank.RemovePreset(presetMetaData);
-        var presetFilePath = SerializeService.GetPath(SerializeLocations.StreamingAssets, SOUNDBANKS_FOLDER, presetMetaData.uid, ".cps");
+        var presetFilePath = SerializeService.GetPath(SerializeLocations.StreamingAssets, SOUNDBANKS_FOLDER + "/" + EnumToString(presetMetaData.moduleType), Path.GetFileNameWithoutExtension(presetMetaData.uid), ".txt");
         SerializeService.DeleteFile(presetFilePath);
 
         Invalidate();
@@ -254,7 +254,7 @@ public class EnsembleManager : MonoBehaviour, ISerializable
         obj.Add("name", presetMetaData.name);
         obj.Add("instrumentData", module.Mapping.Serialize());
 
-        var presetFilePath = SerializeService.GetPath(SerializeLocations.StreamingAssets, SOUNDBANKS_FOLDER, presetMetaData.uid, ".cps");
+        var presetFilePath = SerializeService.GetPath(SerializeLocations.StreamingAssets, SOUNDBANKS_FOLDER + "/" + EnumToString(presetMetaData.moduleType), Path.GetFileNameWithoutExtension(presetMetaData.uid), ".txt");
         SerializeService.SaveJson(presetFilePath, obj);
 
         Invalidate();
@@ -284,14 +284,14 @@ public class EnsembleManager : MonoBehaviour, ISerializable
         }
         var filePath = string.Empty;
 
-        // An explicit filePath wins over the uid-derived path in the presets folder.
+        // An explicit filePath wins over the uid-derived path in the module type's presets folder.
         if (!string.IsNullOrEmpty(presetMetaData.filePath))
         {
             filePath = presetMetaData.filePath;
         }
         else
         {
-            filePath = SerializeService.GetPath(SerializeLocations.StreamingAssets, SOUNDBANKS_FOLDER, presetMetaData.uid, ".cps");
+            filePath = SerializeService.GetPath(SerializeLocations.StreamingAssets, SOUNDBANKS_FOLDER + "/" + EnumToString(presetMetaData.moduleType), Path.GetFileNameWithoutExtension(presetMetaData.uid), ".txt");
         }
                     
 
