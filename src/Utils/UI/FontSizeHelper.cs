@@ -12,14 +12,22 @@ namespace Utils.UI
         public bool isSmall;
 
         private TextMeshProUGUI textMeshProUGUI;
+
+        private SettingsPModel settingsPModel;
         
         void Awake()
         {
             textMeshProUGUI = GetComponent<TextMeshProUGUI> ();
+            settingsPModel = Main.GetView<SettingsPModel>();
             
             // Bind is expected to call back on every language change, so sizes follow the active
             // language.
-            Main.GetView<SettingsPModel>().lang.Bind(OnLocalize);
+            settingsPModel.lang.Bind(OnLocalize);
+        }
+
+        void OnDestroy()
+        {
+            settingsPModel.lang.Unbind(OnLocalize);
         }
 
         private void OnLocalize(string langCode)
