@@ -592,8 +592,9 @@ public class SteamService : MonoBehaviour
 
         Debug.Log("Item download state: " + state);
 
-        // Installed items are read straight from disk; any other state starts a download.
-        if(state == EItemState.k_EItemStateInstalled)
+        // Installed items that need no update are read straight from disk, whatever other flags
+        // (subscribed, for one) are set; any other state starts a download.
+        if((state & (EItemState.k_EItemStateInstalled | EItemState.k_EItemStateNeedsUpdate)) == EItemState.k_EItemStateInstalled)
         {
             RetrieveDownloadedData(fileID, promise);
         }
